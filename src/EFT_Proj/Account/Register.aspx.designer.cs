@@ -1,0 +1,9 @@
+namespace EFT_Proj.Account
+{
+    public partial class Register
+    {
+        protected global::System.Web.UI.WebControls.CreateUserWizard RegisterUser;
+
+        protected global::System.Web.UI.WebControls.CreateUserWizardStep RegisterUserWizardStep;
+    }
+}

@@ -1,0 +1,18 @@
+namespace RtgsWeb.Outward
+{
+    public partial class EditItemBatch
+    {
+        protected global::System.Web.UI.ScriptManager ScriptManager1;
+        protected global::System.Web.UI.WebControls.Label Label4;
+        protected global::System.Web.UI.WebControls.FileUpload FileUploadExcel;
+        protected global::System.Web.UI.WebControls.Button btParseXlsFile;
+        protected global::System.Web.UI.WebControls.Panel PanelError;
+        protected global::System.Web.UI.WebControls.Label labelError;
+        protected global::System.Web.UI.WebControls.TextBox tbsettDate;
+        protected global::AjaxControlToolkit.CalendarExtender CalendarExtender1;
+        protected global::System.Web.UI.WebControls.Image Image1;
+        protected global::System.Web.UI.WebControls.Label Label2;
+        protected global::System.Web.UI.WebControls.GridView gridviewItems;
+        protected global::System.Web.UI.WebControls.Button BtInsertItems;
+    }
+}

@@ -1,0 +1,31 @@
+namespace RtgsWeb.Outward
+{
+    public partial class NBRPaymentBulk170
+    {
+        protected global::System.Web.UI.ScriptManager ScriptManager1;
+        protected global::System.Web.UI.WebControls.Label Label4;
+        protected global::System.Web.UI.WebControls.FileUpload FileUploadExcel;
+        protected global::System.Web.UI.WebControls.Button btParseXlsFile;
+        protected global::System.Web.UI.WebControls.Button btValidateXlsFile;
+        protected global::System.Web.UI.WebControls.Label Label1;
+        protected global::System.Web.UI.WebControls.Image Image2;
+        protected global::System.Web.UI.WebControls.Panel PanelError;
+        protected global::System.Web.UI.WebControls.Label labelError;
+        protected global::System.Web.UI.WebControls.TextBox tbsettDate;
+        protected global::AjaxControlToolkit.CalendarExtender CalendarExtender1;
+        protected global::System.Web.UI.WebControls.Image Image1;
+        protected global::System.Web.UI.WebControls.DropDownList ddlPriority;
+        protected global::System.Web.UI.WebControls.DropDownList ddlCurrency;
+        protected global::System.Web.UI.WebControls.Label lbSenderName;
+        protected global::System.Web.UI.WebControls.Label lbSenderAcc;
+        protected global::System.Web.UI.WebControls.Label lbSenderNameCBS;
+        protected global::System.Web.UI.WebControls.Label lbSenderBalance;
+        protected global::System.Web.UI.WebControls.Label lbSenderMobNum;
+        protected global::System.Web.UI.WebControls.Label lbSenderEmail;
+        protected global::System.Web.UI.WebControls.Label Label2;
+        protected global::System.Web.UI.WebControls.Image Image3;
+        protected global::System.Web.UI.WebControls.GridView gridviewItems;
+        protected global::System.Web.UI.WebControls.Button BtInsertItems;
+        protected global::System.Web.UI.WebControls.Button BtnCancelItems;
+    }
+}
