@@ -14,6 +14,7 @@ DB=rtgsweb
 DB_USER=rtgsweb
 DB_PASS=rtgsweb
 CERT_CN="RTGS Portal Test"
+CERT_EXPIRY=2030-12-31                # the seeded CertificateExpiry (31/12/2030)
 export MONO_IOMAP=all
 
 log() { echo "run.sh: $*"; }
@@ -58,7 +59,8 @@ create_database() {
         psql_admin "-c \"create role $DB_USER login password '$DB_PASS'\""
     fi
     if [ "$fresh" = yes ]; then
-        psql_admin "-c \"drop database if exists $DB\""
+        rm -rf "$ROOT"/stubs/cbs/App_Data          # the core-banking stand-in's balances start again
+        psql_admin "-c \"drop database if exists $DB with (force)\""
     fi
     if ! psql_admin "-c \"select 1 from pg_database where datname='$DB'\"" | grep -q 1; then
         psql_admin "-c \"create database $DB owner $DB_USER\""
@@ -78,10 +80,11 @@ make_folders() {
 # The signing certificate: self-signed, exportable key, in Mono's CurrentUser/My store; CN and expiry match
 # the seeded settings (CertificateCn, CertificateExpiry).
 make_certificate() {
-    if certmgr -list -c My 2>/dev/null | grep -q "CN=$CERT_CN"; then return 0; fi
+    if certmgr -list -c My 2>/dev/null | grep -A2 "CN=$CERT_CN" | grep -q "Valid Until: *${CERT_EXPIRY:5:2}/${CERT_EXPIRY:8:2}/${CERT_EXPIRY:0:4}"; then return 0; fi
     local dir="$RUN"/cert
     mkdir -p "$dir"
-    openssl req -x509 -newkey rsa:2048 -sha256 -nodes -days 365 -subj "/CN=$CERT_CN" \
+    local days=$(( ($(date -ud "$CERT_EXPIRY 12:00" +%s) - $(date -u +%s)) / 86400 ))
+    openssl req -x509 -newkey rsa:2048 -sha256 -nodes -days "$days" -subj "/CN=$CERT_CN" \
         -keyout "$dir"/key.pem -out "$dir"/cert.pem >/dev/null 2>&1
     openssl pkcs12 -export -in "$dir"/cert.pem -inkey "$dir"/key.pem -out "$dir"/cert.pfx -passout pass:rtgs -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 >/dev/null 2>&1
     certmgr -importKey -c -p rtgs My "$dir"/cert.pfx >/dev/null
@@ -150,9 +153,9 @@ wait_for_site() {
 }
 
 start() {
+    stop >/dev/null 2>&1 || true
     setup "${1:-no}"
     build
-    stop >/dev/null 2>&1 || true
     start_standins
     nohup fastcgi-mono-server4 "/applications=/:$ROOT/src/,/cbs:$ROOT/stubs/cbs/" "/socket=tcp:127.0.0.1:$FCGI_PORT" \
         /printlog=false /loglevels=Standard "/logfile=$RUN/log/fastcgi.log" >"$RUN"/log/fastcgi.out 2>&1 &

@@ -108,6 +108,7 @@ namespace RtgsWeb.Admin
             Response.ContentType = @"application/x-x509-ca-cert";
             Response.OutputStream.Write(certByte, 0, certByte.Length);
             Response.AddHeader("Content-Disposition", @"attachment;filename=certificate.crt");
+            Response.End();
         }
 
         protected void lbTest_OnClick(object sender, EventArgs e)

@@ -179,7 +179,7 @@ namespace RtgsWeb.Admin
                 return;
             }
 
-            if (CheckBoxValidate.Checked && !bankRT.VerifyCheckDigit())
+            if (CheckBoxNewBank.Checked && !bankRT.VerifyCheckDigit())
             {
                 showMessageNewBank(true, "Routing Number Verification Failed.");
                 return;

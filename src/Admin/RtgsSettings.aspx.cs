@@ -171,8 +171,8 @@ namespace RtgsWeb.Admin
         }
         protected void txtEndTimeChanged(object sender, EventArgs e)
         {
-            var hh = Convert.ToInt32(txtStartTime.TrimmedText().Split('.')[0]);
-            var mm = Convert.ToInt32(txtStartTime.TrimmedText().Split('.')[1]);
+            var hh = Convert.ToInt32(txtEndTime.TrimmedText().Split('.')[0]);
+            var mm = Convert.ToInt32(txtEndTime.TrimmedText().Split('.')[1]);
             ChangeString(txtEndTime.TrimmedText(), Settings.EndTimeKey);
         }
 

@@ -4,7 +4,6 @@ using Core.DAL.Entities;
 using Core.DAL.Entities.T24Entities;
 using Core.Utilities;
 using RtgsWeb.Utilities;
-using Settings = Core.Utilities.Settings;
 
 namespace RtgsWeb.Admin
 {

@@ -270,10 +270,10 @@ namespace RtgsWeb.Api
         public void ValidateData (OutwardRequestData input)
         {
             if (!DALUtilities.VerifyCheckDigit(input.ReceivingBranchRt))
-                throw new Exception("Invalid Receiver Routing No: " + input.ReceivingBranchRt);
+                throw new Exception("Invalid Receiver Routing No (check digit): " + input.ReceivingBranchRt);
 
             if (!outRepo.CheckRecvBranchRt(input.ReceivingBranchRt))
-                throw new Exception("Invalid Receiver Routing No (check digit): " + input.ReceivingBranchRt);
+                throw new Exception("Invalid Receiver Routing No: " + input.ReceivingBranchRt);
 
             var user = userRepo.GetUserByUserName(input.MakerName);
             if (user == null)

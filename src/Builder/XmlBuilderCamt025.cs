@@ -22,7 +22,7 @@ namespace RtgsWeb.Builder
         /// </summary>
         public static String GenerateXmlForOut(EdrBatchOut item, int otherRandom)
         {
-            if (item.ItemType != ItemType.OUT || item.Status != 2)
+            if (item.ItemType != (int)ItemType.OUT || item.Status != 2)
             {
                 throw new Exception("Item type or status invalid");
             }

@@ -58,7 +58,7 @@ namespace RtgsWeb.Inward
             {
                 var reasonCodes = new List<ReturnReason>()
                 {
-                    new ReturnReason(){Message="Select a reason", Code="000"}
+                    new ReturnReason(){Name="Select a reason", Code="000"}
                 };
 
                 reasonCodes.AddRange(_appRepo.GetReturnReasonsByGroupList("ExternalReturnReason1Code"));

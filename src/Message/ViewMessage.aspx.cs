@@ -113,6 +113,8 @@ namespace RtgsWeb.Message
 
                 this.gvbatch.DataSource = unreaded;
                 this.gvbatch.DataBind();
+                this.divbatch.Attributes.CssStyle.Add("display", "block");
+                this.divnobatch.Attributes.CssStyle.Add("display", "none");
             }
             else
             {

@@ -474,6 +474,7 @@ namespace RtgsWeb.Outward
                         {
                             // ignored
                         }
+                        continue;
                     }
                     else
                     {

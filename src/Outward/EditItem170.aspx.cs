@@ -15,6 +15,27 @@ namespace RtgsWeb.Outward
 {
     public partial class EditItem170 : SecuredPage
     {
+        protected global::System.Web.UI.WebControls.HiddenField hfEdrOutId;
+        protected global::System.Web.UI.WebControls.Panel PanelError;
+        protected global::System.Web.UI.WebControls.Label labelError;
+        protected global::System.Web.UI.WebControls.TextBox tbsettDate;
+        protected global::System.Web.UI.WebControls.TextBox tbSenderAcc;
+        protected global::System.Web.UI.WebControls.Panel panelSenderName;
+        protected global::System.Web.UI.WebControls.TextBox tbSenderName;
+        protected global::System.Web.UI.WebControls.Label labelBalance;
+        protected global::System.Web.UI.WebControls.Label lbMobileNo;
+        protected global::System.Web.UI.WebControls.TextBox tbSenderEmail;
+        protected global::System.Web.UI.WebControls.TextBox tbAmount;
+        protected global::System.Web.UI.WebControls.DropDownList ddlCurrency;
+        protected global::System.Web.UI.WebControls.DropDownList ddlPriority;
+        protected global::System.Web.UI.WebControls.TextBox txtPurpose;
+        protected global::System.Web.UI.WebControls.DropDownList DropDownListBank;
+        protected global::System.Web.UI.WebControls.DropDownList DropDownListBranch;
+        protected global::System.Web.UI.WebControls.TextBox tbRcvAccountNum;
+        protected global::System.Web.UI.WebControls.Panel panelRecvName;
+        protected global::System.Web.UI.WebControls.TextBox tbRcvName;
+        protected global::System.Web.UI.WebControls.TextBox tbReceiverEmail;
+        protected global::System.Web.UI.WebControls.Button btnDeleteItem;
         /// <summary>
         /// All repositories below are given this repository's DB, so every read and write on the
         /// page uses one shared context.
@@ -614,8 +635,8 @@ namespace RtgsWeb.Outward
                 outRepo.UpdateEdrOutStatusById(edrItem.EdrOutId, OutItemStatus.COMPLETED_DELETED);
 
                 // The core-system deletion has already happened here, so a failed status update is
-                // flagged FATAL and logged for manual follow-up. The success message below is
-                // still shown after it.
+                // flagged FATAL and logged for manual follow-up, and the success message below is
+                // skipped.
                 if (outRepo.IsError)
                 {
                     showBatchMessage(true,
@@ -630,6 +651,7 @@ namespace RtgsWeb.Outward
                     {
                         // ignored
                     }
+                    return;
                 }
 
                 showBatchMessage(true, "Item Deletion Successful including T24 Tx:" + edrItem.CbsTxIdParking);

@@ -171,6 +171,7 @@ namespace RtgsWeb.Outward
                     itemfilename = itemfilename + " Error: " + ex.Message;
                     showBatchMessage(true, itemfilename + " at Row: " + row + " Col: " + col);
                     gridviewItems.DataBindShortcut(new List<EdrOutExcel>());
+                    Session["SessionExcelTrListBatch"] = null;
                 }
             }
         }
@@ -217,6 +218,7 @@ namespace RtgsWeb.Outward
 
         protected void ButtonYes_Click(object sender, EventArgs e)
         {
+            if (!ValidateBatch()) return;
             var sd = default(DateTime).getDateFromString(tbsettDate.Text);
             showBatchMessage(false, "");
             var itemList = (List<EdrOutExcelBatch>)Session["SessionExcelTrListBatch"];

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Entity.Migrations;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web.UI.WebControls;
@@ -156,6 +155,7 @@ namespace RtgsWeb.Outward
             // that the routing number has at least three characters, otherwise Substring throws
             // and the catch in Page_Load shows the message.
             DropDownListBank.SelectedValue = item.OtherRoutingNo.Substring(0, 3);
+            tbOtherRt.Text = item.OtherRoutingNo;
         }
 
 

@@ -12,6 +12,31 @@ namespace RtgsWeb.Outward
 {
     public partial class ItemStatus055 : SecuredPage
     {
+        protected global::System.Web.UI.WebControls.Panel PanelError;
+        protected global::System.Web.UI.WebControls.Label labelError;
+        protected global::System.Web.UI.WebControls.Panel panelTask;
+        protected global::System.Web.UI.WebControls.HyperLink linkSendOutward;
+        protected global::System.Web.UI.WebControls.LinkButton linkCancelled;
+        protected global::System.Web.UI.WebControls.LinkButton linkCompleted;
+        protected global::System.Web.UI.WebControls.LinkButton linkFutureDated;
+        protected global::System.Web.UI.WebControls.LinkButton linkPending;
+        protected global::System.Web.UI.WebControls.LinkButton linkProcessing;
+        protected global::System.Web.UI.WebControls.LinkButton linkForChecker;
+        protected global::System.Web.UI.WebControls.LinkButton linkRejected;
+        protected global::System.Web.UI.WebControls.LinkButton linkRemake;
+        protected global::System.Web.UI.WebControls.LinkButton linkSentFailed;
+        protected global::System.Web.UI.WebControls.LinkButton linkSentAck;
+        protected global::System.Web.UI.WebControls.LinkButton linkSentNak;
+        protected global::System.Web.UI.WebControls.LinkButton linkSent;
+        protected global::System.Web.UI.WebControls.LinkButton linkReadySend;
+        protected global::System.Web.UI.WebControls.LinkButton linkReturn;
+        protected global::System.Web.UI.WebControls.Label LabelItems;
+        protected global::System.Web.UI.WebControls.GridView gridviewItems;
+        protected global::System.Web.UI.WebControls.RadioButton RadioButton1;
+        protected global::System.Web.UI.WebControls.Button btnGetStatus;
+        protected global::System.Web.UI.WebControls.Button btnCancelAll;
+        protected global::System.Web.UI.WebControls.Button btnChangePriority;
+        protected global::System.Web.UI.WebControls.DropDownList ddPriority;
         private readonly OutwardTransRepo outRepo = new OutwardTransRepo();
 
         private readonly BranchRepo branchRepo;
@@ -32,6 +57,7 @@ namespace RtgsWeb.Outward
                 var branchId = IsAdmin() ? 0 : BranchId;
                 PageStart(branchId);
 
+                linkSendOutward.NavigateUrl = string.Format("/Outward/SendItem{0}.aspx",Settings.GetOwnBankCode());
                 var queryType = Request.QueryString["type"];
                 if (string.IsNullOrWhiteSpace(queryType)) return;
                 var type = -1;
@@ -54,7 +80,6 @@ namespace RtgsWeb.Outward
                         GetItems(OutItemStatus.Settled, ItemType.Return, branchId);
                     }
                 }
-                linkSendOutward.NavigateUrl = string.Format("/Outward/SendItem{0}.aspx",Settings.GetOwnBankCode());
             }
         }
 

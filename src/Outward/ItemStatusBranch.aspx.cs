@@ -59,6 +59,10 @@ namespace RtgsWeb.Outward
 
                 PageStart(branchId);
 
+                // The send page's address is built from the bank code, so each bank gets its own
+                // page.
+                linkSendOutward.NavigateUrl = string.Format("/Outward/SendItem{0}.aspx", Settings.GetOwnBankCode());
+
                 var typeStr = Request.QueryString["type"];
 
                 // With no type in the query string, only the summary counts are loaded and the
@@ -85,10 +89,6 @@ namespace RtgsWeb.Outward
                         GetItems(OutItemStatus.Completed, ItemType.Return, branchId);
                     }
                 }
-
-                // The send page's address is built from the bank code, so each bank gets its own
-                // page.
-                linkSendOutward.NavigateUrl = string.Format("/Outward/SendItem{0}.aspx", Settings.GetOwnBankCode());
             }
         }
 

@@ -11,7 +11,6 @@ using System.Text;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Header = RtgsWeb.UserControls.Header;
 using System.Text.RegularExpressions;
 using Core.DAL.Entities.QuaneTec;
 using System.DirectoryServices.Protocols;

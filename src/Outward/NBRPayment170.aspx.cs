@@ -351,13 +351,13 @@ namespace RtgsWeb.Outward
                             ddlCurrency.SelectedValue,
                             amount.ToString("0.00"),
                             string.IsNullOrWhiteSpace(txtPurpose.Text) ? "RTGS" : txtPurpose.Text.subStringOurs(16),
-                            trnType: null,
-                            narrationLines: true,
+                            t24TxId: null,
+                            includeChargeParams: true,
                             chargeApplicable,
-                            reference: "temp",
+                            traceNo: "temp",
                             DropDownListBank.SelectedItem.Text, brName, tbRcvAccountNum.TrimmedText(),
                             tbRcvName.TrimmedText(),
-                            secondTime: false);
+                            isInward: false);
                         // This throw turns an unsuccessful result into an exception. The catch
                         // below rethrows only the message, so the stack trace is lost.
                         if (!ft0.Success) throw new Exception("Acc to Ho Parking-0 Failed::" + ft0.ErrorMessage);
@@ -414,13 +414,13 @@ namespace RtgsWeb.Outward
                            ddlCurrency.SelectedValue,
                            amount.ToString("0.00"),
                            edrOut.Purpose,
-                           trnType: null,
-                           narrationLines: true,
+                           t24TxId: null,
+                           includeChargeParams: true,
                            chargeApplicable,
-                           reference: edrOut.TransactionId,
+                           traceNo: edrOut.TransactionId,
                             DropDownListBank.SelectedItem.Text, brName, tbRcvAccountNum.TrimmedText(),
                             tbRcvName.TrimmedText(),
-                            secondTime: false);
+                            isInward: false);
                         if (!ft1.Success) throw new Exception("Acc to Ho Parking-1 Failed::" + ft1.ErrorMessage);
                         outRepo.UpdateEdrOutCbsTxIdParking(edrOut.EdrOutId, ft1.T24TxId);
                         if (outRepo.IsError)
@@ -499,13 +499,13 @@ namespace RtgsWeb.Outward
                             ddlCurrency.SelectedValue,
                             amount.ToString("0.00"),
                             string.IsNullOrWhiteSpace(txtPurpose.Text) ? "Empty" : txtPurpose.Text,
-                            trnType: null,
-                            narrationLines: true,
+                            t24TxId: null,
+                            includeChargeParams: true,
                             chargeApplicable,
-                            reference: item.TransactionId,
+                            traceNo: item.TransactionId,
                             DropDownListBank.SelectedItem.Text, brName, tbRcvAccountNum.TrimmedText(),
                             tbRcvName.TrimmedText(),
-                            secondTime: false);
+                            isInward: false);
                         if (!ft0.Success) throw new Exception("Acc to Ho Parking-0 Failed::" + ft0.ErrorMessage);
                     }
                     catch (Exception ex)
@@ -545,13 +545,13 @@ namespace RtgsWeb.Outward
                            ddlCurrency.SelectedValue,
                            amount.ToString("0.00"),
                            item.Purpose,
-                           trnType: null,
-                           narrationLines: true,
+                           t24TxId: null,
+                           includeChargeParams: true,
                            chargeApplicable,
-                           reference: item.TransactionId,
+                           traceNo: item.TransactionId,
                             DropDownListBank.SelectedItem.Text, brName, tbRcvAccountNum.TrimmedText(),
                             tbRcvName.TrimmedText(),
-                            secondTime: false);
+                            isInward: false);
                         if (!ft1.Success) throw new Exception("Acc to Ho Parking-1 Failed::" + ft1.ErrorMessage);
 
                         outRepo.UpdateEdrOutCbsTxIdParking(item.EdrOutId, ft1.T24TxId);
@@ -682,8 +682,9 @@ namespace RtgsWeb.Outward
                     {
                         // ignored
                     }
+                    return;
                 }
-                // This runs even after the FATAL branch above and overwrites its message with the
+                // The FATAL branch above returns, so its message is not overwritten with the
                 // success text.
                 showBatchMessage(true, "Item Deletion Successful including T24 Tx:" + item.CbsTxIdParking);
                 ClearItemDetails();

@@ -373,6 +373,7 @@ namespace RtgsWeb.Outward
 
         protected void ButtonYes_Click(object sender, EventArgs e)
         {
+            if (!ValidateBatch()) return;
             DateTime settlementDate = default(DateTime).getDateFromString(tbsettDate.Text);
 
             showBatchMessage(false, "");

@@ -202,6 +202,7 @@ namespace RtgsWeb.Outward
                     ret += " Error: " + ex.Message;
                     showBatchMessage(true, ret + " at Row: " + rowNo + " Col: " + columnNo);
                     gridviewItems.DataBindShortcut(new List<EdrOutExcel>());
+                    Session["SessionExcelTrList"] = null;
                 }
             }
         }
@@ -234,6 +235,7 @@ namespace RtgsWeb.Outward
 
         protected void ButtonYes_Click(object sender, EventArgs e)
         {
+            if (!ValidateBatch()) return;
             DateTime settlementDate = default(DateTime);
             settlementDate = CommonExtensions.getDateFromString(
                 settlementDate, tbsettDate.Text);
@@ -270,8 +272,8 @@ namespace RtgsWeb.Outward
                 edrOutlist.Add(edrOutItem);
             }
             var bankDetailDict = (Dictionary<string, BankDetail>)Application["bank_details"];
-            string sender = Settings.GetOwnBankCode();
-            var bankRtPre = (bankDetailDict[sender]).RoutingNo.Substring(0, 3);
+            string ownBankCode = Settings.GetOwnBankCode();
+            var bankRtPre = (bankDetailDict[ownBankCode]).RoutingNo.Substring(0, 3);
             
             outRepo.CreateEdrOutward(edrOutlist, bankRtPre);
             if (!outRepo.IsError)

@@ -412,6 +412,7 @@ namespace RtgsWeb.Outward
 
         protected void ButtonYes_Click(object sender, EventArgs e)
         {
+            if (!ValidateBatch()) return;
             //Getting Date
 
             var settlementDate = new DateTime().getDateFromString(tbsettDate.Text);

@@ -222,11 +222,11 @@ namespace RtgsWeb.Outward
             // Check Receiver RT No Validity
             if (!Core.Utilities.DALUtilities.VerifyCheckDigit(input.ReceivingBranchRt))
             {
-                throw new Exception("Invalid Receiver Routing No: " + input.ReceivingBranchRt);
+                throw new Exception("Invalid Receiver Routing No (check digit): " + input.ReceivingBranchRt);
             }
             if (!outRepo.CheckRecvBranchRt(input.ReceivingBranchRt))
             {
-                throw new Exception("Invalid Receiver Routing No (check digit): " + input.ReceivingBranchRt);
+                throw new Exception("Invalid Receiver Routing No: " + input.ReceivingBranchRt);
             }
 
             // Maker

@@ -175,7 +175,7 @@ namespace RtgsWeb.Outward
                     throw new Exception("Item Creation Failed.");
             }
 
-            ShowMessage(true, "Five Outward Item Generated.");
+            ShowMessage(true, "One Outward Item Generated.");
         }
 
         protected void idOutStatus_OnClick(object sender, EventArgs e)

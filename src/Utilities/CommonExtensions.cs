@@ -163,7 +163,7 @@ namespace RtgsWeb.Utilities
             return Get<long>(session, "user_id");
         }
 
-        public static void DropdownSelect(this DropDownList ddl, string valueField, string textField)
+        public static void DropdownSelect(this DropDownList ddl, string valueField, string textField = null)
         {
             try
             {
@@ -264,7 +264,7 @@ namespace RtgsWeb.Utilities
             }
         }
 
-        public static bool IsValidEmail(string email)
+        public static bool IsValidEmail(this string email)
         {
             try
             {

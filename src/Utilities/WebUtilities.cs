@@ -21,7 +21,7 @@ namespace RtgsWeb.Utilities
     using System.Web.UI;
     using System.Web.UI.WebControls;
 
-    public class WebUtilities
+    public static class WebUtilities
     {
         public static Dictionary<long, string> ActiveSession = new Dictionary<long, string>();
 
@@ -91,7 +91,7 @@ namespace RtgsWeb.Utilities
             return obj[bankCode];
         }
 
-        public static string GetOwnAccFromApp(HttpApplicationState application, SettAccType accType, string curr)
+        public static string GetOwnAccFromApp(this HttpApplicationState application, SettAccType accType, string curr)
         {
             if (application == null)
                 return string.Empty;
@@ -101,7 +101,7 @@ namespace RtgsWeb.Utilities
             return list.FirstOrDefault(a => a.AcType == accType.ToString() && a.Currency == curr.ToString()).Number;
         }
 
-        public static string GetOtherAccFromApp(HttpApplicationState application, string curr, string bankCode)
+        public static string GetOtherAccFromApp(this HttpApplicationState application, string curr, string bankCode)
         {
             if (application == null)
                 return string.Empty;
@@ -138,7 +138,7 @@ namespace RtgsWeb.Utilities
             Application.UnLock();
         }
 
-        public static X509Certificate2 GetOwnCertificate(HttpApplicationState application)
+        public static X509Certificate2 GetOwnCertificate(this HttpApplicationState application)
         {
             return (X509Certificate2)application[Settings.OwnCertificate];
         }
@@ -157,7 +157,7 @@ namespace RtgsWeb.Utilities
                 return bankCode;
             }
         }
-        public static Core.DAL.Entities.BankDetail GetBankDetailFromAppBankList(HttpApplicationState application, string bankCode)
+        public static Core.DAL.Entities.BankDetail GetBankDetailFromAppBankList(this HttpApplicationState application, string bankCode)
         {
             try
             {

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="OutwardApiIB.aspx.cs" Inherits="RtgsWeb.Api.OutwardApiIB" %>

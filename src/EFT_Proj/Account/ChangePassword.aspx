@@ -1,0 +1,14 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="ChangePassword.aspx.cs" Inherits="EFT_Proj.Account.ChangePassword" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <title>Change Password</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <h2>Change Password</h2>
+        <asp:ChangePassword ID="ChangeUserPassword" runat="server" SuccessPageUrl="~/EFT_Proj/Account/ChangePasswordSuccess.aspx">
+        </asp:ChangePassword>
+    </form>
+</body>
+</html>

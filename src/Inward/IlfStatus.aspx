@@ -1,0 +1,24 @@
+<%@ Page Language="C#" MasterPageFile="~/SiteMaster.Master" AutoEventWireup="true" CodeBehind="IlfStatus.cs" Inherits="RtgsWeb.Inward.IlfStatus" %>
+<asp:Content ID="Content2" ContentPlaceHolderID="MainContent" runat="server">
+    <h2>ILF status (today)</h2>
+    <fieldset id="fsSummary" runat="server">
+        <legend><asp:Label ID="LabelBank" runat="server" Text="ILF" /></legend>
+        <fieldset id="Fieldset1" runat="server">
+            <legend><asp:Label ID="Label1" runat="server" Text="ILF debit (inward)" /></legend>
+            <asp:LinkButton ID="linkIlfIn" runat="server" Text="ILF Debit (0)" OnClick="LinkButtonClicked" />
+        </fieldset>
+        <fieldset id="Fieldset2" runat="server">
+            <legend><asp:Label ID="Label2" runat="server" Text="ILF return (outward)" /></legend>
+            <asp:LinkButton ID="LinkCompleted" runat="server" Text="Completed (0)" OnClick="LinkButtonClicked" />
+            <asp:LinkButton ID="LinkNotCompleted" runat="server" Text="Not Completed (0)" OnClick="LinkButtonClicked" />
+            <asp:HyperLink ID="linkSendOutward" runat="server" Text="Send outward" />
+        </fieldset>
+    </fieldset>
+    <asp:Panel ID="PanelError" runat="server">
+        <asp:Label ID="labelError" runat="server" />
+    </asp:Panel>
+    <div id="itemList" runat="server">
+        <h3><asp:Label ID="LabelItems" runat="server" /></h3>
+        <asp:GridView ID="gridviewItems" runat="server" AutoGenerateColumns="true" />
+    </div>
+</asp:Content>

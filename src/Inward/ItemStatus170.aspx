@@ -1,0 +1,34 @@
+<%@ Page Language="C#" MasterPageFile="~/SiteMaster.Master" AutoEventWireup="true" CodeBehind="ItemStatus170.aspx.cs" Inherits="RtgsWeb.Inward.ItemStatus170" %>
+<asp:Content ID="Content2" ContentPlaceHolderID="MainContent" runat="server">
+    <h2>Inward status (today)</h2>
+    <fieldset id="fsSummary" runat="server">
+        <legend><asp:Label ID="LabelBank" runat="server" Text="Inward" /></legend>
+        <asp:LinkButton ID="linkInward" runat="server" Text="Inward (0)" OnClick="LinkButtonClicked" /><br />
+        <asp:LinkButton ID="linkDd" runat="server" Text="DD (0)" OnClick="LinkButtonClicked" /><br />
+        <asp:LinkButton ID="linkDishonored" runat="server" Text="Dishonored (0)" OnClick="LinkButtonClicked" />
+    </fieldset>
+    <fieldset id="Fieldset2" runat="server">
+        <legend><asp:Label ID="Label2" runat="server" Text="Outward return" /></legend>
+        <asp:LinkButton ID="LinkCompleted" runat="server" Text="Completed (0)" OnClick="LinkButtonClicked" /><br />
+        <asp:LinkButton ID="LinkNotCompleted" runat="server" Text="Not Completed (0)" OnClick="LinkButtonClicked" />
+    </fieldset>
+    <fieldset id="Fieldset3" runat="server">
+        <legend><asp:Label ID="Label3" runat="server" Text="Items" /></legend>
+        <asp:Panel ID="PanelError" runat="server">
+            <asp:Label ID="labelError" runat="server" />
+        </asp:Panel>
+    </fieldset>
+    <div id="itemList" runat="server">
+        <h3><asp:Label ID="LabelItems" runat="server" /></h3>
+        <asp:GridView ID="gridviewItems" runat="server" AutoGenerateColumns="true">
+            <Columns>
+                <asp:TemplateField HeaderText="Outward" Visible="false">
+                    <ItemTemplate>
+                        <asp:LinkButton ID="lbCreateOutward" runat="server" Text="Create outward" OnClick="ButtonCreateOutwardClick" />
+                        <asp:HiddenField ID="hdEdrInId" runat="server" Value='<%# Eval("EdrInId") %>' />
+                    </ItemTemplate>
+                </asp:TemplateField>
+            </Columns>
+        </asp:GridView>
+    </div>
+</asp:Content>

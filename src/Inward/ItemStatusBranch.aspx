@@ -1,0 +1,21 @@
+<%@ Page Language="C#" MasterPageFile="~/SiteMaster.Master" AutoEventWireup="true" CodeBehind="ItemStatusBranch.aspx.cs" Inherits="RtgsWeb.Inward.ItemStatusBranch" %>
+<asp:Content ID="Content2" ContentPlaceHolderID="MainContent" runat="server">
+    <h2>Inward status (today)</h2>
+    <fieldset id="fsSummary" runat="server">
+        <legend><asp:Label ID="LabelBank" runat="server" Text="Inward" /></legend>
+        <asp:Panel ID="panelInwardLinks" runat="server">
+        </asp:Panel>
+    </fieldset>
+    <fieldset id="Fieldset2" runat="server">
+        <legend><asp:Label ID="Label2" runat="server" Text="Outward return" /></legend>
+        <asp:LinkButton ID="LinkCompleted" runat="server" Text="Completed (0)" OnClick="LinkButtonClicked" /><br />
+        <asp:LinkButton ID="LinkNotCompleted" runat="server" Text="Not Completed (0)" OnClick="LinkButtonClicked" />
+    </fieldset>
+    <asp:Panel ID="PanelError" runat="server">
+        <asp:Label ID="labelError" runat="server" />
+    </asp:Panel>
+    <div id="itemList" runat="server">
+        <h3><asp:Label ID="LabelItems" runat="server" /></h3>
+        <asp:GridView ID="gridviewItems" runat="server" AutoGenerateColumns="true" />
+    </div>
+</asp:Content>

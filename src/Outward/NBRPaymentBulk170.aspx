@@ -1,0 +1,82 @@
+<%@ Page Title="NBR Payment Bulk Upload" Language="C#" MasterPageFile="~/SiteMaster.Master" AutoEventWireup="true" CodeBehind="NBRPaymentBulk170.aspx.cs" Inherits="RtgsWeb.Outward.NBRPaymentBulk170" %>
+<%@ Register Assembly="AjaxControlToolkit" Namespace="AjaxControlToolkit" TagPrefix="ajaxToolkit" %>
+<asp:Content ID="Content2" ContentPlaceHolderID="MainContent" runat="server">
+    <asp:ScriptManager ID="ScriptManager1" runat="server" />
+    <h2><asp:Label ID="Label4" runat="server" Text="NBR Payment Bulk Upload" /></h2>
+    <p>
+        <asp:FileUpload ID="FileUploadExcel" runat="server" />
+        <asp:Button ID="btParseXlsFile" runat="server" Text="Upload" OnClick="btParseXlsFile_Click" />
+        <asp:Button ID="btValidateXlsFile" runat="server" Text="Validate" OnClick="btnValidateXlsFile_Click" />
+    </p>
+    <asp:Panel ID="PanelError" runat="server" Visible="false">
+        <asp:Label ID="labelError" runat="server" />
+    </asp:Panel>
+    <table>
+        <tr>
+            <td>Settlement Date</td>
+            <td>
+                <asp:TextBox ID="tbsettDate" runat="server" />
+                <asp:Image ID="Image1" runat="server" AlternateText="Calendar" />
+                <ajaxToolkit:CalendarExtender ID="CalendarExtender1" runat="server" TargetControlID="tbsettDate" />
+            </td>
+        </tr>
+        <tr>
+            <td colspan="2"><asp:Label ID="Label1" runat="server" Text="Sender" /> <asp:Image ID="Image2" runat="server" Visible="false" /> <asp:Image ID="Image3" runat="server" Visible="false" /></td>
+        </tr>
+        <tr>
+            <td>Currency</td>
+            <td><asp:DropDownList ID="ddlCurrency" runat="server" /></td>
+        </tr>
+        <tr>
+            <td>Priority</td>
+            <td>
+                <asp:DropDownList ID="ddlPriority" runat="server">
+                    <asp:ListItem Value="0011">High</asp:ListItem>
+                    <asp:ListItem Value="0030" Selected="True">Normal</asp:ListItem>
+                    <asp:ListItem Value="0098">Low</asp:ListItem>
+                </asp:DropDownList>
+            </td>
+        </tr>
+        <tr>
+            <td>Sender Name (file)</td>
+            <td><asp:Label ID="lbSenderName" runat="server" /></td>
+        </tr>
+        <tr>
+            <td>Sender Account</td>
+            <td><asp:Label ID="lbSenderAcc" runat="server" /></td>
+        </tr>
+        <tr>
+            <td>Sender Name (CBS)</td>
+            <td><asp:Label ID="lbSenderNameCBS" runat="server" /></td>
+        </tr>
+        <tr>
+            <td>Balance</td>
+            <td><asp:Label ID="lbSenderBalance" runat="server" /></td>
+        </tr>
+        <tr>
+            <td>Mobile No</td>
+            <td><asp:Label ID="lbSenderMobNum" runat="server" /></td>
+        </tr>
+        <tr>
+            <td>E-mail</td>
+            <td><asp:Label ID="lbSenderEmail" runat="server" /></td>
+        </tr>
+    </table>
+    <h3><asp:Label ID="Label2" runat="server" Text="Items" /></h3>
+    <asp:GridView ID="gridviewItems" runat="server" AutoGenerateColumns="false" ShowFooter="true" OnRowDataBound="gridviewItems_RowDataBound">
+        <Columns>
+            <asp:BoundField DataField="ReceivingBankRt" HeaderText="Routing No" />
+            <asp:BoundField DataField="Amount" HeaderText="Amount" DataFormatString="{0:N2}" />
+            <asp:BoundField DataField="ReceiverAcc" HeaderText="Receiver Account" />
+            <asp:BoundField DataField="ReceiverName" HeaderText="Receiver Name" />
+            <asp:BoundField DataField="ReceiverBankName" HeaderText="Bank" />
+            <asp:BoundField DataField="ReceiverBranchName" HeaderText="Branch" />
+            <asp:BoundField DataField="Purpose" HeaderText="Purpose" />
+            <asp:BoundField DataField="ReceiverEmail" HeaderText="Receiver E-mail" />
+            <asp:BoundField DataField="RemitInfo" HeaderText="Customs Info" />
+            <asp:BoundField DataField="ErrorMessage" HeaderText="Error" />
+        </Columns>
+    </asp:GridView>
+    <asp:Button ID="BtInsertItems" runat="server" Text="Insert Items" OnClick="ButtonYes_Click" />
+    <asp:Button ID="BtnCancelItems" runat="server" Text="Cancel Batch" OnClick="BtnCancelItems_Click" />
+</asp:Content>

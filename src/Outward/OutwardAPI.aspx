@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="OutwardAPI.aspx.cs" Inherits="RtgsWeb.Outward.OutwardApi" %>
