@@ -36,12 +36,13 @@ namespace RtgsWeb.Tests
         [Fact]
         public void WrongPasswordIsCountedAndLocksTheAccount()
         {
-            var web = SignIn("sender055", "wrong");
+            var user = TestData.UserLike("sender055");
+            var web = SignIn(user, "wrong");
             Assert.True(web.Has("Invalid Username/Password."));
 
-            SignIn("sender055", "wrong");
-            SignIn("sender055", "wrong");
-            web = SignIn("sender055");
+            SignIn(user, "wrong");
+            SignIn(user, "wrong");
+            web = SignIn(user);
 
             Assert.True(web.Has("Your account is Locked"));
         }
@@ -58,7 +59,8 @@ namespace RtgsWeb.Tests
         [Fact]
         public void ChangedPasswordReplacesTheOldOne()
         {
-            var web = SignIn("checker055");
+            var user = TestData.UserLike("checker055");
+            var web = SignIn(user);
             web.Get("/ChPass.aspx");
             web.Post("ButtonChange", ("TextBoxCurrent", "Test@1234"), ("TextBoxNew1", "weak"), ("TextBoxNew2", "weak"));
             Assert.True(web.Has("Password Policy Violated"));
@@ -66,8 +68,8 @@ namespace RtgsWeb.Tests
             web.Post("ButtonChange", ("TextBoxCurrent", "Test@1234"), ("TextBoxNew1", "Better#5678"), ("TextBoxNew2", "Better#5678"));
 
             Assert.True(web.Has("Successful. Please login now."));
-            Assert.True(SignIn("checker055").Has("Invalid Username/Password."));
-            Assert.DoesNotContain("/Login.aspx", SignIn("checker055", "Better#5678").Url);
+            Assert.True(SignIn(user).Has("Invalid Username/Password."));
+            Assert.DoesNotContain("/Login.aspx", SignIn(user, "Better#5678").Url);
         }
 
         [Fact]
