@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace RtgsWeb.Tests
@@ -24,6 +25,28 @@ namespace RtgsWeb.Tests
         }
 
         [Fact]
+        public void LoginShowsTheNoticeAndTheStopMessage()
+        {
+            var settings = new Core.DAL.Repo.SettingsRepository();
+            try
+            {
+                settings.SetSettingsValue("EnableNotice", "1");
+                settings.SetSettingsValue("Notice", "Clearing closes early today");
+                settings.SetSettingsValue("Stop", "1");
+                var web = new WebSession();
+                web.Get("/Login.aspx");
+
+                Assert.True(web.Has("Clearing closes early today"));
+                Assert.True(web.Has("The portal is closed for maintenance."));
+            }
+            finally
+            {
+                settings.SetSettingsValue("Stop", "0");
+                settings.SetSettingsValue("EnableNotice", "0");
+            }
+        }
+
+        [Fact]
         public void AdminLandsOnTheRoleHomePageWithMenuAndWelcome()
         {
             var web = SignIn("admin", "Admin@1234");
@@ -45,6 +68,41 @@ namespace RtgsWeb.Tests
             web = SignIn(user);
 
             Assert.True(web.Has("Your account is Locked"));
+        }
+
+        [Fact]
+        public void FirstLoginAndExpiredPasswordGoToChangePassword()
+        {
+            Assert.EndsWith("/ChPass.aspx", SignIn(TestData.UserLike("maker055", u => u.ActivityStatus = 3)).Url);
+            Assert.EndsWith("/ChPass.aspx?t=1", SignIn(TestData.UserLike("maker055", u => u.ExpiresOn = DateTime.Now.AddDays(-1))).Url);
+        }
+
+        [Fact]
+        public void PasswordExpiringWithinAWeekIsWarned()
+        {
+            var web = SignIn(TestData.UserLike("maker055", u => u.ExpiresOn = DateTime.Now.AddDays(3)));
+
+            Assert.Contains("/UnAuthorized.aspx?type=PasswordExpiry", web.Url);
+        }
+
+        [Fact]
+        public void InactiveUserIsRefused()
+        {
+            var web = SignIn(TestData.UserLike("maker055", u => u.ActivityStatus = 2));
+
+            Assert.True(web.Has("Your account is not active."));
+        }
+
+        [Fact]
+        public void ASecondSignInEndsTheFirstSession()
+        {
+            var user = TestData.UserLike("maker170");
+            var first = SignIn(user);
+            SignIn(user);
+
+            first.Get("/Outward/EditItem170.aspx");
+
+            Assert.Contains("/Login.aspx", first.Url);
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace RtgsWeb.Tests
         /// <summary>
         /// A new active user with the role, branch, limits and password (Test@1234 or Admin@1234) of a seeded one.
         /// </summary>
-        public static string UserLike(string seededUser)
+        public static string UserLike(string seededUser, Action<UserEFT> change = null)
         {
             using (var db = new EFT_NewEntities())
             {
@@ -34,6 +34,7 @@ namespace RtgsWeb.Tests
                 {
                     user.UserLimits.Add(new UserLimit { Currency = limit.Currency, MakerLimit = limit.MakerLimit, CheckerLimit = limit.CheckerLimit, SendLimit = limit.SendLimit });
                 }
+                change?.Invoke(user);
                 db.UserEFTs.Add(user);
                 db.SaveChanges();
                 return user.Name;
