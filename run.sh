@@ -60,6 +60,7 @@ create_database() {
     fi
     if [ "$fresh" = yes ]; then
         rm -rf "$ROOT"/stubs/cbs/App_Data          # the core-banking stand-in's balances start again
+        rm -rf "$RUN"/outward "$RUN"/ftp "$RUN"/mail "$ROOT"/src/Files "$ROOT"/src/file  # and the files the site wrote
         psql_admin "-c \"drop database if exists $DB with (force)\""
     fi
     if ! psql_admin "-c \"select 1 from pg_database where datname='$DB'\"" | grep -q 1; then
@@ -73,8 +74,8 @@ create_database() {
 }
 
 make_folders() {
-    mkdir -p "$RUN"/outward/complete "$RUN"/outward/Error "$RUN"/temp/media "$RUN"/log "$RUN"/ftp/in "$RUN"/mail
-    mkdir -p "$ROOT"/src/ImgTempFolder
+    mkdir -p "$RUN"/outward/complete "$RUN"/outward/Error "$RUN"/temp/media "$RUN"/log "$RUN"/ftp/in "$RUN"/mail/cur "$RUN"/mail/new "$RUN"/mail/tmp
+    mkdir -p "$ROOT"/src/ImgTempFolder "$ROOT"/src/file/Inward
 }
 
 # The signing certificate: self-signed, exportable key, in Mono's CurrentUser/My store; CN and expiry match

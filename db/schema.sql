@@ -322,6 +322,8 @@ SELECT o."RoutingNo", o."BranchName", o."BankCodeFK" AS "BankCode", o."Type",
 FROM "OtherBranches" o;
 
 -- Outward items with the own branch (BranchId = OwnBranch) and the receiving bank/branch (from OtherBranch).
+-- Nothing sets InstEndToEndId when an item is made: the transaction id stands in for it (pacs.008/.009 InstrId and
+-- the mandatory EndToEndId).
 CREATE VIEW "EdrBatchOut" AS
 SELECT e."EdrOutId", e."TransactionId", e."ItemType", e."Status", e."LocalInstrument", e."Amount", e."Currency",
        e."CategoryPurpose", e."ServiceLevel", e."CreationDate", e."SettlementDate",
@@ -329,7 +331,8 @@ SELECT e."EdrOutId", e."TransactionId", e."ItemType", e."Status", e."LocalInstru
        substr(e."OtherBranch", 1, 3) AS "OtherBankCode", ob."BankName" AS "OtherBankName",
        ob."SwiftCode" AS "OtherBankSwiftCode", e."OtherBranch" AS "OtherRoutingNo", obr."BranchName" AS "OtherBranchName",
        e."ReceiverAccount", e."ReceiverName", e."SenderAccount", e."SenderName", e."Purpose", e."RemittanceInfo",
-       e."InstructionForNextAgent", e."InstEndToEndId", e."MakerName", e."CbsTxIdParking"
+       e."InstructionForNextAgent", coalesce(e."InstEndToEndId", e."TransactionId") AS "InstEndToEndId", e."MakerName",
+       e."CbsTxIdParking"
 FROM "EdrOuts" e
 LEFT JOIN "Branches" b ON b."BranchId" = e."OwnBranch"
 LEFT JOIN "Banks" ob ON ob."BankCode" = substr(e."OtherBranch", 1, 3)

@@ -20,6 +20,12 @@ INSERT INTO "Banks" ("BankCode", "BankName", "ShortName", "SwiftCode", "DefaultR
 INSERT INTO "Banks" ("BankCode", "BankName", "ShortName", "SwiftCode", "DefaultRoutingNo") VALUES ('020', 'Alpha Bank Limited', 'ABL', 'ALPHBDDH', '020260008');
 INSERT INTO "Banks" ("BankCode", "BankName", "ShortName", "SwiftCode", "DefaultRoutingNo") VALUES ('030', 'Beta Bank Limited', 'BEBL', 'BETABDDH', '030260001');
 INSERT INTO "Banks" ("BankCode", "BankName", "ShortName", "SwiftCode", "DefaultRoutingNo") VALUES ('040', 'Gamma Bank Limited', 'GBL', 'GAMMBDDH', '040260004');
+-- the other banks that Outward/Sample.aspx picks its sample messages from
+INSERT INTO "Banks" ("BankCode", "BankName", "ShortName", "SwiftCode", "DefaultRoutingNo") VALUES ('010', 'Delta Bank Limited', 'DBL', 'DLTABDDH', '010260005');
+INSERT INTO "Banks" ("BankCode", "BankName", "ShortName", "SwiftCode", "DefaultRoutingNo") VALUES ('015', 'Epsilon Bank Limited', 'EBL', 'EPSLBDDH', '015260000');
+INSERT INTO "Banks" ("BankCode", "BankName", "ShortName", "SwiftCode", "DefaultRoutingNo") VALUES ('025', 'Zeta Bank Limited', 'ZBL', 'ZETABDDH', '025260003');
+INSERT INTO "Banks" ("BankCode", "BankName", "ShortName", "SwiftCode", "DefaultRoutingNo") VALUES ('035', 'Eta Bank Limited', 'ETBL', 'ETABBDDH', '035260006');
+INSERT INTO "Banks" ("BankCode", "BankName", "ShortName", "SwiftCode", "DefaultRoutingNo") VALUES ('065', 'Theta Bank Limited', 'TBLT', 'THETBDDH', '065260005');
 
 -- Own branches (head office = IsDefault) ---------------------------------------------------------------------
 INSERT INTO "Branches" ("BranchId", "BranchName", "BranchCode", "BranchShortName", "RoutingNumber", "PrivateBranchCode", "Rowstate", "BranchIdCbs", "IsDefault", "BankCode") VALUES (1, 'Head Office', '000', 'HO', '170260000', '0001', 0, 'BD0010001', true, '170');
@@ -61,6 +67,11 @@ INSERT INTO "OtherBranches" ("RoutingNo", "BranchName", "BankCodeFK", "Type") VA
 INSERT INTO "OtherBranches" ("RoutingNo", "BranchName", "BankCodeFK", "Type") VALUES ('040261016', 'Motijheel Branch', '040', 1);
 INSERT INTO "OtherBranches" ("RoutingNo", "BranchName", "BankCodeFK", "Type") VALUES ('040152015', 'Agrabad Branch', '040', 1);
 INSERT INTO "OtherBranches" ("RoutingNo", "BranchName", "BankCodeFK", "Type") VALUES ('040913018', 'Zindabazar Branch', '040', 1);
+INSERT INTO "OtherBranches" ("RoutingNo", "BranchName", "BankCodeFK", "Type") VALUES ('010260005', 'Head Office', '010', 1);
+INSERT INTO "OtherBranches" ("RoutingNo", "BranchName", "BankCodeFK", "Type") VALUES ('015260000', 'Head Office', '015', 1);
+INSERT INTO "OtherBranches" ("RoutingNo", "BranchName", "BankCodeFK", "Type") VALUES ('025260003', 'Head Office', '025', 1);
+INSERT INTO "OtherBranches" ("RoutingNo", "BranchName", "BankCodeFK", "Type") VALUES ('035260006', 'Head Office', '035', 1);
+INSERT INTO "OtherBranches" ("RoutingNo", "BranchName", "BankCodeFK", "Type") VALUES ('065260005', 'Head Office', '065', 1);
 
 -- Districts (routing number positions 4-5) -----------------------------------------------------------------
 INSERT INTO "Districts" ("Code", "Name") VALUES ('26', 'Dhaka');
@@ -120,6 +131,12 @@ INSERT INTO "BankAccountOthers" ("BankCode", "Currency", "Number", "AcType", "La
 INSERT INTO "BankAccountOthers" ("BankCode", "Currency", "Number", "AcType", "LastUpdate") VALUES ('040', 'EUR', '040100000003', 0, localtimestamp);
 INSERT INTO "BankAccountOthers" ("BankCode", "Currency", "Number", "AcType", "LastUpdate") VALUES ('040', 'JPY', '040100000004', 0, localtimestamp);
 INSERT INTO "BankAccountOthers" ("BankCode", "Currency", "Number", "AcType", "LastUpdate") VALUES ('040', 'GBP', '040100000005', 0, localtimestamp);
+-- Bangladesh Bank's own accounts: the receiver of NBR (customs) payments and of items to its branches
+INSERT INTO "BankAccountOthers" ("BankCode", "Currency", "Number", "AcType", "LastUpdate") VALUES ('001', 'BDT', '001100000001', 0, localtimestamp);
+INSERT INTO "BankAccountOthers" ("BankCode", "Currency", "Number", "AcType", "LastUpdate") VALUES ('001', 'USD', '001100000002', 0, localtimestamp);
+INSERT INTO "BankAccountOthers" ("BankCode", "Currency", "Number", "AcType", "LastUpdate") VALUES ('001', 'EUR', '001100000003', 0, localtimestamp);
+INSERT INTO "BankAccountOthers" ("BankCode", "Currency", "Number", "AcType", "LastUpdate") VALUES ('001', 'JPY', '001100000004', 0, localtimestamp);
+INSERT INTO "BankAccountOthers" ("BankCode", "Currency", "Number", "AcType", "LastUpdate") VALUES ('001', 'GBP', '001100000005', 0, localtimestamp);
 
 -- Pages: headings (no PageUrl) and their pages; PageUrl = the page file, case as on disk -------------------
 INSERT INTO "Pages" ("PageID", "PageName", "PageUrl", "ParentID", "SortOrder") VALUES (1, 'Home', '', NULL, 1);

@@ -400,7 +400,7 @@ namespace RtgsWeb
                         seq.PadLeft(7, '0');
 
             // select own settlement account by currency
-            var dseAcNum = branchRepo.GetOwnAccounts().FirstOrDefault(a => a.Currency == currencyStr.ToString() && a.AcType == Constants.Settlement).Number;
+            var dseAcNum = branchRepo.GetOwnAccounts().FirstOrDefault(a => a.Currency == currencyStr.ToString() && a.AcType == Constants.Settlement && a.BankCode == Settings.GetOwnBankCode()).Number;
 
             // A certificate is passed only when message signing is enabled. Otherwise the builder
             // receives null.

@@ -518,7 +518,7 @@ namespace RtgsWeb.Admin
                             bool convertToCurr = Enum.TryParse(curr, true, out currency);
                             if (convertToCurr)
                             {
-                                BankAccountOther accExists = accList.Where(b => b.Bank.BankCode.Equals(bankCode) && b.Currency == curr).FirstOrDefault();
+                                BankAccountOther accExists = accList.Where(b => b.BankCode.Equals(bankCode) && b.Currency == curr).FirstOrDefault();
 
                                 if (accExists == null)
                                 {

@@ -7,9 +7,20 @@
             <asp:Button ID="ButtonTxList" runat="server" Text="Refresh" OnClick="ButtonTxListClick" />
             <asp:LinkButton ID="PostBack" runat="server" Text="Reload" OnClick="PbClick" />
             <div id="divEFTItemList" runat="server">
-                <asp:GridView ID="gridviewTxList" runat="server" AutoGenerateColumns="true">
+                <asp:GridView ID="gridviewTxList" runat="server" AutoGenerateColumns="false">
                     <Columns>
                         <asp:HyperLinkField Text="Check" DataNavigateUrlFields="EdrInId" DataNavigateUrlFormatString="CheckItemProcess.aspx?edrId={0}" Target="_blank" />
+                        <asp:BoundField DataField="TransactionId" HeaderText="Transaction ID" />
+                        <asp:BoundField DataField="SettlementDate" HeaderText="Settlement date" DataFormatString="{0:dd/MM/yyyy}" />
+                        <asp:BoundField DataField="Status" HeaderText="Status" />
+                        <asp:BoundField DataField="BranchName" HeaderText="Branch" />
+                        <asp:BoundField DataField="OtherBankName" HeaderText="Other bank" />
+                        <asp:BoundField DataField="SenderAccount" HeaderText="Sender account" />
+                        <asp:BoundField DataField="SenderName" HeaderText="Sender name" />
+                        <asp:BoundField DataField="ReceiverAccount" HeaderText="Receiver account" />
+                        <asp:BoundField DataField="ReceiverName" HeaderText="Receiver name" />
+                        <asp:BoundField DataField="Amount" HeaderText="Amount" />
+                        <asp:BoundField DataField="Currency" HeaderText="Currency" />
                     </Columns>
                 </asp:GridView>
             </div>

@@ -20,6 +20,20 @@
     </fieldset>
     <div id="itemList" runat="server">
         <h3><asp:Label ID="LabelItems" runat="server" /></h3>
-        <asp:GridView ID="gridviewItems" runat="server" AutoGenerateColumns="true" />
+        <asp:GridView ID="gridviewItems" runat="server" AutoGenerateColumns="false">
+            <Columns>
+                <asp:BoundField DataField="TransactionId" HeaderText="Transaction ID" />
+                <asp:BoundField DataField="SettlementDate" HeaderText="Settlement date" DataFormatString="{0:dd/MM/yyyy}" />
+                <asp:BoundField DataField="Status" HeaderText="Status" />
+                <asp:BoundField DataField="BranchName" HeaderText="Branch" />
+                <asp:BoundField DataField="OtherBankName" HeaderText="Other bank" />
+                <asp:BoundField DataField="SenderAccount" HeaderText="Sender account" />
+                <asp:BoundField DataField="SenderName" HeaderText="Sender name" />
+                <asp:BoundField DataField="ReceiverAccount" HeaderText="Receiver account" />
+                <asp:BoundField DataField="ReceiverName" HeaderText="Receiver name" />
+                <asp:BoundField DataField="Amount" HeaderText="Amount" />
+                <asp:BoundField DataField="Currency" HeaderText="Currency" />
+            </Columns>
+        </asp:GridView>
     </div>
 </asp:Content>

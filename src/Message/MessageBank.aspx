@@ -18,7 +18,7 @@
     <div id="divbatch" runat="server">
         <asp:GridView ID="gvbatch" runat="server" AutoGenerateColumns="true" />
     </div>
-    <div id="divnobatch" runat="server" style="display:none">
+    <div id="divnobatch" runat="server">
         <asp:Label ID="bnotfound" runat="server" Text="No message found." />
     </div>
     <fieldset>

@@ -32,7 +32,7 @@
             </Columns>
         </asp:GridView>
     </div>
-    <div id="divnobatch" runat="server" style="display:none">
+    <div id="divnobatch" runat="server">
         <asp:Label ID="bnotfound" runat="server" Text="No message found." />
     </div>
 </asp:Content>

@@ -16,7 +16,7 @@
                     </ItemTemplate>
                 </asp:TemplateField>
                 <asp:BoundField DataField="TransactionId" HeaderText="Transaction Id" />
-                <asp:BoundField DataField="LocalInstrument" HeaderText="Type" />
+                <asp:BoundField DataField="TransactionTypeName" HeaderText="Type" />
                 <asp:BoundField DataField="Amount" HeaderText="Amount" DataFormatString="{0:N2}" />
                 <asp:BoundField DataField="Currency" HeaderText="Currency" />
                 <asp:BoundField DataField="ReceiverAccount" HeaderText="Receiver Account" />

@@ -179,7 +179,8 @@ namespace RtgsWeb.Outward
             }
             else if (itemType == ItemType.Return)
             {
-                var edrOut = outRepo.GetEdrReturnView(DateTime.Now, DateTime.MaxValue, branchId).Where(a => a.Status == (int)status);
+                var statusValue = (int)status; // EF Core 3.1 passes a cast enum variable to Npgsql as the enum
+                var edrOut = outRepo.GetEdrReturnView(DateTime.Now, DateTime.MaxValue, branchId).Where(a => a.Status == statusValue);
                 LabelItems.Text = "In Ret: " + status.ToString();
                 for (int i = 1; i <= 3; i++)
                     gridviewItems.Columns[(gridviewItems.Columns.Count - i)].Visible = true;

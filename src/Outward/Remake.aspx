@@ -16,8 +16,8 @@
                     </ItemTemplate>
                 </asp:TemplateField>
                 <asp:BoundField DataField="TransactionId" HeaderText="Transaction Id" />
-                <asp:BoundField DataField="ItemType" HeaderText="Item Type" />
-                <asp:BoundField DataField="LocalInstrument" HeaderText="Transaction Type" />
+                <asp:BoundField DataField="ItemTypeName" HeaderText="Item Type" />
+                <asp:BoundField DataField="TransactionTypeName" HeaderText="Transaction Type" />
                 <asp:BoundField DataField="Amount" HeaderText="Amount" DataFormatString="{0:N2}" />
                 <asp:BoundField DataField="Currency" HeaderText="Currency" />
                 <asp:BoundField DataField="ReceiverAccount" HeaderText="Receiver Account" />

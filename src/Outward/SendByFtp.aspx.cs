@@ -85,7 +85,7 @@ namespace RtgsWeb.Outward
             {
                 // Each file is uploaded under its name without the local folder. One file that
                 // fails is counted and does not stop the rest.
-                if (!FileUtil.UploadFile(ftp, file.Substring(file.LastIndexOf(@"\") + 1), out msg))
+                if (!FileUtil.UploadFile(ftp, Path.GetFileName(file), out msg))
                     failed++;
                 else
                     succeeded++;

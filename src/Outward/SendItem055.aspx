@@ -40,7 +40,7 @@
                 <asp:BoundField DataField="SenderAccount" HeaderText="Sender Account" />
                 <asp:BoundField DataField="SenderName" HeaderText="Sender Name" />
                 <asp:BoundField DataField="Amount" HeaderText="Amount" DataFormatString="{0:N2}" />
-                <asp:BoundField DataField="ItemType" HeaderText="Type" />
+                <asp:BoundField DataField="TransactionTypeName" HeaderText="Type" />
                 <asp:BoundField DataField="Currency" HeaderText="Currency" />
                 <asp:BoundField DataField="ReceiverAccount" HeaderText="Receiver Account" />
                 <asp:BoundField DataField="ReceiverName" HeaderText="Receiver Name" />

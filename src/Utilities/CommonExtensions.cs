@@ -120,7 +120,8 @@ namespace RtgsWeb.Utilities
 
         public static void DataBindShortcut(this GridView gv, object dataSource)
         {
-            gv.DataSource = dataSource;
+            // A query is read into a list first: Mono's GridView leaves a query's reader (and its connection) open.
+            gv.DataSource = dataSource is System.Linq.IQueryable ? System.Linq.Enumerable.ToList(System.Linq.Enumerable.Cast<object>((System.Collections.IEnumerable)dataSource)) : dataSource;
             gv.DataBind();
         }
 

@@ -21,7 +21,7 @@ namespace RtgsWeb.Utilities
 
                     wc.QueryString.Add("loginId", Settings.T_LoginId);
                     wc.QueryString.Add("password", Settings.T_Password);
-                    wc.QueryString.Add("rss", rss);
+                    wc.QueryString.Add("rss", Uri.EscapeDataString(rss ?? "")); // WebClient does not escape: a "#" or "&" would cut the query
                     wc.QueryString.Add("routineId", "rtgs_ac");
                     wc.QueryString.Add("routineParam", accNo);
 
@@ -102,7 +102,7 @@ namespace RtgsWeb.Utilities
 
                     wc.QueryString.Add("loginId", Settings.T_LoginId);
                     wc.QueryString.Add("password", Settings.T_Password);
-                    wc.QueryString.Add("rss", rss);
+                    wc.QueryString.Add("rss", Uri.EscapeDataString(rss ?? "")); // WebClient does not escape: a "#" or "&" would cut the query
                     wc.QueryString.Add("ftVersion", ftVersion);
                     wc.QueryString.Add("ftFunction", "I");
                     wc.QueryString.Add("ftMode", ftMode);
@@ -190,7 +190,7 @@ namespace RtgsWeb.Utilities
                         case "A":
                         case "R":
                         case "D":
-                            wc.QueryString.Add("rss", rss); break;
+                            wc.QueryString.Add("rss", Uri.EscapeDataString(rss ?? "")); break; // WebClient does not escape: a "#" or "&" would cut the query
                     }
 
                     switch (ftFunction)

@@ -98,7 +98,7 @@ namespace RtgsWeb.Utilities
 
             var list = (List<BankAccount>)application["bank_accounts"];
 
-            return list.FirstOrDefault(a => a.AcType == accType.ToString() && a.Currency == curr.ToString()).Number;
+            return list.FirstOrDefault(a => a.AcType == accType.ToString() && a.Currency == curr.ToString() && a.BankCode == Settings.GetOwnBankCode()).Number;
         }
 
         public static string GetOtherAccFromApp(this HttpApplicationState application, string curr, string bankCode)

@@ -23,6 +23,11 @@ namespace RtgsWeb.Tests
 
         public string Url { get; private set; }
 
+        /// <summary>The last reply's bytes and headers (for downloads).</summary>
+        public byte[] Body { get; private set; }
+
+        public WebHeaderCollection Headers { get; private set; }
+
         public string Get(string path)
         {
             return Send(path, null);
@@ -54,6 +59,24 @@ namespace RtgsWeb.Tests
             fields["__EVENTTARGET"] = target.Contains("$") ? target : NameOf(target);
             fields["__EVENTARGUMENT"] = argument ?? string.Empty;
             return Send(Url, fields);
+        }
+
+        /// <summary>Posts the last page back as multipart/form-data with a file in the FileUpload fileId.</summary>
+        public string Upload(string button, string fileId, string fileName, byte[] content)
+        {
+            var fields = FormFields();
+            fields[NameOf(button)] = button;
+            var boundary = "----RtgsWebTests" + Guid.NewGuid().ToString("N");
+            var body = new MemoryStream();
+            void Write(string s) { var b = Encoding.UTF8.GetBytes(s); body.Write(b, 0, b.Length); }
+            foreach (var f in fields)
+            {
+                Write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\n\r\n" + f.Value + "\r\n");
+            }
+            Write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + NameOf(fileId) + "\"; filename=\"" + fileName + "\"\r\nContent-Type: application/vnd.ms-excel\r\n\r\n");
+            body.Write(content, 0, content.Length);
+            Write("\r\n--" + boundary + "--\r\n");
+            return Send(Url, null, "multipart/form-data; boundary=" + boundary, body.ToArray());
         }
 
         /// <summary>The full name of the form field whose ID is id (e.g. ctl00$MainContent$txtUser).</summary>
@@ -99,13 +122,19 @@ namespace RtgsWeb.Tests
             return m.Success ? m.Groups[1].Value : null;
         }
 
-        private string Send(string path, Dictionary<string, string> fields)
+        private string Send(string path, Dictionary<string, string> fields, string contentType = null, byte[] raw = null)
         {
             var request = (HttpWebRequest)WebRequest.Create(path.StartsWith("http") ? path : Site + path);
             request.CookieContainer = _cookies;
             request.AllowAutoRedirect = true;
             request.Timeout = 120000;
-            if (fields != null)
+            if (raw != null)
+            {
+                request.Method = "POST";
+                request.ContentType = contentType;
+                using (var stream = request.GetRequestStream()) stream.Write(raw, 0, raw.Length);
+            }
+            else if (fields != null)
             {
                 request.Method = "POST";
                 request.ContentType = "application/x-www-form-urlencoded";
@@ -116,8 +145,12 @@ namespace RtgsWeb.Tests
             try { response = (HttpWebResponse)request.GetResponse(); }
             catch (WebException ex) when (ex.Response != null) { response = (HttpWebResponse)ex.Response; }
             using (response)
-            using (var reader = new StreamReader(response.GetResponseStream()))
+            using (var content = new MemoryStream())
             {
+                response.GetResponseStream().CopyTo(content);
+                Body = content.ToArray();
+                Headers = response.Headers;
+                var reader = new StreamReader(new MemoryStream(Body));
                 Url = response.ResponseUri.ToString();
                 Html = reader.ReadToEnd();
                 if ((int)response.StatusCode >= 500)

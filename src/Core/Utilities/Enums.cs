@@ -297,10 +297,15 @@ namespace Core.Utilities
         EBFTDDU = 2,
     }
 
-    /// <summary>The name with '_' turned into '.' is the message definition id.</summary>
+    /// <summary>
+    /// The name with '_' turned into '.' is the message definition id; ToString gives
+    /// pacs_008_001_04 and pacs_009_001_04 under Mono (see the note at the top; keep this order).
+    /// </summary>
     public enum MessageDefinition
     {
         pacs_008_001 = 0,
+        pacs_008_001_04 = 0,
+        pacs_009_001_04 = 1,
         pacs_009_001_04_RTGS_FICT = 1,
     }
 

@@ -53,8 +53,15 @@ namespace Core.DAL.EFTModel
             }
         }
 
+        /// <summary>
+        /// The signed-in user's bank (Session bank_rt); null outside a request. Both seeded banks' own accounts are in
+        /// BankAccounts, and the pages read that set as their own bank's accounts: the query filter below keeps them so.
+        /// </summary>
+        public string OwnBankCode => System.Web.HttpContext.Current?.Session?[RtgsWeb.Utilities.Settings.BANK_CODE] as string;
+
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {
+            modelBuilder.Entity<BankAccount>().HasQueryFilter(a => string.IsNullOrEmpty(OwnBankCode) || a.BankCode == OwnBankCode);
             modelBuilder.Entity<UserEFT>().HasKey(a => a.UserID);
             modelBuilder.Entity<UserEFT>().HasOne(a => a.Branch).WithMany().HasForeignKey(a => a.BranchID);
             modelBuilder.Entity<UserEFT>().HasOne(a => a.Role).WithMany().HasForeignKey(a => a.RoleID);

@@ -39,5 +39,8 @@ namespace Core.DAL.EFTModel
         public string InstEndToEndId { get; set; }
         public string MakerName { get; set; }
         public string CbsTxIdParking { get; set; }
+        /// <summary>Not mapped: the names that grid cells show where pages compare them with enum names (Remake, InwardReturn, SendItem055).</summary>
+        public string ItemTypeName => ((Core.Utilities.ItemType)ItemType).ToString();
+        public string TransactionTypeName => ((Core.Utilities.TransactionTypeRtgs)LocalInstrument).ToString();
     }
 }

@@ -33,11 +33,11 @@ namespace Core.DAL.Repo
             });
         }
 
-        /// <summary>The accounts of the own bank(s) at the central bank.</summary>
+        /// <summary>The accounts of the own bank(s) at the central bank (all of them, whoever is signed in).</summary>
         public List<BankAccount> GetOwnAccounts()
         {
             Begin();
-            return DB.BankAccounts.OrderBy(a => a.Id).ToList();
+            return DB.BankAccounts.IgnoreQueryFilters().OrderBy(a => a.Id).ToList();
         }
 
         public List<BankAccountOther> GetOtherAccounts()

@@ -20,7 +20,18 @@ namespace Core.i20022.head00100101
 
         public string BizSvc { get; set; }
 
+        [XmlIgnore]
         public DateTime CreDt { get; set; }
+
+        /// <summary>
+        /// CreDt as the header schema wants it (ISONormalisedDateTime: UTC, ending in Z).
+        /// </summary>
+        [XmlElement("CreDt")]
+        public string CreDtUtc
+        {
+            get { return CreDt.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'"); }
+            set { CreDt = DateTime.Parse(value, null, System.Globalization.DateTimeStyles.AdjustToUniversal); }
+        }
     }
 
     public class Party9Choice
