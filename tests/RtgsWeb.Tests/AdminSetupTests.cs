@@ -10,7 +10,6 @@ using System.Web.SessionState;
 using Core.DAL.EFTModel;
 using Core.DAL.Repo;
 using Core.Utilities;
-using ExcelLibrary.SpreadSheet;
 using RtgsWeb.Utilities;
 using Xunit;
 
@@ -54,21 +53,6 @@ namespace RtgsWeb.Tests
                 db.BankAccountOthers.RemoveRange(db.BankAccountOthers.Where(a => a.BankCode == code));
                 db.Banks.RemoveRange(db.Banks.Where(a => a.BankCode == code));
                 db.SaveChanges();
-            }
-        }
-
-        private static byte[] Xls(params object[][] rows)
-        {
-            var sheet = new Worksheet("Sheet1");
-            for (var r = 0; r < rows.Length; r++)
-                for (var c = 0; c < rows[r].Length; c++)
-                    sheet.Cells[r, c] = new Cell(rows[r][c]);
-            var book = new Workbook();
-            book.Worksheets.Add(sheet);
-            using (var stream = new MemoryStream())
-            {
-                book.SaveToStream(stream);
-                return stream.ToArray();
             }
         }
 
@@ -195,7 +179,7 @@ namespace RtgsWeb.Tests
             new BranchRepo().AddOtherBranch("Head Office", known, code);
             try
             {
-                var file = Xls(new object[] { "SL", "Branch", "Routing" },
+                var file = TestData.Xls(new object[] { "SL", "Branch", "Routing" },
                                new object[] { 1, "Head Office", known },
                                new object[] { 2, "Upload Branch", added });
                 var web = Open("/Admin/OtherBranchesMgmt.aspx");
@@ -222,17 +206,17 @@ namespace RtgsWeb.Tests
             {
                 var web = Open("/Admin/OtherBranchesMgmt.aspx");
                 web.Upload("btParseAcc", "FileUploadExcel", TestData.Unique("acc") + ".xls",
-                    Xls(new object[] { "Account", "Bank", "Currency" }, new object[] { code + "100000001", code, "USD" }));
+                    TestData.Xls(new object[] { "Account", "Bank", "Currency" }, new object[] { code + "100000001", code, "USD" }));
                 Assert.True(web.Has("Added 1 Updated 0"));
 
                 web.Get("/Admin/OtherBranchesMgmt.aspx");
                 web.Upload("btParseAcc", "FileUploadExcel", TestData.Unique("acc") + ".xls",
-                    Xls(new object[] { "Account", "Bank", "Currency" }, new object[] { code + "100000009", code, "USD" }));
+                    TestData.Xls(new object[] { "Account", "Bank", "Currency" }, new object[] { code + "100000009", code, "USD" }));
                 Assert.True(web.Has("Added 0 Updated 1"));
 
                 web.Get("/Admin/OtherBranchesMgmt.aspx");
                 web.Upload("btParseAccOld", "FileUploadExcel", TestData.Unique("accold") + ".xls",
-                    Xls(new object[] { "Bank", "Currency", "Account" }, new object[] { code, "EUR", code + "100000003" }));
+                    TestData.Xls(new object[] { "Bank", "Currency", "Account" }, new object[] { code, "EUR", code + "100000003" }));
                 Assert.True(web.Has("Added 1 Updated 0"));
 
                 web.Post("ButtonGetAcc", ("DropDownListBank", code));
@@ -258,7 +242,7 @@ namespace RtgsWeb.Tests
             {
                 var web = Open("/Admin/OtherBranchesMgmt.aspx");
                 web.Upload("btMarkRt", "FileUploadExcel", TestData.Unique("types") + ".xls",
-                    Xls(new object[] { "", "", "", "", "Type", "", "Routing" },
+                    TestData.Xls(new object[] { "", "", "", "", "Type", "", "Routing" },
                         new object[] { "", "", "", "", "RTGS-INTERBANK FOREX", "", forex },
                         new object[] { "", "", "", "", "RTGS-BANKS MISCELLANEOUS", "", misc }));
 

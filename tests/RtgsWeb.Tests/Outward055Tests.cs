@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using Core.DAL.EFTModel;
 using Core.DAL.Repo;
 using Core.Utilities;
-using ExcelLibrary.SpreadSheet;
 using Xunit;
 
 namespace RtgsWeb.Tests
@@ -185,27 +184,12 @@ namespace RtgsWeb.Tests
             }
         }
 
-        private static byte[] Xls(params object[][] rows)
-        {
-            var sheet = new Worksheet("Sheet1");
-            for (var r = 0; r < rows.Length; r++)
-                for (var c = 0; c < rows[r].Length; c++)
-                    sheet.Cells[r, c] = new Cell(rows[r][c]);
-            var book = new Workbook();
-            book.Worksheets.Add(sheet);
-            using (var stream = new MemoryStream())
-            {
-                book.SaveToStream(stream);
-                return stream.ToArray();
-            }
-        }
-
         [Fact]
         public void OneToManyUploadInsertsAnItemPerReceiver()
         {
             var r1 = TestData.Unique("ONE ");
             var r2 = TestData.Unique("TWO ");
-            var xls = Xls(new object[] { "Sender Name", "Sender Account", "Currency", "Priority" },
+            var xls = TestData.Xls(new object[] { "Sender Name", "Sender Account", "Currency", "Priority" },
                 new object[] { "SHAHIDUL ISLAM", Customer055, "BDT", "30" },
                 new object[] { "RT", "Amount", "Account", "Name", "Purpose" },
                 new object[] { "020261010", "120.50", "2001", r1, "Salary" },
@@ -226,7 +210,7 @@ namespace RtgsWeb.Tests
         public void BatchUploadInsertsTheRowsAsBatchedItems()
         {
             var r1 = TestData.Unique("BATCH ");
-            var xls = Xls(new object[] { "SenderAcc", "SenderName", "RT", "Amount", "Currency", "ReceiverAcc", "ReceiverName", "Priority", "Purpose" },
+            var xls = TestData.Xls(new object[] { "SenderAcc", "SenderName", "RT", "Amount", "Currency", "ReceiverAcc", "ReceiverName", "Priority", "Purpose" },
                 new object[] { Customer055, "SHAHIDUL ISLAM", "020261010", "321.75", "BDT", "3001", r1, "11", "Rent" });
             var web = SignIn("maker055");
             web.Get("/Outward/EditItemBatch.aspx");
@@ -469,7 +453,7 @@ namespace RtgsWeb.Tests
         public void UploadWithAWrongCheckDigitIsRefusedAndInsertsNothing()
         {
             var receiver = TestData.Unique("BAD ");
-            var xls = Xls(new object[] { "Sender Name", "Sender Account", "Currency", "Priority" },
+            var xls = TestData.Xls(new object[] { "Sender Name", "Sender Account", "Currency", "Priority" },
                 new object[] { "SHAHIDUL ISLAM", Customer055, "BDT", "30" },
                 new object[] { "RT", "Amount", "Account", "Name", "Purpose" },
                 new object[] { "020261011", "10", "2001", receiver, "Salary" });

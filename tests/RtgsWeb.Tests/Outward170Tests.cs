@@ -10,7 +10,6 @@ using System.Web.SessionState;
 using Core.DAL.EFTModel;
 using Core.DAL.Repo;
 using Core.Utilities;
-using ExcelLibrary.SpreadSheet;
 using Microsoft.EntityFrameworkCore;
 using RtgsWeb.Utilities;
 using Xunit;
@@ -138,21 +137,6 @@ namespace RtgsWeb.Tests
             return item;
         }
 
-        private static byte[] Xls(params object[][] rows)
-        {
-            var sheet = new Worksheet("Sheet1");
-            for (var r = 0; r < rows.Length; r++)
-                for (var c = 0; c < rows[r].Length; c++)
-                    sheet.Cells[r, c] = new Cell(rows[r][c]);
-            var book = new Workbook();
-            book.Worksheets.Add(sheet);
-            using (var stream = new MemoryStream())
-            {
-                book.SaveToStream(stream);
-                return stream.ToArray();
-            }
-        }
-
         /// <summary>One sender's items: row 1 the sender, from row 3 the receivers (NBR pages add the customs columns).</summary>
         private static byte[] Batch(string account, bool nbr, params (string Receiver, string Amount)[] items)
         {
@@ -166,7 +150,7 @@ namespace RtgsWeb.Tests
                     ? new object[] { "020152019", items[i].Amount, items[i].Receiver, "NBR CUSTOMS", "Customs duty", "", "301", "2026", "C12345", "987654321", "01711700001" }
                     : new object[] { "020152019", items[i].Amount, items[i].Receiver, "JOHN DOE", "Salary", "john@example.com" };
             }
-            return Xls(rows);
+            return TestData.Xls(rows);
         }
 
         // ---- Outward/EditItem170.aspx

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using ExcelLibrary.SpreadSheet;
 using System.Linq;
 using Core.DAL.EFTModel;
 using Microsoft.EntityFrameworkCore;
@@ -8,6 +10,22 @@ namespace RtgsWeb.Tests
     /// <summary>Data the tests make for themselves in the site's database, through the program's own model.</summary>
     public static class TestData
     {
+        /// <summary>An .xls sheet of the given rows, written as the program writes its own (ExcelLibrary).</summary>
+        public static byte[] Xls(params object[][] rows)
+        {
+            var sheet = new Worksheet("Sheet1");
+            for (var r = 0; r < rows.Length; r++)
+                for (var c = 0; c < rows[r].Length; c++)
+                    sheet.Cells[r, c] = new Cell(rows[r][c]);
+            var book = new Workbook();
+            book.Worksheets.Add(sheet);
+            using (var stream = new MemoryStream())
+            {
+                book.SaveToStream(stream);
+                return stream.ToArray();
+            }
+        }
+
         private static int _counter;
 
         /// <summary>A unique name, so that tests never share the rows they change.</summary>
