@@ -133,6 +133,8 @@ namespace RtgsWeb.Utilities
             var certSettings = settingsRepo.GetCertSettingsValue();
 
             Application[Settings.OwnCertificate] = DALUtilities.GetCertFromWinKeyStore(certSettings.Cn, certSettings.ExpiryDate);
+            Application[Settings.TestCertificate] = Application[Settings.OwnCertificate];
+            Application[Settings.TestData] = System.Text.Encoding.UTF8.GetBytes(certSettings.Cn);
             Application[Settings.StartTime] =  settingsRepo.GetSettingsValue(Settings.StartTimeKey);
             Application[Settings.EndTime] = settingsRepo.GetSettingsValue(Settings.EndTimeKey);
             Application.UnLock();

@@ -141,6 +141,15 @@ namespace RtgsWeb.Tests
             Assert.Contains("/Login.aspx", web.Url);
         }
 
+        [Fact]
+        public void SignTestPageSignsWithTheOwnCertificate()
+        {
+            var web = new WebSession();
+            web.Get("/Test/Sign.aspx");
+
+            Assert.Matches("id=\"label\">256<", web.Html);
+        }
+
         [Theory]
         [InlineData("/UnAuthorized.aspx")]
         [InlineData("/Help/Help.aspx")]
