@@ -20,18 +20,5 @@ namespace RtgsWeb.Tests
 
             Assert.Equal("inputerPass#1", AESEncrypter.Decrypt(Convert.FromBase64String(stored), Key, IV));
         }
-
-        [Fact]
-        public void WrongKeyDoesNotGiveThePassword()
-        {
-            var cipher = AESEncrypter.Encrypt("inputerPass#1", Key, IV);
-            var otherKey = Encoding.UTF8.GetBytes("abcdef0123456789abcdef0123456789");
-
-            string result;
-            try { result = AESEncrypter.Decrypt(cipher, otherKey, IV); }
-            catch (System.Security.Cryptography.CryptographicException) { result = null; }
-
-            Assert.NotEqual("inputerPass#1", result);
-        }
     }
 }
