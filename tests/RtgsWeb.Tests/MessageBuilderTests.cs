@@ -37,7 +37,7 @@ namespace RtgsWeb.Tests
         private static HttpApplicationState Request(string bankCode)
         {
             // Mono's System.Web puts its web configuration system in place when a first HttpContext is made; outside a
-            // hosted site that one finds no configuration, so the test's own (App.config) is put back.
+            // hosted site that one finds no configuration, so the test's own (src/web.config, see the .csproj) is put back.
             var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
             var testConfig = configSystem.GetValue(null);
             var context = new HttpContext(new HttpRequest("", "http://127.0.0.1:8080/", ""), new HttpResponse(TextWriter.Null));
