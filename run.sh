@@ -158,7 +158,10 @@ start() {
     setup "${1:-no}"
     build
     start_standins
-    nohup fastcgi-mono-server4 "/applications=/:$ROOT/src/,/cbs:$ROOT/stubs/cbs/" "/socket=tcp:127.0.0.1:$FCGI_PORT" \
+    # Mono's config with the legacy unhandled-exception policy: an exception on the finalizer thread (the OleDb
+    # connection of the .mdb import throws there, OleDb is not implemented) no longer ends the host and every session.
+    sed 's#</configuration>#<legacyUnhandledExceptionPolicy enabled="1"/></configuration>#' /etc/mono/config >"$RUN"/mono.config
+    MONO_OPTIONS="--config $RUN/mono.config" nohup fastcgi-mono-server4 "/applications=/:$ROOT/src/,/cbs:$ROOT/stubs/cbs/" "/socket=tcp:127.0.0.1:$FCGI_PORT" \
         /printlog=false /loglevels=Standard "/logfile=$RUN/log/fastcgi.log" >"$RUN"/log/fastcgi.out 2>&1 &
     echo $! >"$RUN"/fastcgi.pid
     write_nginx_conf

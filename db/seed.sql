@@ -220,6 +220,7 @@ INSERT INTO "Pages" ("PageID", "PageName", "PageUrl", "ParentID", "SortOrder") V
 INSERT INTO "Pages" ("PageID", "PageName", "PageUrl", "ParentID", "SortOrder") VALUES (79, 'EFT Register', 'EFT_Proj/Account/Register.aspx', 73, 6);
 INSERT INTO "Pages" ("PageID", "PageName", "PageUrl", "ParentID", "SortOrder") VALUES (80, 'EFT Change Password', 'EFT_Proj/Account/ChangePassword.aspx', 73, 7);
 INSERT INTO "Pages" ("PageID", "PageName", "PageUrl", "ParentID", "SortOrder") VALUES (81, 'EFT Change Password Success', 'EFT_Proj/Account/ChangePasswordSuccess.aspx', 73, 8);
+INSERT INTO "Pages" ("PageID", "PageName", "PageUrl", "ParentID", "SortOrder") VALUES (82, 'Check Outward', 'Outward/CheckItem.aspx', 4, 13);
 SELECT setval(pg_get_serial_sequence('"Pages"', 'PageID'), (SELECT max("PageID") FROM "Pages"));
 
 -- Roles (Description = home page) and their pages --------------------------------------------------------------
@@ -234,14 +235,14 @@ INSERT INTO "Roles" ("RoleID", "RoleName", "Description") VALUES (8, 'Checker 05
 INSERT INTO "Roles" ("RoleID", "RoleName", "Description") VALUES (9, 'Sender 055', 'About.aspx');
 INSERT INTO "Roles" ("RoleID", "RoleName", "Description") VALUES (10, 'Branch 055', 'BranchHome.aspx');
 SELECT setval(pg_get_serial_sequence('"Roles"', 'RoleID'), (SELECT max("RoleID") FROM "Roles"));
-INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 1, p FROM unnest(ARRAY[2, 3, 5, 7, 9, 11, 12, 13, 14, 15, 16, 17, 18, 21, 22, 23, 25, 26, 27, 28, 29, 31, 33, 34, 35, 36, 37, 38, 39, 41, 42, 44, 45, 46, 47, 48, 50, 51, 53, 54, 55, 56, 57, 58, 59, 60, 61, 62, 63, 64, 65, 66, 68, 69, 74, 75, 76, 77]) AS p;  -- Admin 170
-INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 2, p FROM unnest(ARRAY[3, 5, 7, 9, 11, 12, 14, 15, 16, 25, 26, 27, 31, 33, 41, 44, 50, 51, 68, 69, 74]) AS p;  -- Maker 170
-INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 3, p FROM unnest(ARRAY[2, 17, 23, 26, 34, 36, 38, 39, 44, 50, 51, 68, 69, 74]) AS p;  -- Checker 170
+INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 1, p FROM unnest(ARRAY[2, 3, 5, 7, 9, 11, 12, 13, 14, 15, 16, 17, 82, 18, 21, 22, 23, 25, 26, 27, 28, 29, 31, 33, 34, 35, 36, 37, 38, 39, 41, 42, 44, 45, 46, 47, 48, 50, 51, 53, 54, 55, 56, 57, 58, 59, 60, 61, 62, 63, 64, 65, 66, 68, 69, 74, 75, 76, 77]) AS p;  -- Admin 170
+INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 2, p FROM unnest(ARRAY[3, 5, 7, 9, 11, 12, 14, 15, 16, 22, 25, 26, 27, 31, 33, 41, 44, 50, 51, 68, 69, 74]) AS p;  -- Maker 170
+INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 3, p FROM unnest(ARRAY[2, 17, 82, 23, 26, 34, 36, 38, 39, 44, 50, 51, 68, 69, 74]) AS p;  -- Checker 170
 INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 4, p FROM unnest(ARRAY[2, 18, 21, 22, 23, 26, 37, 39, 42, 44, 46, 47, 48, 50, 51, 68, 69, 74]) AS p;  -- Sender 170
 INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 5, p FROM unnest(ARRAY[3, 25, 26, 41, 44, 50, 51, 68, 69, 74]) AS p;  -- Branch 170
-INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 6, p FROM unnest(ARRAY[2, 3, 6, 8, 10, 13, 14, 15, 16, 19, 20, 21, 22, 24, 25, 26, 27, 28, 29, 32, 33, 35, 36, 37, 38, 40, 41, 42, 44, 45, 46, 47, 48, 50, 51, 53, 54, 55, 56, 57, 58, 59, 60, 61, 62, 63, 64, 65, 66, 68, 69, 74, 75, 76, 77]) AS p;  -- Admin 055
-INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 7, p FROM unnest(ARRAY[3, 6, 8, 10, 13, 14, 15, 16, 25, 26, 27, 32, 33, 41, 44, 50, 51, 68, 69, 74]) AS p;  -- Maker 055
-INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 8, p FROM unnest(ARRAY[2, 24, 26, 35, 36, 38, 40, 44, 50, 51, 68, 69, 74]) AS p;  -- Checker 055
+INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 6, p FROM unnest(ARRAY[2, 3, 6, 8, 10, 13, 14, 15, 16, 82, 19, 20, 21, 22, 24, 25, 26, 27, 28, 29, 32, 33, 35, 36, 37, 38, 40, 41, 42, 44, 45, 46, 47, 48, 50, 51, 53, 54, 55, 56, 57, 58, 59, 60, 61, 62, 63, 64, 65, 66, 68, 69, 74, 75, 76, 77]) AS p;  -- Admin 055
+INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 7, p FROM unnest(ARRAY[3, 6, 8, 10, 13, 14, 15, 16, 22, 25, 26, 27, 32, 33, 41, 44, 50, 51, 68, 69, 74]) AS p;  -- Maker 055
+INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 8, p FROM unnest(ARRAY[2, 82, 24, 26, 35, 36, 38, 40, 44, 50, 51, 68, 69, 74]) AS p;  -- Checker 055
 INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 9, p FROM unnest(ARRAY[2, 19, 20, 21, 22, 24, 26, 37, 40, 42, 44, 46, 47, 48, 50, 51, 68, 69, 74]) AS p;  -- Sender 055
 INSERT INTO "RolePages" ("RoleID", "PageID") SELECT 10, p FROM unnest(ARRAY[3, 25, 26, 41, 44, 50, 51, 68, 69, 74]) AS p;  -- Branch 055
 

@@ -27,6 +27,7 @@ namespace RtgsWeb
                 throw new Exception("License not found!! " + ex.Message);
             }
 
+	        log4net.Config.XmlConfigurator.Configure();
 	        WebUtilities.ReloadAppSettings(Application, Server);
         }
 

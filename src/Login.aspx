@@ -8,8 +8,9 @@
     <form id="form1" runat="server">
         <h1><asp:Label ID="labelBankName" runat="server" /></h1>
         <asp:Panel ID="NotHead" runat="server">
-            <asp:Label ID="Notice" runat="server" />
+            <h3>Notice</h3>
         </asp:Panel>
+        <asp:Label ID="Notice" runat="server" />
         <asp:Login ID="LoginUser" runat="server" OnAuthenticate="LoginUser_Authenticate"
             DisplayRememberMe="false" TitleText="Log In">
         </asp:Login>

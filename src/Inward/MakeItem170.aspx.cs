@@ -217,14 +217,20 @@ namespace RtgsWeb.Inward
             // Buttons are told apart by control ID because both share this handler.
             if (button.ID.Equals(btnDlExcel.ID))
             {
-
+                var contents = WebUtilities.GenerateExcelQuaneTec(GetCbsList());
+                Response.ContentType = "application/vnd.ms-excel";
+                Response.AddHeader("Content-Disposition", "attachment;filename=cbs_in.xls");
+                Response.OutputStream.Write(contents, 0, contents.Length);
+                Response.End();
                 return;
             }
 
             if (button.ID.Equals(btnFinalize.ID))
             {
-
-
+                _txrepo.UpdateEdrStatus(selectedList, InItemStatus.ForSending);
+                ShowMessage(true, _txrepo.Message);
+                if (!_txrepo.IsError)
+                    LoadItems();
                 return;
             }
             // Reached only when a button other than the two known ones is wired to this handler.

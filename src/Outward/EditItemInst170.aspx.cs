@@ -129,9 +129,9 @@ namespace RtgsWeb.Outward
             if (item.ItemType != (int)BatchType.Outward && item.ItemType != (int)BatchType.Temp)
                 throw new Exception("Item type should be 'Outward'");
 
-            // Outward items may be reopened only after they have been returned (Rejected); Temp
+            // Outward items may be reopened only after they have been sent back (Remake); Temp
             // items skip this status check.
-            if (item.ItemType == (int)BatchType.Outward && item.Status != (int)OutItemStatus.Rejected) throw new Exception("Item status should be 'Remake'");
+            if (item.ItemType == (int)BatchType.Outward && item.Status != (int)OutItemStatus.Remake) throw new Exception("Item status should be 'Remake'");
             if(item.BranchId != BranchId) throw new Exception("Not an Item of this Branch");
 
             // Temp items are loaded only as a template: clearing the hidden id makes Save create a
@@ -318,7 +318,7 @@ namespace RtgsWeb.Outward
         {
             return item != null && item.OwnBranch == BranchId
                    && item.ItemType == (int)BatchType.Outward
-                   && item.Status == (int)OutItemStatus.Rejected;
+                   && item.Status == (int)OutItemStatus.Remake;
         }
 
         private void ClearItemDetails()

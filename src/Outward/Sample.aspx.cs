@@ -49,8 +49,8 @@ namespace RtgsWeb.Outward
             {
                 ShowMessage(false, "");
 
-                var outwards = _outRepo.GetOutwardBatchItemsByStatusAndDate((int)TransactionStatus.Created, 2, DateTime.Now, DateTime.Now, 0L);
-                var outwardssent = _outRepo.GetOutwardBatchItemsByStatusAndDate((int)TransactionStatus.Sent, 2, DateTime.Now, DateTime.Now, 0L);
+                var outwards = _outRepo.GetOutwardBatchItemsByStatusAndDate((int)ItemType.All, (int)OutItemStatus.Created, DateTime.Now, DateTime.Now, 0L);
+                var outwardssent = _outRepo.GetOutwardBatchItemsByStatusAndDate((int)ItemType.All, (int)OutItemStatus.Sent, DateTime.Now, DateTime.Now, 0L);
 
                 var result = outwards.Union(outwardssent);
 

@@ -30,6 +30,18 @@ namespace RtgsWeb.Tests
             return web;
         }
 
+        [Fact]
+        public void AFailedMdbImportStaysOnItsPage()
+        {
+            var web = Open("/Admin/OtherBranchesMgmt.aspx");
+            Assert.Throws<Exception>(() => web.Post("ButtonMDB"));
+            Assert.True(web.Has("OleDb is not implemented"));
+            System.Threading.Thread.Sleep(2000); // the failed connection's finalizer has run by now
+
+            web.Get("/Admin/OtherBranchesMgmt.aspx");
+            Assert.EndsWith("/Admin/OtherBranchesMgmt.aspx", web.Url);
+        }
+
         private static string WithCheckDigit(string first8)
         {
             return first8 + first8.CalculateCheckDigit();

@@ -70,6 +70,16 @@ namespace RtgsWeb.Tests
         }
 
         [Fact]
+        public void ApprovalIsWrittenToTheActionLog()
+        {
+            var user = TestData.UserLike("maker170", u => { u.ActivityStatus = 2; u.ModifiedBy = "admin055:6"; });
+
+            Assert.True(Approve(user).Has("User Approved Successfully."));
+            using (var db = new EFT_NewEntities())
+                Assert.True(db.ActionLogs.Any(a => a.ActionType == (int)ActionType.UserVerified && a.Details.StartsWith("UserName:" + user + ",")));
+        }
+
+        [Fact]
         public void EditedUserShowsTheUpdateLogAndIsActiveAfterApproval()
         {
             var code = TestData.Unique("C");

@@ -266,7 +266,7 @@ namespace RtgsWeb.Tests
             }
         }
         [Fact]
-        public void SampleWritesTheRtgsResponseForASentIlfItem()
+        public void SampleListsTodaysSentItemAndWritesItsRtgsResponse()
         {
             var user = TestData.UserLike("admin");
             var txId = TestData.Unique("S");
@@ -275,10 +275,10 @@ namespace RtgsWeb.Tests
             {
                 var item = new EdrOut
                 {
-                    TransactionId = txId, ItemType = 2, Status = 2, Amount = 5000m, Currency = "BDT",
+                    TransactionId = txId, ItemType = 0, Status = 2, Amount = 5000m, Currency = "BDT",
                     CategoryPurpose = "001", ServiceLevel = "0011", CreationDate = DateTime.Now, SettlementDate = DateTime.Now,
-                    OtherBranch = "001260001", OwnBranch = 1, ReceiverAccount = "170100000001", ReceiverName = "Test Bank",
-                    SenderAccount = "170100000002", SenderName = "Test Bank", MakerName = user, Purpose = "ILF",
+                    OtherBranch = "020261010", OwnBranch = 1, ReceiverAccount = "2001234567", ReceiverName = "Alpha Customer",
+                    SenderAccount = "1001100000001", SenderName = "Test Customer", MakerName = user, Purpose = "Trade",
                 };
                 db.EdrOuts.Add(item);
                 db.SaveChanges();
@@ -287,6 +287,7 @@ namespace RtgsWeb.Tests
             var web = SignInTests.SignIn(user, "Admin@1234");
 
             web.Get("/Outward/Sample.aspx");
+            Assert.True(web.Has("<option value=\"" + id + "\">"), "sent item not listed");
             web.Post("idOutStatus", ("ddlOutId", id.ToString()), ("ddlOutStatus", "ACSP"));
 
             Assert.True(web.Has("Response generated: RTGS_OutResp_"), web.Html);

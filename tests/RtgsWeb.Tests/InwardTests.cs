@@ -179,12 +179,14 @@ namespace RtgsWeb.Tests
             Assert.Contains("AC04", xml);
         }
 
-        [Fact]
-        public void Maker055DownloadsTheCoreBankingSheetAndFinalizes()
+        [Theory]
+        [InlineData("maker055", "/Inward/MakeItem055.aspx", 3)]
+        [InlineData("maker170", "/Inward/MakeItem170.aspx", 1)]
+        public void MakerDownloadsTheCoreBankingSheetAndFinalizes(string maker, string page, long branch)
         {
-            var item = NewItem(InItemStatus.ForExchange, ownBranch: 3, amount: 555.55m);
-            var web = SignInTests.SignIn(TestData.UserLike("maker055"));
-            web.Get("/Inward/MakeItem055.aspx");
+            var item = NewItem(InItemStatus.ForExchange, ownBranch: branch, amount: 555.55m);
+            var web = SignInTests.SignIn(TestData.UserLike(maker));
+            web.Get(page);
             var tick = InRow(web, "hfEdrInId", item.EdrInId, "chkRow");
 
             web.Post("btnDlExcel", (tick, "on"));
@@ -193,7 +195,7 @@ namespace RtgsWeb.Tests
             Assert.Contains(Receiver, sheet);
             Assert.Contains("555.55", sheet);
 
-            web.Get("/Inward/MakeItem055.aspx");
+            web.Get(page);
             web.Post("btnFinalize", (InRow(web, "hfEdrInId", item.EdrInId, "chkRow"), "on"));
             Assert.True(web.Has("1 Item(s) Updated to ForSending"));
             Assert.Equal((int)InItemStatus.ForSending, Stored(item.EdrInId).Status);

@@ -10,9 +10,9 @@ using Xunit;
 namespace RtgsWeb.Tests
 {
     /// <summary>
-    /// Outward payments of bank 055: make (customer, NBR, bank-to-bank, ILF return, .xls uploads), correct, send
-    /// (pacs.008/pacs.009 files), follow (status requests, remake routing, details, routing look-up).
-    /// There is no 055 checker page for outward items: the tests put items in ReadyToSend as a checker would.
+    /// Outward payments of bank 055: make (customer, NBR, bank-to-bank, ILF return, .xls uploads), check (the plain
+    /// Outward/CheckItem.aspx), correct, send (pacs.008/pacs.009 files), follow (status requests, remake routing,
+    /// details, routing look-up). Items made here straight in ReadyToSend stand for checked ones.
     /// </summary>
     public class Outward055Tests
     {
@@ -131,9 +131,9 @@ namespace RtgsWeb.Tests
         }
 
         [Fact]
-        public void NbrPaymentKeepsTheFiveCustomsFields()
+        public void NbrPaymentKeepsTheFiveCustomsFieldsAndIsReopenedWithThemWhenSentBack()
         {
-            var web = SignIn("maker055");
+            var web = SignIn("maker055", 4);
             web.Get("/Outward/NBRPayment055.aspx");
             web.Post("btnGetInfo", ("tbSenderAcc", Customer055));
             var receiver = TestData.Unique("NBR ");
@@ -144,7 +144,104 @@ namespace RtgsWeb.Tests
 
             Assert.Equal("Item Creation Successful.", Error(web));
             var item = LoadByReceiver(receiver);
-            Assert.Equal(("055", "101 2026 C12345 D998877 01811000001"), (item.CategoryPurpose, item.RemittanceInfo));
+            Assert.Equal(("170", "101 2026 C12345 D998877 01811000001"), (item.CategoryPurpose, item.RemittanceInfo));
+
+            var checker = SignIn("checker055");
+            checker.Get("/Outward/CheckItem.aspx");
+            checker.PostBack(Row(checker, item.EdrOutId) + "$LinkButtonRm", null);
+            web.Get("/Outward/Remake.aspx");
+            web.PostBack(Row(web, item.EdrOutId) + "$LinkButtonRm", null);
+            new OutwardTransRepo().UpdateEdrOutStatusById(item.EdrOutId, OutItemStatus.Deleted); // Remake lists only 10
+
+            Assert.EndsWith("/Outward/NBRPayment055.aspx?id=" + item.EdrOutId, web.Url);
+            Assert.Equal(("101", "C12345", "01811000001"), (Value(web, "tb_CustomsOfficeCode"), Value(web, "tb_RegNumber"), Value(web, "tb_CustomerMobileNumber")));
+        }
+
+        /// <summary>
+        /// Approves the item on the plain check page as checker055, then sends it from the priority list link of the
+        /// send page as sender055; returns the file written.
+        /// </summary>
+        private static string CheckAndSend(EdrOut item, string sendPage, string link)
+        {
+            var web = SignIn("checker055");
+            web.Get("/Outward/CheckItem.aspx");
+            web.PostBack(Row(web, item.EdrOutId) + "$LinkButtonCehcked", null);
+            Assert.Equal("Item ID - " + item.EdrOutId + ": Status Changed to ReadyToSend", Error(web));
+            Assert.Equal(DateTime.Today, Load(item.EdrOutId).SettlementDate.Date);
+
+            web = SignIn("sender055");
+            web.Get(sendPage);
+            web.PostBack("ctl00$MainContent$" + link, null);
+            web.PostBack(Row(web, item.EdrOutId) + "$LinkButtonSend", null);
+            Assert.Equal("ID:" + item.EdrOutId + " Message Sent", Error(web));
+            return OutFile(item.TransactionId);
+        }
+
+        [Fact]
+        public void CustomerItemIsCheckedThenSentWithTheMakersValues()
+        {
+            var web = SignIn("maker055");
+            web.Get("/Outward/EditItem055.aspx");
+            web.Post("btnGetInfo", ("tbSenderAcc", Customer055));
+            var receiver = TestData.Unique("CHECKED ");
+            web.PostBack("DropDownListBank", null, ("DropDownListBank", "020"));
+            web.Post("btCreateItem", ("DropDownListBranch", AlphaMotijheel), ("tbAmount", "4321.75"), ("txtPurpose", "Goods"),
+                ("tbRcvAccountNum", "2009876543"), ("tbRcvName", receiver), ("ddlPriority", "0098"));
+
+            var xml = CheckAndSend(LoadByReceiver(receiver), "/Outward/SendItem055.aspx", "linkLow");
+
+            Assert.Contains("<MsgDefIdr>pacs.008.001.04</MsgDefIdr>", xml);
+            Assert.Contains(receiver, xml);
+            Assert.Contains(">4321.75<", xml);
+            Assert.Contains("2009876543", xml);
+        }
+
+        [Fact]
+        public void BankItemIsCheckedThenSentAsPacs009()
+        {
+            var web = SignIn("maker055");
+            web.Get("/Outward/EditItemInst055.aspx");
+            web.PostBack("DropDownListBank", null, ("DropDownListBank", "020"));
+            var purpose = TestData.Unique("Checked ");
+            web.Post("btCreateItem", ("tbAmount", "888.25"), ("tbPurpose", purpose), ("ddlPriority", "0011"));
+            string xml;
+            using (var db = new EFT_NewEntities())
+                xml = CheckAndSend(db.EdrOuts.First(a => a.Purpose == purpose), "/Outward/SendItemFiInst055.aspx", "linkHigh");
+
+            Assert.Contains("<MsgDefIdr>pacs.009.001.04</MsgDefIdr>", xml);
+            Assert.Contains(">888.25<", xml);
+        }
+
+        [Fact]
+        public void ItemOverTheCheckersLimitIsNotListedNorApproved()
+        {
+            var within = Item(status: (int)OutItemStatus.ForChecker, amount: 700);
+            var above = Item(status: (int)OutItemStatus.ForChecker, amount: 700.01m);
+            var web = SignIn("checker055", bdtLimit: l => l.CheckerLimit = 700);
+            web.Get("/Outward/CheckItem.aspx");
+
+            Assert.DoesNotContain("value=\"" + above.EdrOutId + "\"", web.Html);
+            web.Post("btnCheckAll", (Row(web, within.EdrOutId) + "$chkRow", "on"));
+            Assert.Equal("Item Count - 1: Status Changed to ReadyToSend", Error(web));
+            Assert.Equal(((int)OutItemStatus.ReadyToSend, (int)OutItemStatus.ForChecker), (Load(within.EdrOutId).Status, Load(above.EdrOutId).Status));
+        }
+
+        [Fact]
+        public void EachBanksSendQueueHoldsNoneOfTheOtherBanksItems()
+        {
+            var own = Item(branch: 3);
+            var other = Item(branch: 1);
+            var web = SignIn("sender055");
+            web.Get("/Outward/SendItem055.aspx");
+            web.PostBack("ctl00$MainContent$linkNormal", null);
+            var sender170 = SignInTests.SignIn(TestData.UserLike("sender170"));
+            sender170.Get("/Outward/SendItem170.aspx");
+            sender170.PostBack("ctl00$MainContent$linkNormal", null);
+
+            Assert.Contains("value=\"" + own.EdrOutId + "\"", web.Html);
+            Assert.DoesNotContain("value=\"" + other.EdrOutId + "\"", web.Html);
+            Assert.DoesNotContain("value=\"" + own.EdrOutId + "\"", sender170.Html);
+            new OutwardTransRepo().UpdateEdrOutStatusById(other.EdrOutId, OutItemStatus.Deleted); // SendItem170 lists only 10
         }
 
         [Fact]
@@ -343,7 +440,7 @@ namespace RtgsWeb.Tests
         public void ReturnedItemOpensTheEditPageOfItsKind(int localInstrument, string page)
         {
             var item = Item(branch: 4, status: (int)OutItemStatus.Completed, localInstrument: localInstrument, itemType: (int)ItemType.Return);
-            var web = SignIn("admin055", 4); // the sender lists returned items, but only the maker or admin may edit them
+            var web = SignIn("maker055", 4); // the maker lists returned items and corrects them
             web.Get("/Outward/InwardReturn.aspx");
             for (var n = 2; !web.Html.Contains("value=\"" + item.EdrOutId + "\""); n++)
             {

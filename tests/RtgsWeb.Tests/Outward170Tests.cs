@@ -385,9 +385,51 @@ namespace RtgsWeb.Tests
             using (var db = new EFT_NewEntities())
             {
                 var item = db.EdrOuts.AsNoTracking().Single(a => a.Purpose == purpose);
-                SetStatus(item.EdrOutId, OutItemStatus.Checked);
+                var checker = Open(Checker, "/Outward/CheckItem.aspx"); // no T24 parking to authorise
+                checker.PostBack(Row(checker, item.EdrOutId) + "$LinkButtonCehcked", "");
+                Assert.Equal((int)OutItemStatus.Checked, Item(item.EdrOutId).Status);
                 return item;
             }
+        }
+
+        [Fact]
+        public void BankTransferIsCheckedWithoutT24AndSentAsPacs009()
+        {
+            var bank = MakeCheckedBankTransfer();
+            Assert.False(Open(Checker, "/Outward/CheckItem170.aspx").Has("value=\"" + bank.EdrOutId + "\""));
+            try
+            {
+                var web = SendQueue();
+                web.PostBack(Row(web, bank.EdrOutId) + "$LinkButtonSend", "");
+
+                Assert.Contains("Message Sent", Message(web));
+                var xml = OutwardFile("RTGS_Out_" + bank.TransactionId + "*.xml");
+                Assert.Contains("<MsgDefIdr>pacs.009.001.04</MsgDefIdr>", xml);
+                Assert.Contains(">200000.00<", xml);
+            }
+            finally
+            {
+                Retire(bank);
+            }
+        }
+
+        [Fact]
+        public void BankTransferSentBackIsOpenedForCorrection()
+        {
+            var purpose = TestData.Unique("Placement ");
+            var web = Open(Maker, "/Outward/EditItemInst170.aspx");
+            web.PostBack("DropDownListBank", "", ("DropDownListBank", "020"));
+            web.Post("btCreateItem", ("tbAmount", "150000.00"), ("tbPurpose", purpose));
+            EdrOut item;
+            using (var db = new EFT_NewEntities()) item = db.EdrOuts.AsNoTracking().Single(a => a.Purpose == purpose);
+            var checker = Open(Checker, "/Outward/CheckItem.aspx");
+            checker.PostBack(Row(checker, item.EdrOutId) + "$LinkButtonRm", "");
+
+            web.Get("/Outward/EditItemInst170.aspx?id=" + item.EdrOutId);
+            web.Post("btCreateItem", ("tbAmount", "160000.00"));
+
+            Assert.Equal(((int)OutItemStatus.Created, 160000m), (Item(item.EdrOutId).Status, Item(item.EdrOutId).Amount));
+            SetStatus(item.EdrOutId, OutItemStatus.Deleted);
         }
 
         private static WebSession SendQueue()

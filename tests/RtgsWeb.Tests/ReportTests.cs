@@ -1,12 +1,14 @@
 using System;
 using Core.DAL.EFTModel;
+using Core.Utilities;
 using Xunit;
 
 namespace RtgsWeb.Tests
 {
     /// <summary>
     /// Report/ReportOutward and Report/ReportInward through the running site: made items appear in the generated
-    /// report (the ReportViewer stand-in shows the bound rows), filters, the branch rule and the period rules.
+    /// report (the ReportViewer stand-in shows the bound rows), filters, the branch rule and the period rules. Each
+    /// status the reports offer is a state the items take.
     /// </summary>
     public class ReportTests
     {
@@ -68,12 +70,12 @@ namespace RtgsWeb.Tests
         [InlineData("11", 1)]
         public void OutwardReportShowsTheItemsOfItsKindAndStatus(string report, int localInstrument)
         {
-            var mine = MakeOut(30, "EUR", localInstrument: localInstrument, amount: 4321.09m);
-            var otherKind = MakeOut(30, "EUR", localInstrument: 1 - localInstrument);
-            var otherStatus = MakeOut(31, "EUR", localInstrument: localInstrument);
+            var mine = MakeOut((int)OutItemStatus.Created, "EUR", localInstrument: localInstrument, amount: 4321.09m);
+            var otherKind = MakeOut((int)OutItemStatus.Created, "EUR", localInstrument: 1 - localInstrument);
+            var otherStatus = MakeOut((int)OutItemStatus.Sent, "EUR", localInstrument: localInstrument);
             var web = SignInTests.SignIn(TestData.UserLike("admin"), "Admin@1234");
 
-            Generate(web, "/Report/ReportOutward.aspx", report, "30", "EUR");
+            Generate(web, "/Report/ReportOutward.aspx", report, ((int)OutItemStatus.PendingItem).ToString(), "EUR");
 
             Assert.True(web.Has("EDRBatch"));
             Assert.True(web.Has(mine));
@@ -83,13 +85,14 @@ namespace RtgsWeb.Tests
         }
 
         [Theory]
-        [InlineData("20", 10, 0, 12)]
-        [InlineData("21", 10, 1, 12)]
-        [InlineData("22", 1, 0, 10)]
-        [InlineData("23", 1, 0, 13)]
-        public void InwardReportShowsTheItemsOfItsKind(string report, int itemType, int localInstrument, int status)
+        [InlineData("20", 10, 0, InItemStatus.Valid, InItemStatus.Accepted)]
+        [InlineData("21", 10, 1, InItemStatus.Recallable, InItemStatus.Maker)]
+        [InlineData("22", 1, 0, InItemStatus.Completed, InItemStatus.Completed)]
+        [InlineData("23", 1, 0, InItemStatus.Recalling, InItemStatus.ReturnPendingChecker)]
+        public void InwardReportShowsTheItemsOfItsKind(string report, int itemType, int localInstrument, InItemStatus offered, InItemStatus state)
         {
-            var mine = MakeIn(itemType, status, "USD", localInstrument: localInstrument, amount: 765.43m);
+            var status = (int)offered;
+            var mine = MakeIn(itemType, (int)state, "USD", localInstrument: localInstrument, amount: 765.43m);
             var otherCurrency = MakeIn(itemType, status, "EUR", localInstrument: localInstrument);
             var web = SignInTests.SignIn(TestData.UserLike("admin"), "Admin@1234");
 
@@ -106,7 +109,7 @@ namespace RtgsWeb.Tests
         {
             var web = SignInTests.SignIn(TestData.UserLike("admin"), "Admin@1234");
 
-            Generate(web, "/Report/ReportOutward.aspx", "11", "35", "BTN");
+            Generate(web, "/Report/ReportOutward.aspx", "11", ((int)OutItemStatus.BatchSubmitted).ToString(), "BTN");
 
             Assert.True(web.Has("EDRBatch"));
             Assert.True(web.Has("<p>0 row(s)</p>"));
@@ -115,13 +118,13 @@ namespace RtgsWeb.Tests
         [Fact]
         public void ABranchUserReportsOnlyItsOwnBranch()
         {
-            var own = MakeOut(32, "GBP", Motijheel170);
-            var other = MakeOut(32, "GBP", HeadOffice170);
+            var own = MakeOut((int)OutItemStatus.Completed, "GBP", Motijheel170);
+            var other = MakeOut((int)OutItemStatus.Completed, "GBP", HeadOffice170);
             var web = SignInTests.SignIn(TestData.UserLike("branch170"));
 
             web.Get("/Report/ReportOutward.aspx");
             Assert.False(web.Has(">ALL<"));
-            Post(web, "10", "32", "GBP", "Today", "", "", Motijheel170.ToString());
+            Post(web, "10", ((int)OutItemStatus.AllBatchFinal).ToString(), "GBP", "Today", "", "", Motijheel170.ToString());
 
             Assert.True(web.Has(own));
             Assert.False(web.Has(other));
@@ -136,12 +139,12 @@ namespace RtgsWeb.Tests
         [InlineData("Custom", 1, 0, true, true)]
         public void PeriodChoosesTheSettlementDays(string period, int? fromDaysAgo, int? toDaysAgo, bool today, bool? yesterday)
         {
-            var todays = MakeOut(33, "USD");
-            var yesterdays = MakeOut(33, "USD", daysAgo: 1);
+            var todays = MakeOut((int)OutItemStatus.Checked, "USD");
+            var yesterdays = MakeOut((int)OutItemStatus.Checked, "USD", daysAgo: 1);
             var web = SignInTests.SignIn(TestData.UserLike("admin"), "Admin@1234");
             string Day(int? daysAgo) => daysAgo == null ? "" : DateTime.Now.AddDays(-daysAgo.Value).ToString("dd/MM/yyyy");
 
-            Generate(web, "/Report/ReportOutward.aspx", "10", "33", "USD", period, Day(fromDaysAgo), Day(toDaysAgo));
+            Generate(web, "/Report/ReportOutward.aspx", "10", ((int)OutItemStatus.SCLSigned).ToString(), "USD", period, Day(fromDaysAgo), Day(toDaysAgo));
 
             Assert.Equal(today, web.Has(todays));
             if (yesterday != null)
@@ -155,7 +158,7 @@ namespace RtgsWeb.Tests
         {
             var web = SignInTests.SignIn(TestData.UserLike("admin"), "Admin@1234");
 
-            Generate(web, "/Report/ReportInward.aspx", "20", "12", "BDT", "Custom", from);
+            Generate(web, "/Report/ReportInward.aspx", "20", ((int)InItemStatus.Valid).ToString(), "BDT", "Custom", from);
 
             Assert.True(web.Has("Date Error"));
             Assert.False(web.Has("EDRBatch"));

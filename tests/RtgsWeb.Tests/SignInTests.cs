@@ -1,4 +1,5 @@
 using System;
+using Core.DAL.Repo;
 using Xunit;
 
 namespace RtgsWeb.Tests
@@ -128,6 +129,45 @@ namespace RtgsWeb.Tests
             Assert.True(web.Has("Successful. Please login now."));
             Assert.True(SignIn(user).Has("Invalid Username/Password."));
             Assert.DoesNotContain("/Login.aspx", SignIn(user, "Better#5678").Url);
+        }
+
+        /// <summary>A user's own change activates only a user that sign-in sends to change it (status 3).</summary>
+        [Theory]
+        [InlineData(3, 0, 0)]
+        [InlineData(2, 0, 2)]
+        [InlineData(0, 3, 0)]
+        public void OwnPasswordChangeKeepsAWaitingOrLockedUserOut(int status, int attempts, int statusAfter)
+        {
+            var user = TestData.UserLike("maker055", u => { u.ActivityStatus = status; u.LoginAttempt = attempts; });
+            var web = new WebSession();
+            web.Get("/ChPass.aspx");
+            web.Post("ButtonChange", ("txtUserName", user), ("TextBoxCurrent", "Test@1234"), ("TextBoxNew1", "Better#5678"), ("TextBoxNew2", "Better#5678"));
+
+            Assert.True(web.Has("Successful. Please login now."));
+            var stored = new UserRepository().GetUserByUserName(user);
+            Assert.Equal((statusAfter, attempts), (stored.ActivityStatus, stored.LoginAttempt ?? 0));
+            Assert.Equal(status == 3, !SignIn(user, "Better#5678").Url.EndsWith("/Login.aspx"));
+        }
+
+        [Fact]
+        public void AccountPagesRegisterSignInAndChangeThePasswordApartFromTheRtgsUsers()
+        {
+            var name = TestData.Unique("eft");
+            var web = new WebSession();
+            web.Get("/EFT_Proj/Account/Register.aspx");
+            web.Post("StepNextButtonButton", ("UserName", name), ("Password", "first1"), ("ConfirmPassword", "first1"), ("Email", name + "@example.com"));
+            Assert.Null(new UserRepository().GetUserByUserName(name));
+
+            web = new WebSession();
+            web.Get("/EFT_Proj/Account/Login.aspx");
+            web.Post("LoginButton", ("UserName", name), ("Password", "wrong1"));
+            Assert.True(web.Has("Your login attempt was not successful"));
+            web.Post("LoginButton", ("UserName", name), ("Password", "first1"));
+            web.Get("/EFT_Proj/Account/ChangePassword.aspx");
+            web.Post("ChangePasswordPushButton", ("CurrentPassword", "first1"), ("NewPassword", "second2"), ("ConfirmNewPassword", "second2"));
+            web.Post("ContinuePushButton");
+
+            Assert.EndsWith("/EFT_Proj/Account/ChangePasswordSuccess.aspx", web.Url);
         }
 
         [Fact]

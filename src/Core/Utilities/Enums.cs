@@ -23,38 +23,44 @@ namespace Core.Utilities
         ForChecker = 1,
         ForCheckerApproval = 1,
         Created = 1,
+        PendingItem = 1,
         ReadyToCheck = 1,
         MakeToCheck = 1,
         Unauthorized = 1,
         EditPending = 1,
 
         // the XML file is written
-        Release2 = 2,
         Sent = 2,
+        Release2 = 2,
+        SettleInProgress = 2,
+        BatchSubmitted = 2,
 
         // sent back to the maker
         REMAKE = 3,
         ForRemake = 3,
+        Remake = 3,
         Reject = 3,
         RemoveReconfigure = 3,
         RemakeRequested = 3,
-        Remake = 3,
 
         // checked, waiting to be sent
         ReadySend = 4,
         Checked = 4,
         ReadyToSend = 4,
+        SCLSigned = 4,
 
         Rejected = 5,
         Cancelled = 6,
         Deleted = 7,
         COMPLETED_DELETED = 7,
 
-        InActive = 8,
         FutureDated = 8,
+        InActive = 8,
 
+        AllBatchFinal = 10,
         Completed = 10,
         Settled = 10,
+        SCLFileReceived = 10,
 
         Pending = 14,
         Processing = 15,
@@ -66,14 +72,6 @@ namespace Core.Utilities
         SentFailed = 20,
 
         BridgeError = 21,
-
-        // report filters
-        PendingItem = 30,
-        SettleInProgress = 31,
-        AllBatchFinal = 32,
-        SCLFileReceived = 33,
-        SCLSigned = 34,
-        BatchSubmitted = 35,
 
         Reversed = 54,
         Reversed54 = 54,
@@ -89,23 +87,30 @@ namespace Core.Utilities
         // received, waiting for the maker
         ForExchange = 1,
         Maker = 1,
+        Recallable = 1,
 
         // marked for return by the maker, waiting for the checker
         UnderProcess = 2,
+        Recalling = 2,
         ReturnPendingChecker = 2,
         InvalidPendingProc = 2,
 
         // return approved by the checker, waiting to be sent
+        ReturnACKed = 3,
         ReturnApproved = 3,
         ReturnedByChecker = 3,
         WaitingToSend = 3,
 
+        Returned = 4,
         ReturnFileSent = 4,
+        Recalled = 4,
+
+        Valid = 5,
         Accepted = 5,
 
         Dishonoured = 6,
-        DishonorPending = 6,
         Dishonored = 6,
+        DishonorPending = 6,
 
         // core banking bridge error, to be retried by the checker
         OnHold = 7,
@@ -113,17 +118,10 @@ namespace Core.Utilities
 
         ForSending = 8,
 
+        Completed = 10,
         Complete = 10,
         EoDCompleted = 10,
         Entered = 10,
-        Completed = 10,
-
-        ReturnACKed = 11,
-        Valid = 12,
-        Recalling = 13,
-        Recalled = 14,
-        Recallable = 15,
-        Returned = 16,
     }
 
     /// <summary>Item kind (EdrOut/EdrIn ItemType).</summary>
@@ -265,11 +263,12 @@ namespace Core.Utilities
         CustomerCreditTransfer = 1,
         FCI_CREDIT = 41,
         FTI_COMMISION_DEBIT = 42,
-        PaymentNoCollectionFromCentralBank = 55,
-        NbrPayment055 = 55,
+        // the NBR payment code, under the names the pages use
         NBR_PAYMENT = 170,
         NBRPay170 = 170,
         SWIFT_RTGSNonPayment = 170,
+        PaymentNoCollectionFromCentralBank = 170,
+        NbrPayment055 = 170,
     }
 
     /// <summary>The name is the local instrument code written into the XML.</summary>

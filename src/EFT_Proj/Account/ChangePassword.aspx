@@ -7,7 +7,9 @@
 <body>
     <form id="form1" runat="server">
         <h2>Change Password</h2>
-        <asp:ChangePassword ID="ChangeUserPassword" runat="server" SuccessPageUrl="~/EFT_Proj/Account/ChangePasswordSuccess.aspx">
+        <%-- Mono's ChangePassword does not follow SuccessPageUrl: its Continue button leads to the success page. --%>
+        <asp:ChangePassword ID="ChangeUserPassword" runat="server" SuccessPageUrl="~/EFT_Proj/Account/ChangePasswordSuccess.aspx"
+            ContinueDestinationPageUrl="~/EFT_Proj/Account/ChangePasswordSuccess.aspx">
         </asp:ChangePassword>
     </form>
 </body>

@@ -14,7 +14,7 @@ namespace Core.DAL.Repo
     /// return itself as an EdrIn row of type Return (EdrInReturn.EdrIn1), a copy of the returned item with its own
     /// TransactionId; the "return" lists below are those rows.
     /// Dates: a query "from .. to" takes whole days of SettlementDate, from the start of the first day to the end
-    /// of the last one; a "to" of DateTime.MaxValue means no end. Branch 0 means all branches.
+    /// of the last one; a "to" of DateTime.MaxValue means no end. Branch 0 means all branches of the user's bank.
     /// Rows of the view are read without tracking, so they always show the rows as stored now.
     /// </summary>
     public class InwardTransRepo : RepositoryBase
@@ -115,8 +115,11 @@ namespace Core.DAL.Repo
             var start = OutwardTransRepo.DayStart(from);
             var end = OutwardTransRepo.DayEnd(to);
             var query = DB.EdrIns.Where(a => a.SettlementDate >= start && a.SettlementDate < end);
+            var bank = OwnBank;
             if (branchId != 0)
                 query = query.Where(a => a.OwnBranch == branchId);
+            else if (bank != null)
+                query = query.Where(a => a.Branch.BankCode == bank);
             return query.Select(a => a.MessageId).Distinct().Count();
         }
 
@@ -134,10 +137,7 @@ namespace Core.DAL.Repo
         {
             Begin();
             var st = (int)status;
-            IQueryable<EdrBatchIn> query = DB.EdrBatchIns.AsNoTracking();
-            if (branchId != 0)
-                query = query.Where(a => a.BranchId == branchId);
-            return ByType(query, (int)type).Where(a => a.Status == st);
+            return ByType(OfBranch(DB.EdrBatchIns.AsNoTracking(), branchId), (int)type).Where(a => a.Status == st);
         }
 
         /// <summary>Items waiting in a return status (for the checker), of any date.</summary>
@@ -434,10 +434,16 @@ namespace Core.DAL.Repo
         {
             var start = OutwardTransRepo.DayStart(from);
             var end = OutwardTransRepo.DayEnd(to);
-            var query = DB.EdrBatchIns.AsNoTracking().Where(a => a.SettlementDate >= start && a.SettlementDate < end);
+            return OfBranch(DB.EdrBatchIns.AsNoTracking().Where(a => a.SettlementDate >= start && a.SettlementDate < end), branchId);
+        }
+
+        /// <summary>The items of one branch, or of all branches of the user's bank (branch 0).</summary>
+        private IQueryable<EdrBatchIn> OfBranch(IQueryable<EdrBatchIn> query, long branchId)
+        {
+            var bank = OwnBank;
             if (branchId != 0)
-                query = query.Where(a => a.BranchId == branchId);
-            return query;
+                return query.Where(a => a.BranchId == branchId);
+            return bank == null ? query : query.Where(a => a.BankCode == bank);
         }
 
         private static IQueryable<EdrBatchIn> ByType(IQueryable<EdrBatchIn> query, int type)

@@ -100,15 +100,17 @@ namespace Core.DAL.Repo
             }
         }
 
-        /// <summary>Business day requests of the day that have a response, newest first.</summary>
+        /// <summary>Business day requests of the day that have a response, newest first; of the user's bank (the message id begins with its code).</summary>
         public List<ReqResponse> GetLastSettResponse(DateTime date)
         {
             Begin();
             var start = date.Date;
             var end = start.AddDays(1);
             var type = (short)DALUtilities.OutwardReqType.BusinessDay;
+            var bank = OwnBank ?? "";
             return DB.ReqResponses
-                .Where(a => a.ReqType == type && a.CreationTime >= start && a.CreationTime < end && a.Response != null)
+                .Where(a => a.ReqType == type && a.CreationTime >= start && a.CreationTime < end && a.Response != null
+                            && a.MessageId.StartsWith(bank))
                 .OrderByDescending(a => a.CreationTime)
                 .ToList();
         }

@@ -12,7 +12,7 @@ namespace Core.DAL.Repo
     /// Outward items: EdrOut (the table written here), EdrBatchOut (the read-only view with the bank and branch
     /// names), the extra data of an item and the sequence numbers.
     /// Dates: a query "from .. to" takes whole days of SettlementDate, from the start of the first day to the end
-    /// of the last one; a "to" of DateTime.MaxValue means no end. Branch 0 means all branches.
+    /// of the last one; a "to" of DateTime.MaxValue means no end. Branch 0 means all branches of the user's bank.
     /// Rows of the view are read without tracking, so they always show the rows as stored now.
     /// </summary>
     public class OutwardTransRepo : RepositoryBase
@@ -442,8 +442,11 @@ namespace Core.DAL.Repo
             var end = DayEnd(to);
             var query = DB.EdrOuts.Include(a => a.EdrOutReturn).Include(a => a.Branch)
                 .Where(a => a.Status == status && a.SettlementDate >= start && a.SettlementDate < end);
+            var bank = OwnBank;
             if (branch != 0)
                 query = query.Where(a => a.OwnBranch == branch);
+            else if (bank != null)
+                query = query.Where(a => a.Branch.BankCode == bank);
             return query;
         }
 
@@ -479,10 +482,7 @@ namespace Core.DAL.Repo
         public IQueryable<EdrBatchOut> GetOutItemsByBrStatusLimit(long branchId, int status, int limit)
         {
             Begin();
-            IQueryable<EdrBatchOut> query = DB.EdrBatchOuts.AsNoTracking();
-            if (branchId != 0)
-                query = query.Where(a => a.BranchId == branchId);
-            return Limit(query.Where(a => a.Status == status), limit);
+            return Limit(OfBranch(DB.EdrBatchOuts.AsNoTracking(), branchId).Where(a => a.Status == status), limit);
         }
 
         /// <summary>Number of items per priority (ServiceLevel) in one status, settled on the day of date.</summary>
@@ -565,10 +565,16 @@ namespace Core.DAL.Repo
         {
             var start = DayStart(from);
             var end = DayEnd(to);
-            var query = DB.EdrBatchOuts.AsNoTracking().Where(a => a.SettlementDate >= start && a.SettlementDate < end);
+            return OfBranch(DB.EdrBatchOuts.AsNoTracking().Where(a => a.SettlementDate >= start && a.SettlementDate < end), branchId);
+        }
+
+        /// <summary>The items of one branch, or of all branches of the user's bank (branch 0).</summary>
+        private IQueryable<EdrBatchOut> OfBranch(IQueryable<EdrBatchOut> query, long branchId)
+        {
+            var bank = OwnBank;
             if (branchId != 0)
-                query = query.Where(a => a.BranchId == branchId);
-            return query;
+                return query.Where(a => a.BranchId == branchId);
+            return bank == null ? query : query.Where(a => a.BankCode == bank);
         }
 
         private static IQueryable<EdrBatchOut> ByType(IQueryable<EdrBatchOut> query, int type)

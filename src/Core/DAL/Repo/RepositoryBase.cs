@@ -21,6 +21,15 @@ namespace Core.DAL.Repo
 
         public string Message { get; protected set; }
 
+        /// <summary>
+        /// The signed-in user's bank (DB.OwnBankCode), or null outside a signed-in request: "all branches" (branch 0)
+        /// means all branches of this bank, so a user never sees the other bank's rows.
+        /// </summary>
+        protected string OwnBank
+        {
+            get { return string.IsNullOrEmpty(DB.OwnBankCode) ? null : DB.OwnBankCode; }
+        }
+
         public static T GetNew<T>(EFT_NewEntities db) where T : RepositoryBase, new()
         {
             return new T { DB = db };

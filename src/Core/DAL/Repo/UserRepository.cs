@@ -102,23 +102,29 @@ namespace Core.DAL.Repo
             return DB.UserEFTs.OrderBy(a => a.Name);
         }
 
+        // The user lists are read at once: the pages bind them to a grid's DataSource, and Mono's GridView leaves a
+        // live query's reader open, so the next command on the same connection (the action log) would fail.
         public IQueryable<UserView> GetUserView()
         {
             Begin();
-            return DB.UserViews.OrderBy(a => a.Name);
+            return DB.UserViews.OrderBy(a => a.Name).ToList().AsQueryable();
         }
 
         public IQueryable<UserView> GetUserViewByCode(string empCode)
         {
             Begin();
-            return DB.UserViews.Where(a => a.Code == empCode).OrderBy(a => a.Name);
+            return DB.UserViews.Where(a => a.Code == empCode).OrderBy(a => a.Name).ToList().AsQueryable();
         }
 
-        /// <summary>Users of a branch; branch 0 gives the users of all branches.</summary>
+        /// <summary>Users of a branch; branch 0 gives the users of all branches of the user's bank.</summary>
         public IQueryable<UserView> GetUserViewByBranch(long branchId)
         {
             Begin();
-            return DB.UserViews.Where(a => branchId == 0 || a.BranchID == branchId).OrderBy(a => a.Name);
+            var bank = OwnBank;
+            var users = DB.UserViews.Where(a => branchId == 0 || a.BranchID == branchId);
+            if (branchId == 0 && bank != null)
+                users = users.Where(a => DB.Branches.Any(b => b.BranchId == a.BranchID && b.BankCode == bank));
+            return users.OrderBy(a => a.Name).ToList().AsQueryable();
         }
 
         /// <summary>
@@ -213,9 +219,11 @@ namespace Core.DAL.Repo
         }
 
         /// <summary>
-        /// Sets a new password and its expiry and clears the wrong-password count. A change by the
-        /// user (ChPass) makes the user active, so it can sign in at once; a reset by an admin gives
-        /// the user userStatus (PasswordReset: waiting for approval, then a forced change).
+        /// Sets a new password and its expiry. A reset by an admin gives the user userStatus
+        /// (PasswordReset: waiting for approval, then a forced change) and clears the wrong-password
+        /// count. A change by the user (ChPass) makes active only a user that sign-in sent to change
+        /// its password (status 3, or an expired password); a user waiting for approval stays
+        /// waiting, and a locked user stays locked until an admin unlocks it.
         /// ModifiedBy becomes order, or "changedBy:userId" for a change by the user. The fifth
         /// argument (4 from ChPass, 0 from a reset) is not used: no password history is kept.
         /// </summary>
@@ -227,8 +235,15 @@ namespace Core.DAL.Repo
             {
                 user.Password = newPassword;
                 user.ExpiresOn = DateTime.Now.AddDays(expiryDays);
-                user.ActivityStatus = userStatus.HasValue ? (int)userStatus.Value : (int)EFTUserStatus.Active;
-                user.LoginAttempt = 0;
+                if (userStatus.HasValue)
+                {
+                    user.ActivityStatus = (int)userStatus.Value;
+                    user.LoginAttempt = 0;
+                }
+                else if (user.ActivityStatus == 3)
+                {
+                    user.ActivityStatus = (int)EFTUserStatus.Active;
+                }
                 user.ModifiedBy = order ?? string.Format("{0}:{1}", changedBy, user.UserID);
                 user.ModifiedOn = DateTime.Now;
                 DB.SaveChanges();
