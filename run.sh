@@ -84,7 +84,7 @@ make_certificate() {
     if certmgr -list -c My 2>/dev/null | grep -A2 "CN=$CERT_CN" | grep -q "Valid Until: *${CERT_EXPIRY:5:2}/${CERT_EXPIRY:8:2}/${CERT_EXPIRY:0:4}"; then return 0; fi
     local dir="$RUN"/cert
     mkdir -p "$dir"
-    local days=$(( ($(date -ud "$CERT_EXPIRY 12:00" +%s) - $(date -u +%s)) / 86400 ))
+    local days=$(( ($(date -ud "$CERT_EXPIRY 23:59:59" +%s) - $(date -u +%s)) / 86400 ))
     openssl req -x509 -newkey rsa:2048 -sha256 -nodes -days "$days" -subj "/CN=$CERT_CN" \
         -keyout "$dir"/key.pem -out "$dir"/cert.pem >/dev/null 2>&1
     openssl pkcs12 -export -in "$dir"/cert.pem -inkey "$dir"/key.pem -out "$dir"/cert.pfx -passout pass:rtgs -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 >/dev/null 2>&1
