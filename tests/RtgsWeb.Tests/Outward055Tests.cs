@@ -220,7 +220,7 @@ namespace RtgsWeb.Tests
             var web = SignIn("checker055", bdtLimit: l => l.CheckerLimit = 700);
             web.Get("/Outward/CheckItem.aspx");
 
-            Assert.DoesNotContain("value=\"" + above.EdrOutId + "\"", web.Html);
+            Assert.False(web.Lists(above.EdrOutId));
             web.Post("btnCheckAll", (Row(web, within.EdrOutId) + "$chkRow", "on"));
             Assert.Equal("Item Count - 1: Status Changed to ReadyToSend", Error(web));
             Assert.Equal(((int)OutItemStatus.ReadyToSend, (int)OutItemStatus.ForChecker), (Load(within.EdrOutId).Status, Load(above.EdrOutId).Status));
@@ -238,9 +238,9 @@ namespace RtgsWeb.Tests
             sender170.Get("/Outward/SendItem170.aspx");
             sender170.PostBack("ctl00$MainContent$linkNormal", null);
 
-            Assert.Contains("value=\"" + own.EdrOutId + "\"", web.Html);
-            Assert.DoesNotContain("value=\"" + other.EdrOutId + "\"", web.Html);
-            Assert.DoesNotContain("value=\"" + own.EdrOutId + "\"", sender170.Html);
+            Assert.True(web.Lists(own.EdrOutId));
+            Assert.False(web.Lists(other.EdrOutId));
+            Assert.False(sender170.Lists(own.EdrOutId));
             new OutwardTransRepo().UpdateEdrOutStatusById(other.EdrOutId, OutItemStatus.Deleted); // SendItem170 lists only 10
         }
 
@@ -442,7 +442,7 @@ namespace RtgsWeb.Tests
             var item = Item(branch: 4, status: (int)OutItemStatus.Completed, localInstrument: localInstrument, itemType: (int)ItemType.Return);
             var web = SignIn("maker055", 4); // the maker lists returned items and corrects them
             web.Get("/Outward/InwardReturn.aspx");
-            for (var n = 2; !web.Html.Contains("value=\"" + item.EdrOutId + "\""); n++)
+            for (var n = 2; !web.Lists(item.EdrOutId); n++)
             {
                 Assert.True(web.Has("Page$" + n), "returned item not listed");
                 web.PostBack("gridviewItems", "Page$" + n);
@@ -501,7 +501,7 @@ namespace RtgsWeb.Tests
             web.Get("/Outward/SendItem055.aspx");
             web.PostBack("ctl00$MainContent$linkNormal", null);
 
-            Assert.DoesNotContain("value=\"" + above.EdrOutId + "\"", web.Html);
+            Assert.False(web.Lists(above.EdrOutId));
             web.PostBack(Row(web, within.EdrOutId) + "$LinkButtonSend", null);
             Assert.Equal("ID:" + within.EdrOutId + " Message Sent", Error(web));
         }

@@ -355,7 +355,7 @@ namespace RtgsWeb.Tests
 
             web.PostBack(Row(web, deleted.EdrOutId) + "$LinkButtonDelete", "");
             Assert.Null(ItemTo(deleted.ReceiverAccount));
-            Assert.DoesNotContain("value=\"" + deleted.EdrOutId + "\"", web.Html);
+            Assert.False(web.Lists(deleted.EdrOutId));
         }
 
         [Fact]
@@ -396,7 +396,7 @@ namespace RtgsWeb.Tests
         public void BankTransferIsCheckedWithoutT24AndSentAsPacs009()
         {
             var bank = MakeCheckedBankTransfer();
-            Assert.False(Open(Checker, "/Outward/CheckItem170.aspx").Has("value=\"" + bank.EdrOutId + "\""));
+            Assert.False(Open(Checker, "/Outward/CheckItem170.aspx").Lists(bank.EdrOutId));
             try
             {
                 var web = SendQueue();
@@ -649,7 +649,7 @@ namespace RtgsWeb.Tests
             var web = SignInTests.SignIn(checker, "Test@1234");
             web.Get("/Outward/CheckItem170.aspx");
 
-            Assert.DoesNotContain("value=\"" + item.EdrOutId + "\"", web.Html);
+            Assert.False(web.Lists(item.EdrOutId));
         }
     }
 }

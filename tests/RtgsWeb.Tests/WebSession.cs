@@ -91,6 +91,12 @@ namespace RtgsWeb.Tests
             return Html != null && Html.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
+        /// <summary>Whether a grid row holds the item: its hidden id field, not any other field of the same value.</summary>
+        public bool Lists(long id)
+        {
+            return Html != null && Regex.IsMatch(Html, "\\$hdEdrOutId\"[^>]*value=\"" + id + "\"");
+        }
+
         private Dictionary<string, string> FormFields()
         {
             var fields = new Dictionary<string, string>();
