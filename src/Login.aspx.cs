@@ -153,7 +153,7 @@ namespace RtgsWeb
                 if (user != null)
                 {
                     bool expiryOn = false;
-                    if (!adLastUsed)
+                    // a directory sign-in gets the same lock, holiday, activity and expiry checks as a local one
                     {
                         if (Settings.WrongPasswordCount > 0 && user.LoginAttempt >= Settings.WrongPasswordCount)
                         {
@@ -215,8 +215,9 @@ namespace RtgsWeb
                         PageRepository prepo = new PageRepository() { DB = userRepository.DB };
                         Session["menu"] = prepo.RenderMenu(user.RoleID);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Logger.Error("Menu not rendered for " + userName, "Login", ex);
                     }
                     Session["defaultpage"] = "/" + user.Role.Description;
 

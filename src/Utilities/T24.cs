@@ -314,8 +314,10 @@ namespace RtgsWeb.Utilities
                 if (accRepo.IsError) return msg + " with T24 Transaction:" + t24TxId + ": SMS Failed";
                 return msg + " with T24 Transaction:" + t24TxId;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (!repo.IsError) // the T24 FT ID is saved: only the SMS failed
+                    return msg + " with T24 Transaction:" + t24TxId + ": SMS Failed: " + ex.Message;
                 throw new Exception("FATAL: Could Not Save T24 FT ID: " + t24TxId + " for TxId:" + itemIn.EdrInId);
             }
         }               

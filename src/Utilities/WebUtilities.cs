@@ -221,9 +221,9 @@ namespace RtgsWeb.Utilities
 
                 return signedHex;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return $"{ex.Message}";
+                throw;
             }
         }
 
@@ -266,6 +266,12 @@ namespace RtgsWeb.Utilities
 
         public static bool AdLogin(string ipAndPort, string name, string password, out string message)
         {
+            if (string.IsNullOrEmpty(password))
+            {
+                // a simple bind with an empty password is an unauthenticated bind, which the directory accepts
+                message = "Password is empty";
+                return false;
+            }
             try
             {
                 using (LdapConnection connection = new LdapConnection(ipAndPort))

@@ -109,7 +109,7 @@ namespace Core.Utilities
             }
             catch
             {
-                return "";
+                throw;
             }
         }
     }
