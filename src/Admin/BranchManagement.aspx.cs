@@ -157,7 +157,10 @@ namespace RtgsWeb.Admin
 
                 WebUtilities.ReloadAppSettings(Application, Server);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                this.showMessage(true, ex.FullMessage());
+            }
         }
 
         protected void btnClear_Click(object sender, EventArgs e)

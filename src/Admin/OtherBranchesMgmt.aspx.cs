@@ -208,7 +208,7 @@ namespace RtgsWeb.Admin
 
                     if (!filename.ToLower().EndsWith("mdb"))
                     {
-                        FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
+                        using FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
                         IExcelDataReader reader = ExcelReaderFactory.CreateBinaryReader(stream);
                         DataTable dt = reader.AsDataSet().Tables[0];
 
@@ -278,7 +278,7 @@ namespace RtgsWeb.Admin
                     FileUploadExcel.SaveAs(Path.Combine(_pathUpload, FileUploadExcel.FileName));
                     string filename = Path.Combine(_pathUpload, FileUploadExcel.FileName);
 
-                    FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
+                    using FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
                     IExcelDataReader reader = ExcelReaderFactory.CreateBinaryReader(stream);
                     DataTable dt = reader.AsDataSet().Tables[0];
 
@@ -386,7 +386,7 @@ namespace RtgsWeb.Admin
                     FileUploadExcel.SaveAs(Path.Combine(filepath, FileUploadExcel.FileName));
                     string filename = Path.Combine(filepath, FileUploadExcel.FileName);
 
-                    FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
+                    using FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
                     IExcelDataReader reader = ExcelReaderFactory.CreateBinaryReader(stream);
                     DataTable dt = reader.AsDataSet().Tables[0];
 
@@ -482,7 +482,7 @@ namespace RtgsWeb.Admin
                     FileUploadExcel.SaveAs(Path.Combine(filepath, FileUploadExcel.FileName));
                     string filename = Path.Combine(filepath, FileUploadExcel.FileName);
 
-                    FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
+                    using FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
                     IExcelDataReader reader = ExcelReaderFactory.CreateBinaryReader(stream);
                     DataTable dt = reader.AsDataSet().Tables[0];
 
@@ -575,7 +575,7 @@ namespace RtgsWeb.Admin
                     FileUploadExcel.SaveAs(Path.Combine(filepath, FileUploadExcel.FileName));
                     string filename = Path.Combine(filepath, FileUploadExcel.FileName);
 
-                    FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
+                    using FileStream stream = new FileStream(filename, FileMode.Open, FileAccess.Read);
                     IExcelDataReader reader = ExcelReaderFactory.CreateBinaryReader(stream);
                     DataTable dt = reader.AsDataSet().Tables[0];
 

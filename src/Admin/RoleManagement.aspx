@@ -35,7 +35,7 @@
     <asp:UpdatePanel ID="UpdatePanel1" runat="server">
         <ContentTemplate>
             <asp:TreeView ID="TreeView1" runat="server" ShowCheckBoxes="All"
-                OnSelectedNodeChanged="TreeView1_SelectedNodeChanged" />
+                OnSelectedNodeChanged="TreeView1_SelectedNodeChanged" OnTreeNodeCheckChanged="TreeView1_TreeNodeCheckChanged" />
         </ContentTemplate>
     </asp:UpdatePanel>
     <asp:Button ID="btnAdd" runat="server" Text="Save" OnClick="btnAdd_Click" />

@@ -254,7 +254,7 @@ namespace RtgsWeb.Admin
 
         protected void TreeView1_TreeNodeCheckChanged(object sender, TreeNodeEventArgs e)
         {
-            var selectedNode = TreeView1.SelectedNode;
+            var selectedNode = e.Node;
             var parent = selectedNode.Parent;
         }
     }

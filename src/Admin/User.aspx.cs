@@ -278,7 +278,7 @@ namespace RtgsWeb.Admin
                 LabelUserID.Text = $"{user.UserID}";
                 txtFullName.Text = user.FullName;
                 txtPhoneNo.Text = user.PhoneNo;
-                txtCode.Text = string.IsNullOrWhiteSpace(user.Code) ? "N/A" : user.Code;
+                txtCode.Text = user.Code;
 
                 LoadLimitTb(user.UserLimits.ToList());
 

@@ -368,6 +368,8 @@ namespace RtgsWeb.Tests
                 Assert.True(web.Has("Update Successful: " + DALSettings.BalanceEnquiryInterval));
                 web.PostBack("txtEndTime", null, ("txtEndTime", "22.45"));
                 Assert.True(web.Has("Update Successful: " + Settings.EndTimeKey));
+                Assert.Throws<Exception>(() => web.PostBack("txtEndTime", null, ("txtEndTime", "2245"))); // not hh.mm: refused, as a start time is
+                web.Get("/Admin/RtgsSettings.aspx");
                 web.PostBack("ctl00_MainContent_radioStopOutward_1", null, ("radioStopOutward", "No")); // the list loads unselected
                 Assert.True(web.Has("Update Successful: " + DALSettings.StopOutward));
                 web.Post("btnApp");
