@@ -199,13 +199,13 @@ namespace RtgsWeb.Outward
                 try
                 {
                     amount = Math.Round(Convert.ToDecimal(tbAmount.Text), 2);  
-                    if (amount <= 0)
-                        throw new Exception("Invalid Amount: must be > 0");
                 }
                 catch
                 {
                     throw new Exception("Amount Field was not in a correct format.");
                 }
+                if (amount <= 0)
+                    throw new Exception("Invalid Amount: must be > 0");
 
                 decimal makerLimit = UserLimitValue(ddlCurrency.SelectedValue).MakerLimit;
                 if (amount > makerLimit)
@@ -320,6 +320,8 @@ namespace RtgsWeb.Outward
             tbAmount.Text = "";
             tbRcvAccountNum.Text = "";
             tbRcvName.Text = tbSenderName.Text = tbSenderAcc.Text = txtPurpose.Text = "";
+            tbBalance.Text = lbAccOpMode.Text = "";
+            hfEdrOutId.Value = "";
         }
         #endregion
 

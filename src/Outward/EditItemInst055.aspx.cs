@@ -110,6 +110,15 @@ namespace RtgsWeb.Outward
             GetSettAcc();
         }
 
+        private void CheckEditableItem(long id)
+        {
+            var item = outRepo.GetEdrBatchOutById(id);
+            if (item == null) throw new Exception("Item Not Found with Id:" + id);
+            if (item.ItemType != (int) OutItemType.Rtgs || item.Status != (int) OutItemStatus.Reject)
+                throw new Exception("Item status should be 'Remake'");
+            if (item.BranchId != BranchId) throw new Exception("Not an Item of this Branch");
+        }
+
         #endregion
 
         #region Private Methods
@@ -140,12 +149,12 @@ namespace RtgsWeb.Outward
                 try
                 {
                     amtItem = Math.Round(Convert.ToDecimal(tbAmount.Text), 2);
-                    if (amtItem <= 0) throw new Exception("Invalid Amount: must be > 0");
                 }
                 catch
                 {
                     throw new Exception("Amount Field was not in a correct format.");
                 }
+                if (amtItem <= 0) throw new Exception("Invalid Amount: must be > 0");
                 var userLimitValue = UserLimitValue(ddlCurrency.SelectedValue);
                 var userLimit = userLimitValue.MakerLimit;
                 if (amtItem > userLimit)
@@ -209,6 +218,7 @@ namespace RtgsWeb.Outward
                 }
                 else
                 {
+                    CheckEditableItem(idItem);
                     outRepo.UpdateEdrOut(idItem, amtItem, ddlCurrency.SelectedValue,
                         (int) OutItemType.Rtgs, (int) OutItemStatus.EditPending,
                         ((int) TransactionCodeRtgs.IssuerInitiated).ToString("D").PadLeft(3, '0'),
@@ -241,6 +251,7 @@ namespace RtgsWeb.Outward
         {
             tbAmount.Text = "";
             tbRcvAccountNum.Text = tbPurpose.Text = "";
+            hfEdrOutId.Value = "";
         }
 
         #endregion
@@ -297,6 +308,7 @@ namespace RtgsWeb.Outward
             if (itemId == 0) return;
             try
             {
+                CheckEditableItem(itemId);
                 outRepo.UpdateEdrOutStatusById(itemId, OutItemStatus.Deleted);
                 if (outRepo.IsError)
                 {

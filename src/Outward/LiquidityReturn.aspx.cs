@@ -152,12 +152,12 @@ namespace RtgsWeb.Outward
                 try
                 {
                     amtItem = Math.Round(Convert.ToDecimal(tbAmount.Text), 2);
-                    if (amtItem <= 0) throw new Exception("Invalid Amount: must be > 0");
                 }
                 catch
                 {
                     throw new Exception("Amount Field was not in a correct format.");
                 }
+                if (amtItem <= 0) throw new Exception("Invalid Amount: must be > 0");
 
                 if (string.IsNullOrWhiteSpace(tbSenderAcc.Text))
                     throw new Exception("Required Field Missing: Sender Account No");
@@ -205,6 +205,11 @@ namespace RtgsWeb.Outward
                 }
                 else
                 {
+                    var item = outRepo.GetEdrBatchOutById(idItem);
+                    if (item == null) throw new Exception("Item Not Found with Id:" + idItem);
+                    if (item.ItemType != (int)OutItemType.ILFReturn || item.Status != (int)OutItemStatus.Reject)
+                        throw new Exception("Item status should be 'Remake'");
+                    if (item.BranchId != BranchId) throw new Exception("Not an Item of this Branch");
                     outRepo.UpdateEdrOutIlfReturn(idItem, amtItem, ddlCurrency.SelectedValue,
                         (int)OutItemStatus.EditPending, DateTime.Now, settDate, UserName);
                     if (outRepo.IsError) throw new Exception(outRepo.Message);
@@ -231,6 +236,7 @@ namespace RtgsWeb.Outward
         private void CleartemDetails()
         {
             tbAmount.Text = "";
+            hfEdrOutId.Value = "";
         }
 
         #endregion

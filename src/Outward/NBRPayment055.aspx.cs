@@ -246,17 +246,17 @@ namespace RtgsWeb.Outward
                     throw new Exception("Invalid Receiver Branch Name and/or Routing No: ");
                 }
                 decimal amount = 0;
-                // A non-positive amount throws inside this try, so the catch replaces its message
-                // with the format message; both cases are rejected either way.
+                // Only an amount that does not parse gets the format message; a non-positive one is
+                // rejected after the try with its own message.
                 try
                 {
                     // The amount is rounded to two decimals before the limit and balance checks,
                     // so those checks see the value that is stored; for example 100.005 becomes
                     // 100.00 under banker's rounding.
                     amount = Math.Round(Convert.ToDecimal(tbAmount.Text), 2);
-                    if (amount <= 0) { throw new Exception("Invalid Amount: must be > 0"); }
         }
                 catch { throw new Exception("Amount Field was not in a correct format."); }
+                if (amount <= 0) { throw new Exception("Invalid Amount: must be > 0"); }
 
                 decimal maxAllowedLimit = UserLimitValue(ddlCurrency.SelectedValue).MakerLimit;
                 if (amount > maxAllowedLimit)
@@ -398,6 +398,8 @@ namespace RtgsWeb.Outward
             tbRcvAccountNum.Text = "";
             tbRcvName.Text = "";
             tbSenderName.Text = tbSenderAcc.Text = txtPurpose.Text = "";
+            tbBalance.Text = lbAccOpMode.Text = "";
+            hfEdrOutId.Value = "";
         }
 
         protected void OnClickGetInfo(object sender, EventArgs e)

@@ -131,6 +131,23 @@ namespace RtgsWeb.Tests
         }
 
         [Fact]
+        public void NewItemMadeAfterACorrectionIsCreated()
+        {
+            var item = Item(status: (int)OutItemStatus.Remake);
+            var web = SignIn("maker055");
+            web.Get("/Outward/EditItem055.aspx?id=" + item.EdrOutId);
+            web.PostBack("DropDownListBank", null, ("DropDownListBank", "020"));
+            web.Post("btCreateItem", ("DropDownListBranch", AlphaMotijheel), ("tbAmount", "999.99"));
+            Assert.Equal("Item Updated Successfully and Sent to Checker.", Error(web));
+
+            var receiver = TestData.Unique("RECEIVER ");
+            web.Post("btCreateItem", ("tbAmount", "10"), ("tbSenderAcc", Customer055), ("tbSenderName", "SHAHIDUL ISLAM"),
+                ("tbRcvAccountNum", "2001234567"), ("tbRcvName", receiver), ("txtPurpose", "Invoice 8"));
+            Assert.Equal("Item Creation Successful.", Error(web));
+            Assert.Equal(10m, LoadByReceiver(receiver).Amount);
+        }
+
+        [Fact]
         public void NbrPaymentKeepsTheFiveCustomsFieldsAndIsReopenedWithThemWhenSentBack()
         {
             var web = SignIn("maker055", 4);
@@ -155,6 +172,29 @@ namespace RtgsWeb.Tests
 
             Assert.EndsWith("/Outward/NBRPayment055.aspx?id=" + item.EdrOutId, web.Url);
             Assert.Equal(("101", "C12345", "01811000001"), (Value(web, "tb_CustomsOfficeCode"), Value(web, "tb_RegNumber"), Value(web, "tb_CustomerMobileNumber")));
+        }
+
+        [Fact]
+        public void NewNbrPaymentMadeAfterACorrectionIsCreated()
+        {
+            var item = Item(status: (int)OutItemStatus.Remake);
+            using (var db = new EFT_NewEntities())
+            {
+                var nbr = db.EdrOuts.First(a => a.EdrOutId == item.EdrOutId);
+                (nbr.CategoryPurpose, nbr.RemittanceInfo) = ("170", "101 2026 C12345 D998877 01811000001");
+                db.SaveChanges();
+            }
+            var web = SignIn("maker055");
+            web.Get("/Outward/NBRPayment055.aspx?id=" + item.EdrOutId);
+            web.PostBack("DropDownListBank", null, ("DropDownListBank", "020"));
+            web.Post("btCreateItem", ("DropDownListBranch", AlphaMotijheel), ("tbAmount", "999.99"));
+            Assert.Equal("Item Updated Successfully and Sent to Checker.", Error(web));
+
+            var receiver = TestData.Unique("NBR ");
+            web.Post("btCreateItem", ("tbAmount", "10"), ("tbSenderAcc", Customer055), ("tbSenderName", "SHAHIDUL ISLAM"),
+                ("tbRcvAccountNum", "0001234"), ("tbRcvName", receiver), ("txtPurpose", "Customs duty"));
+            Assert.Equal("Item Creation Successful.", Error(web));
+            Assert.Equal(10m, LoadByReceiver(receiver).Amount);
         }
 
         /// <summary>
@@ -264,6 +304,21 @@ namespace RtgsWeb.Tests
         }
 
         [Fact]
+        public void BankItemCorrectedElsewhereSinceItWasOpenedIsNeitherOverwrittenNorDeleted()
+        {
+            var item = Item(status: (int)OutItemStatus.Remake, localInstrument: 1);
+            var web = SignIn("maker055");
+            web.Get("/Outward/EditItemInst055.aspx?id=" + item.EdrOutId);
+            new OutwardTransRepo().UpdateEdrOutStatusById(item.EdrOutId, OutItemStatus.ForChecker); // by another maker meanwhile
+
+            web.Post("btCreateItem", ("tbAmount", "999.99"));
+            Assert.Equal("Item status should be 'Remake'", Error(web));
+            web.Post("btnDeleteItem");
+            Assert.Equal("Item Deletion Failed:: Item status should be 'Remake'", Error(web));
+            Assert.Equal(((int)OutItemStatus.ForChecker, 150.25m), (Load(item.EdrOutId).Status, Load(item.EdrOutId).Amount));
+        }
+
+        [Fact]
         public void LiquidityReturnGoesFromTheSettlementToTheIlfAccount()
         {
             var web = SignIn("maker055");
@@ -279,6 +334,19 @@ namespace RtgsWeb.Tests
                 var item = db.EdrOuts.OrderByDescending(a => a.EdrOutId).First(a => a.Amount == amount && a.ItemType == (int)OutItemType.ILFReturn);
                 Assert.Equal(("055200000001", "001260001", "0011"), (item.ReceiverAccount, item.OtherBranch, item.ServiceLevel));
             }
+        }
+
+        [Fact]
+        public void LiquidityReturnOpenedForAnItemNotForRemakeLeavesItUnchanged()
+        {
+            var item = Item(status: (int)OutItemStatus.Deleted, itemType: (int)OutItemType.ILFReturn);
+            var web = SignIn("maker055");
+            web.Get("/Outward/LiquidityReturn.aspx?id=" + item.EdrOutId);
+            Assert.Equal("Item status should be 'Remake'", Error(web));
+
+            web.Post("btCreateItem", ("tbAmount", "999.99"));
+            Assert.Equal("Item status should be 'Remake'", Error(web));
+            Assert.Equal(((int)OutItemStatus.Deleted, 150.25m), (Load(item.EdrOutId).Status, Load(item.EdrOutId).Amount));
         }
 
         [Fact]
