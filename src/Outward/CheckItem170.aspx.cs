@@ -502,16 +502,22 @@ namespace RtgsWeb.Outward
                             // it shows as pending again after the reload.
                             batchRepo.UpdateEdrOutStatusWithSettDateById(sl, (OutItemStatus)oldstatus, DateTime.Now);
 
-                            this.logRepo.AddLog(String.Format("Undo Outward Check: ID:{0},", sl), ActionType.Reject, this.UserName);
+                            this.logRepo.AddLog(batchRepo.IsError
+                                    ? String.Format("Item Status Update (after T24 Authorize Failure): ID:{0}, Amount:{1} {2}", item.EdrOutId, item.Amount, item.Currency)
+                                    : String.Format("Undo Outward Check: ID:{0},", sl),
+                                batchRepo.IsError ? ActionType.Operational_Error : ActionType.Reject, this.UserName);
                         }
                         catch (Exception)
                         {
 
                         }
 
-                        cbsUpErrCount++;
+                        // An item whose rollback failed stays Checked without the T24 authorize, so
+                        // it is counted as a status failure; otherwise as a CBS failure.
+                        if (batchRepo.IsError) statusUpErrCount++;
+                        else cbsUpErrCount++;
                         // This skips the rest of the loop body for this item; the item has already
-                        // been counted as a CBS failure.
+                        // been counted once.
                         continue;
                     }
                 }

@@ -400,7 +400,12 @@ namespace RtgsWeb.Outward
 
                         outRepo.UpdateEdrOutCbsTxIdParking(createdItem.EdrOutId, resLast.T24TxId);
 
-                        if (outRepo.IsError) throw new Exception("Update T24TxId Failed:" + outRepo.Message);
+                        if (outRepo.IsError)
+                        {
+                            // The row is removed below, so the transfer it would have held is deleted back in T24.
+                            var delBack = T24.DelRevAuth("D", createdItem.TransactionId, branch.BranchIdCbs, resLast.T24TxId);
+                            throw new Exception("Update T24TxId Failed:" + outRepo.Message + (delBack.Success ? "" : " Failed to Delete back T24 Tx:: " + delBack.ErrorMessage));
+                        }
 
                         // The item is already saved and funded at this point. A failure here only
                         // changes the message, not the outcome.
@@ -528,7 +533,12 @@ namespace RtgsWeb.Outward
 
                     outRepo.UpdateEdrOutCbsTxIdParking(edrItem.EdrOutId, resLast.T24TxId);
 
-                    if (outRepo.IsError) throw new Exception("Update T24TxId Failed:" + outRepo.Message);
+                    if (outRepo.IsError)
+                    {
+                        // The item is marked deleted below, so the new transfer is deleted back in T24.
+                        var delBack = T24.DelRevAuth("D", edrItem.TransactionId, branch.BranchIdCbs, resLast.T24TxId);
+                        throw new Exception("Update T24TxId Failed:" + outRepo.Message + (delBack.Success ? "" : " Failed to Delete back T24 Tx:: " + delBack.ErrorMessage));
+                    }
 
                     showBatchMessage(true,
                         "Item Updated Successfully and Sent to Checker with T24 Tx:" + resLast.T24TxId);
@@ -546,9 +556,9 @@ namespace RtgsWeb.Outward
                 }
                 catch (Exception ex)
                 {
-                    // On failure the row is deleted, even though the old parking transaction has
+                    // On failure the item is marked deleted, as its old parking transaction has
                     // already been removed.
-                    outRepo.DeleteEdrOutItem(edrItem.EdrOutId);
+                    outRepo.UpdateEdrOutStatusById(edrItem.EdrOutId, OutItemStatus.COMPLETED_DELETED);
                     if (outRepo.IsError)
                     {
                         showBatchMessage(true,
@@ -627,6 +637,9 @@ namespace RtgsWeb.Outward
                 if (edrItem == null || edrItem.OwnBranch != BranchId)
                     throw new Exception("Not an Item of this Branch");
 
+                if (edrItem.Status != (int)OutItemStatus.REMAKE)
+                    throw new Exception("Item status should be 'Remake'");
+
                 // Delete from T24
                 var delT24Res = T24.DelRevAuth("D", edrItem.TransactionId, branch.BranchIdCbs, edrItem.CbsTxIdParking);
                 if (!delT24Res.Success)
@@ -659,7 +672,7 @@ namespace RtgsWeb.Outward
                 // Make an Entry for Log
                 try
                 {
-                    logRepo.AddLog($"Delete: ID:{edrItem.EdrOutId}, Amount:{edrItem.Amount} {ddlCurrency.SelectedValue}", ActionType.BATCH, UserName);
+                    logRepo.AddLog($"Delete: ID:{edrItem.EdrOutId}, Amount:{edrItem.Amount} {edrItem.Currency}", ActionType.BATCH, UserName);
                 }
                 catch (Exception)
                 {

@@ -360,7 +360,7 @@ namespace RtgsWeb.Outward
                 ClearItemDetails();
                 try
                 {
-                    logRepo.AddLog($"Delete: ID:{item.EdrOutId}, Amount:{item.Amount} {ddlCurrency.SelectedValue}",
+                    logRepo.AddLog($"Delete: ID:{item.EdrOutId}, Amount:{item.Amount} {item.Currency}",
                         ActionType.BatchOut, UserName);
                 }
                 catch {}

@@ -437,6 +437,8 @@ namespace RtgsWeb.Outward
                     if (otherBank == null) throw new Exception("Other Bank not found: " + item.OtherBranch.Substring(0, 3));
                     var otherBranch = branchRepo.GetOtherBrachByRt(item.OtherBranch);
                     if (otherBranch == null) throw new Exception("Other Branch not found: " + item.OtherBranch);
+                    // Only a return in bridge error is listed with a Reverse button.
+                    if (item.Status != (int)OutItemStatus.BridgeError) throw new Exception("Item status should be 'BridgeError'");
                     FtResponse ftRes = new FtResponse { BridgeError = true, Success = false };
 
                     try
@@ -468,12 +470,15 @@ namespace RtgsWeb.Outward
                         //update txId to rturn table
                         outRepo.UpdateEdrOutCbsTxIdParking(item.EdrOutId, ftRes.T24TxId);
                         if (outRepo.IsError) { throw new Exception(outRepo.Message); }
+                        outRepo.UpdateEdrOutStatusById(item.EdrOutId, OutItemStatus.Reversed);
+                        if (outRepo.IsError) { throw new Exception(outRepo.Message); }
                         ShowMessage(this.PanelError, this.labelError, true, "Inward Return Reverse Tx with T24 Transaction:" + ftRes.T24TxId);
                     }
                     catch (Exception ex2)
                     {
-                        throw new Exception("FATAL: Could Not Save T24 FT ID: " + ftRes.T24TxId + " for TxId:" + item.EdrOutId);
+                        throw new Exception("FATAL: Could Not Save T24 FT ID or Reversed Status: " + ftRes.T24TxId + " for TxId:" + item.EdrOutId);
                     }
+                    PageStart(IsAdmin() ? 0 : BranchId);
                 }
                 catch (Exception ex)
                 {

@@ -424,7 +424,11 @@ namespace RtgsWeb.Outward
                         if (!ft1.Success) throw new Exception("Acc to Ho Parking-1 Failed::" + ft1.ErrorMessage);
                         outRepo.UpdateEdrOutCbsTxIdParking(edrOut.EdrOutId, ft1.T24TxId);
                         if (outRepo.IsError)
-                            throw new Exception("Update T24TxId Failed:" + outRepo.Message);
+                        {
+                            // The EDR Entry is deleted below, so the transfer it would have held is deleted back in T24.
+                            var delBack = RtgsWeb.Utilities.T24.DelRevAuth("D", edrOut.TransactionId, myBranch.BranchIdCbs, ft1.T24TxId);
+                            throw new Exception("Update T24TxId Failed:" + outRepo.Message + (delBack.Success ? "" : " Failed to Delete back T24 Tx:: " + delBack.ErrorMessage));
+                        }
                         // Storing the mobile number is only for SMS. A failure here does not undo
                         // the payment, it only changes the message shown.
                         accRepo.InsertAccount(tbSenderAcc.TrimmedText(), tbMobileNo.Text);
@@ -556,7 +560,11 @@ namespace RtgsWeb.Outward
 
                         outRepo.UpdateEdrOutCbsTxIdParking(item.EdrOutId, ft1.T24TxId);
                         if (outRepo.IsError)
-                            throw new Exception("Update T24TxId Failed:" + outRepo.Message);
+                        {
+                            // The item is marked deleted below, so the new transfer is deleted back in T24.
+                            var delBack = RtgsWeb.Utilities.T24.DelRevAuth("D", item.TransactionId, myBranch.BranchIdCbs, ft1.T24TxId);
+                            throw new Exception("Update T24TxId Failed:" + outRepo.Message + (delBack.Success ? "" : " Failed to Delete back T24 Tx:: " + delBack.ErrorMessage));
+                        }
                         showBatchMessage(true, "Item Updated Successfully and Sent to Checker with T24 Tx:" + ft1.T24TxId);
                         ClearItemDetails();
                         try
@@ -570,8 +578,8 @@ namespace RtgsWeb.Outward
                     }
                     catch (Exception ex)
                     {
-                        // delete the EDR Entry, which may give Exception as well.
-                        outRepo.DeleteEdrOutItem(item.EdrOutId);
+                        // mark the EDR Entry deleted (its old T24 Tx is already deleted), which may give Exception as well.
+                        outRepo.UpdateEdrOutStatusById(item.EdrOutId, OutItemStatus.Deleted);
                         if (outRepo.IsError) // bad case of FATAL error, don't change.
                         {
                             showBatchMessage(true, "FATAL: Item Deletion (T24 Failure)::ID:" + item.EdrOutId + "::" +
@@ -690,7 +698,7 @@ namespace RtgsWeb.Outward
                 ClearItemDetails();
                 try
                 {
-                    logRepo.AddLog($"Delete: ID:{item.EdrOutId}, Amount:{item.Amount} {ddlCurrency.SelectedValue}", ActionType.MakerReject, UserName);
+                    logRepo.AddLog($"Delete: ID:{item.EdrOutId}, Amount:{item.Amount} {item.Currency}", ActionType.MakerReject, UserName);
                 }
                 catch
                 {

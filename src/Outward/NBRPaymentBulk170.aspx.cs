@@ -445,6 +445,7 @@ namespace RtgsWeb.Outward
                     transactionParkingAccNo = Settings.GetHoParkingAcc(ddlCurrency.SelectedValue,branch.BranchIdCbs);
                     if(transactionParkingAccNo == null) 
                     {
+                        outRepo.DeleteEdrOutList(edrOutResult);
                         cbsErrorMessage += "No Gl Account found for CBS:: for ItemId " + edrOut.EdrOutId + ". ";
                         isCBSError = true;
                         break;
@@ -510,6 +511,17 @@ namespace RtgsWeb.Outward
             if (txIdDictionary.Keys.Count > 0)
             {
                 outRepo.UpdateEdrOutCbsTxIdParkingForMultipleItems(txIdDictionary, true);
+                if (outRepo.IsError)
+                {
+                    // As when a transfer fails: the items go, and their transfers are deleted back in T24.
+                    cbsErrorMessage = "Update T24TxId Failed: " + outRepo.Message + ". ";
+                    outRepo.DeleteEdrOutList(edrOutResult);
+                    foreach (KeyValuePair<string, string> dictionaryItem in txIdDictionary)
+                        if (!T24.DelRevAuth("D", dictionaryItem.Key, branch.BranchIdCbs, dictionaryItem.Value).Success)
+                            cbsErrorMessage += "Failed to Delete back T24 Tx for txId " + dictionaryItem.Key + ". ";
+                    showBatchMessage(true, cbsErrorMessage);
+                    return;
+                }
                 outRepo.AddMultipleEdrOutExtraDataForMaker(edrOutResult.Select(x => x.EdrOutId).ToList(), this.UserId);
             }
 

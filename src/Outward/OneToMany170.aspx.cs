@@ -488,6 +488,7 @@ namespace RtgsWeb.Outward
                     var expenseGlAccount = Settings.GetHoParkingAcc(ddlCurrency.SelectedValue, ownBranch.BranchIdCbs);
                     if (expenseGlAccount == null)
                     {
+                        outRepo.DeleteEdrOutList(createdEdrs);
                         cbsMessage += $"No Gl Account found for CBS:: for ItemId {item.EdrOutId}. ";
                         errorExist = true;
                         break;
@@ -559,6 +560,17 @@ namespace RtgsWeb.Outward
                 if (transactionIdCBSDict.Keys.Count > 0)
                 {
                     outRepo.UpdateEdrOutCbsTxIdParkingForMultipleItems(transactionIdCBSDict, true);
+                    if (outRepo.IsError)
+                    {
+                        // As when a transfer fails: the items go, and their transfers are deleted back in T24.
+                        cbsMessage = "Update T24TxId Failed: " + outRepo.Message + ". ";
+                        outRepo.DeleteEdrOutList(createdEdrs);
+                        foreach (var transId in transactionIdCBSDict)
+                            if (!T24.DelRevAuth("D", transId.Key, ownBranch.BranchIdCbs, transId.Value).Success)
+                                cbsMessage += "Failed to Delete back T24 Tx for txId " + transId.Key + ". ";
+                        showBatchMessage(true, cbsMessage);
+                        return;
+                    }
                     outRepo.AddMultipleEdrOutExtraDataForMaker(
                         createdEdrs.Select(x => x.EdrOutId).ToList(),
                         UserId

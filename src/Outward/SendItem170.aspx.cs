@@ -68,11 +68,11 @@ namespace RtgsWeb.Outward
         {
             var accList = _outRepo.DB.BankAccounts.ToList();
 
-            LabelBdt.Text = accList.FirstOrDefault(a => a.Currency == Currency.BDT.ToString() && a.AcType == SettAccType.NotApplicable.ToString()).Balance.ToString("N") + " BDT";
-            LabelUsd.Text = accList.FirstOrDefault(a => a.Currency == Currency.USD.ToString() && a.AcType == SettAccType.NotApplicable.ToString()).Balance.ToString("N") + " USD";
-            LabelEur.Text = accList.FirstOrDefault(a => a.Currency == Currency.EUR.ToString() && a.AcType == SettAccType.NotApplicable.ToString()).Balance.ToString("N") + " EUR";
-            LabelJpy.Text = accList.FirstOrDefault(a => a.Currency == Currency.JPY.ToString() && a.AcType == SettAccType.NotApplicable.ToString()).Balance.ToString("N") + " JPY";
-            LabelGbp.Text = accList.FirstOrDefault(a => a.Currency == Currency.GBP.ToString() && a.AcType == SettAccType.NotApplicable.ToString()).Balance.ToString("N") + " GBP";
+            LabelBdt.Text = accList.FirstOrDefault(a => a.Currency == Currency.BDT.ToString() && a.AcType == SettAccType.NotApplicable.ToString())?.Balance.ToString("N") + " BDT";
+            LabelUsd.Text = accList.FirstOrDefault(a => a.Currency == Currency.USD.ToString() && a.AcType == SettAccType.NotApplicable.ToString())?.Balance.ToString("N") + " USD";
+            LabelEur.Text = accList.FirstOrDefault(a => a.Currency == Currency.EUR.ToString() && a.AcType == SettAccType.NotApplicable.ToString())?.Balance.ToString("N") + " EUR";
+            LabelJpy.Text = accList.FirstOrDefault(a => a.Currency == Currency.JPY.ToString() && a.AcType == SettAccType.NotApplicable.ToString())?.Balance.ToString("N") + " JPY";
+            LabelGbp.Text = accList.FirstOrDefault(a => a.Currency == Currency.GBP.ToString() && a.AcType == SettAccType.NotApplicable.ToString())?.Balance.ToString("N") + " GBP";
         }
         private void PageStart()
         {
@@ -257,7 +257,7 @@ namespace RtgsWeb.Outward
 
             string outresult;
             SendOutItem(edrOutId, ddPriority.SelectedValue, out outresult);
-            ShowMessage(true, string.Format("ID:{0} " + outresult, edrOutId));
+            ShowMessage(true, string.Format("ID:{0} {1}", edrOutId, outresult));
 
             LoadSummary();
             LoadItems((OutItemPriority)Convert.ToInt32(hfSelectedPriority.Value), true);

@@ -182,6 +182,12 @@ namespace RtgsWeb.Tests
 
             SetStatus(item.EdrOutId, OutItemStatus.REMAKE);
             web.Get("/Outward/EditItem170.aspx?id=" + item.EdrOutId);
+            SetStatus(item.EdrOutId, OutItemStatus.CREATED); // sent to the checker again meanwhile
+            web.Post("btnDeleteItem");
+            Assert.Contains("Item status should be 'Remake'", Message(web));
+            Assert.Equal(((int)OutItemStatus.CREATED, before - 160000m), (Item(item.EdrOutId).Status, Balance(Funded)));
+
+            SetStatus(item.EdrOutId, OutItemStatus.REMAKE);
             web.Post("btnDeleteItem");
             Assert.True(web.Has("Item Deletion Successful"), Message(web));
             Assert.Equal((int)OutItemStatus.COMPLETED_DELETED, Item(item.EdrOutId).Status);
@@ -290,6 +296,11 @@ namespace RtgsWeb.Tests
             web.Upload("btValidateXlsFile", "FileUploadExcel", TestData.Unique("v") + ".xls", Batch(Funded, nbr, (receiver, "10")));
             Assert.True(web.Has("Validation Success."), Message(web));
             web.Upload("btParseXlsFile", "FileUploadExcel", TestData.Unique("c") + ".xls", Batch(Funded, nbr, (receiver, "10")));
+            web.Post("BtInsertItems", ("tbsettDate", ""));
+            Assert.Contains("Settlement Date Error.", Message(web));
+            web.Post("BtInsertItems", ("tbsettDate", DateTime.Now.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)), ("ddlCurrency", "BTN"));
+            Assert.StartsWith("No Gl Account found", Message(web));
+            Assert.Null(ItemTo(receiver));
             web.Post("BtnCancelItems");
 
             Assert.True(web.Has("Batch Deletion Seccessful."), Message(web));
@@ -589,6 +600,10 @@ namespace RtgsWeb.Tests
 
             Assert.Contains("Inward Return Reverse Tx with T24 Transaction:FT", Message(web));
             Assert.StartsWith("FT", Item(id).CbsTxIdParking);
+            Assert.Equal((int)OutItemStatus.Reversed, Item(id).Status);
+            Assert.Equal(before + 2500m, Balance(Funded));
+
+            web.PostBack(Row(web, id) + "$LinkButtonReverse", ""); // the row is still on the page
             Assert.Equal(before + 2500m, Balance(Funded));
         }
 
