@@ -22,7 +22,7 @@ namespace RtgsWeb.Builder
         /// <summary>
         /// This single Random is shared by all requests and seeded from the millisecond part of the
         /// clock when the type is first used. System.Random is not thread-safe under concurrent
-        /// calls.
+        /// calls, so each draw goes through Draw, which holds its lock.
         /// </summary>
         static Random rand;
         static readonly string[] Senders;
@@ -38,6 +38,11 @@ namespace RtgsWeb.Builder
             Senders = new string[] { "Rowan Ellis", "Jordan Blake", "Casey Lindqvist", "Morgan Avery", "Taylor Quinn" };
             Recvers = new string[] { "Riley Hart", "Drew Palmer", "Skyler Moss", "Emery Lane" };
             OurBranch = new string[] { "0020" };
+        }
+
+        static int Draw(int minValue, int maxValue)
+        {
+            lock (rand) return rand.Next(minValue, maxValue);
         }
 
         /// <summary>
@@ -468,7 +473,7 @@ namespace RtgsWeb.Builder
                         },
                         LclInstrm = new LocalInstrument2Choice()
                         {
-                            Item = ((Core.Utilities.BizSvcEnum)BizSvcEnum.GENERAL).ToString(),
+                            Item = ((Core.Utilities.LocalInstrumentEnum)ele.LocalInstrument).ToString(),
                             ItemElementName = ItemChoiceType6.Prtry
                         },
                         CtgyPurp = new CategoryPurpose1Choice()
@@ -711,7 +716,7 @@ namespace RtgsWeb.Builder
                 },
                 Cdtr = new PartyIdentification43()
                 {
-                    Nm = Recvers[rand.Next(Recvers.Count())]
+                    Nm = Recvers[Draw(0, Recvers.Count())]
                 },
                 CdtrAcct = new CashAccount24()
                 {
@@ -719,7 +724,7 @@ namespace RtgsWeb.Builder
                     {
                         Item = new GenericAccountIdentification1()
                         {
-                            Id = OurBranch[0] + "000" + rand.Next(100000, 999999).ToString()
+                            Id = OurBranch[0] + "000" + Draw(100000, 999999).ToString()
                         }
                     }
                 },
@@ -737,7 +742,7 @@ namespace RtgsWeb.Builder
                 },
                 Dbtr = new PartyIdentification43()
                 {
-                    Nm = Senders[rand.Next(Senders.Count())]
+                    Nm = Senders[Draw(0, Senders.Count())]
                 },
                 DbtrAcct = new CashAccount24()
                 {
@@ -779,11 +784,11 @@ namespace RtgsWeb.Builder
             };
             document.FIToFICstmrCdtTrf.CdtTrfTxInf[0] = mandate;
             document.FIToFICstmrCdtTrf.GrpHdr = grp;
-            // Unlike the outgoing paths, builder errors are not checked here, so the message is
-            // returned whatever IsError holds.
             var builder = new FullMessageBuilder(document, appHeader, false);
 
             var message = builder.BuildFullMessage(Settings.SignMessage ? application.GetOwnCertificate() : null);
+            if (builder.IsError)
+                throw new Exception(builder.Message);
             return message;
         }
 

@@ -313,19 +313,20 @@ namespace RtgsWeb.Builder
 
             cdt.InstdAgt = new BranchAndFinancialInstitutionIdentification5()
             {
-                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode }
+                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = edr.Bank.SwiftCode }
             };
 
             cdt.InstgAgt = new BranchAndFinancialInstitutionIdentification5()
             {
-                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = edr.Bank.SwiftCode }
+                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode }
             };
 
-            // Had to swap the because the other bank is the original *debtor* in this message not creditor
+            // The parties are the reverse of the received transfer: this bank, which was credited,
+            // is the debtor, and the other bank, the original debtor, is the creditor.
             cdt.Dbtr = new BranchAndFinancialInstitutionIdentification5()
             {
-                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = edr.Bank.SwiftCode },
-                BrnchId = new BranchData2 { Id = edr.OtherRtNo }
+                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode },
+                BrnchId = new BranchData2 { Id = edr.Branch.RoutingNumber }
             };
 
             cdt.DbtrAcct = new CashAccount24()
@@ -333,13 +334,12 @@ namespace RtgsWeb.Builder
                 Id = new AccountIdentification4Choice { Item = new GenericAccountIdentification1 { Id = edr.ReceiverAccount } }
             };
 
-            // The creditor branch is taken from the branch on the received record and not from a
-            // routing number field on it.
-            var creditorRoutingNAcc = edr.Branch.RoutingNumber;
+            // The creditor branch is the other bank's routing number on the received record.
+            var creditorRoutingNAcc = edr.OtherRtNo;
 
             cdt.Cdtr = new BranchAndFinancialInstitutionIdentification5()
             {
-                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode },
+                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = edr.Bank.SwiftCode },
                 BrnchId = new BranchData2 { Id = creditorRoutingNAcc }
             };
             cdt.CdtrAcct = new CashAccount24()
@@ -359,7 +359,7 @@ namespace RtgsWeb.Builder
             // the colon makes Substring throw.
             cdt.InstrForNxtAgt = new[] {
             new InstructionForNextAgent1() { InstrInf = "/RETN/" },
-            new InstructionForNextAgent1() { InstrInf = "/" + edrRet.ReturnCode + "/" + edrRet.ReturnMessage.Substring(edrRet.ReturnMessage.IndexOf(':')+2) },
+            new InstructionForNextAgent1() { InstrInf = "/" + edrRet.ReturnCode + "/" + edrRet.ReturnMessage.Substring(edrRet.ReturnMessage.IndexOf(':') < 0 ? 0 : edrRet.ReturnMessage.IndexOf(':')+2) },
             new InstructionForNextAgent1() { InstrInf = "/MREF/" + rtPrim.TransactionId },
             new InstructionForNextAgent1() { InstrInf = "/TREF/" + edr.TransactionId }
             };

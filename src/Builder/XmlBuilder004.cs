@@ -32,7 +32,8 @@ namespace RtgsWeb.Builder
    {
       /// <summary>
       /// The generator is seeded once, from the millisecond part of the clock. That seed only
-      /// ranges from 0 to 999. It is shared by every call in the process.
+      /// ranges from 0 to 999. It is shared by every call in the process, so it is drawn under its
+      /// own lock (System.Random is not thread-safe).
       /// </summary>
       private static readonly Random Rand = new Random(DateTime.Now.Millisecond);
       /// <summary>
@@ -115,7 +116,7 @@ namespace RtgsWeb.Builder
                      Item = $"/{edrReturn.ReturnCode}/",
                      ItemElementName = ItemChoiceType7.Cd
                   },
-                  AddtlInf = new [] { edrReturn.ReturnMessage.Substring(edrReturn.ReturnMessage.IndexOf(':') + 2) }
+                  AddtlInf = new [] { edrReturn.ReturnMessage.Substring(edrReturn.ReturnMessage.IndexOf(':') < 0 ? 0 : edrReturn.ReturnMessage.IndexOf(':') + 2) }
                }
             }
          };
@@ -303,7 +304,9 @@ namespace RtgsWeb.Builder
          // The sequence number runs from 1000 to 99998, padded to 8 digits. 4321 becomes
          // "00004321". Two calls can draw the same number, which gives the same instructionId and
          // MsgId.
-         var sequenceNo = Rand.Next(1000, 99999).ToString().PadLeft(8, '0');
+         int draw;
+         lock (Rand) draw = Rand.Next(1000, 99999);
+         var sequenceNo = draw.ToString().PadLeft(8, '0');
          // Four characters of the other bank's SWIFT code, today's date, "10", then the 8-digit
          // sequence. "ABCD" + "20240115" + "10" + "00004321" gives a 22-character id. This id is
          // reused as BizMsgIdr and RtrId.
@@ -435,7 +438,7 @@ namespace RtgsWeb.Builder
                   }
                },
                /* INc-5.1 */
-               Cdtr = new PartyIdentification43 { Nm = parent.SenderAccount },
+               Cdtr = new PartyIdentification43 { Nm = parent.SenderName },
                /* INc-5.2 */
                CdtrAcct = new CashAccount24
                {

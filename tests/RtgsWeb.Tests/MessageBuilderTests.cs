@@ -159,8 +159,8 @@ namespace RtgsWeb.Tests
             Assert.Equal(new[] { "2", "300.25", "BDT" }, new[] { m[grp + "d:NbOfTxs"], m[grp + "d:TtlIntrBkSttlmAmt"], m[grp + "d:TtlIntrBkSttlmAmt/@Ccy"] });
             const string tx = "d:Document/d:FIToFICstmrCdtTrf/d:CdtTrfTxInf[2]/";
             Assert.Equal(2, m.Count("d:Document/d:FIToFICstmrCdtTrf/d:CdtTrfTxInf"));
-            Assert.Equal(new[] { second.TransactionId, "0030", "200", "0209999999", Own055, "055100000001", "020100000001" },
-                new[] { m[tx + "d:PmtId/d:TxId"], m[tx + "d:PmtTpInf/d:SvcLvl/d:Prtry"], m[tx + "d:IntrBkSttlmAmt"],
+            Assert.Equal(new[] { second.TransactionId, "0030", "RTGS_SSCT", "200", "0209999999", Own055, "055100000001", "020100000001" },
+                new[] { m[tx + "d:PmtId/d:TxId"], m[tx + "d:PmtTpInf/d:SvcLvl/d:Prtry"], m[tx + "d:PmtTpInf/d:LclInstrm/d:Prtry"], m[tx + "d:IntrBkSttlmAmt"],
                     m[tx + "d:CdtrAcct/d:Id/d:Othr/d:Id"], m[tx + "d:DbtrAgt/d:FinInstnId/d:BICFI"],
                     m[tx + "d:DbtrAgtAcct/d:Id/d:Othr/d:Id"], m[tx + "d:CdtrAgtAcct/d:Id/d:Othr/d:Id"] });
         }
@@ -249,7 +249,7 @@ namespace RtgsWeb.Tests
             const string tx = "d:Document/d:FICdtTrf/d:CdtTrfTxInf/";
             Assert.Equal(new[] { copy.TransactionId, "RTGS_RET", "5000.5", "BDT" },
                 new[] { m[tx + "d:PmtId/d:TxId"], m[tx + "d:PmtTpInf/d:LclInstrm/d:Prtry"], m[tx + "d:IntrBkSttlmAmt"], m[tx + "d:IntrBkSttlmAmt/@Ccy"] });
-            Assert.Equal(new[] { Alpha, Alpha, "020260008", "1705550001", Own170, Own170, "170260000", "0205550002" },
+            Assert.Equal(new[] { Own170, Own170, "170260000", "1705550001", Alpha, Alpha, "020260008", "0205550002" },
                 new[] { m[tx + "d:InstgAgt/d:FinInstnId/d:BICFI"], m[tx + "d:Dbtr/d:FinInstnId/d:BICFI"], m[tx + "d:Dbtr/d:BrnchId/d:Id"], m[tx + "d:DbtrAcct/d:Id/d:Othr/d:Id"],
                     m[tx + "d:InstdAgt/d:FinInstnId/d:BICFI"], m[tx + "d:Cdtr/d:FinInstnId/d:BICFI"], m[tx + "d:Cdtr/d:BrnchId/d:Id"], m[tx + "d:CdtrAcct/d:Id/d:Othr/d:Id"] });
             Assert.Equal(new[] { "/RETN/", "/AC01/IncorrectAccountNumber", "/MREF/" + ret.EdrIn.TransactionId, "/TREF/" + copy.TransactionId },
@@ -474,9 +474,10 @@ namespace RtgsWeb.Tests
                 SenderAccount = "1701234567", SenderName = "Rowan Ellis", ReceiverAccount = "0201234567", ReceiverName = "Riley Hart" };
             var m4 = new Msg(XmlBuilder004.GenerateXmlInRet(sent, app), "pacs.004.001.04");
             Assert.Equal(new[] { Bb, Own170, "pacs.004.001.04" }, new[] { m4["h:AppHdr/h:Fr/h:FIId/h:FinInstnId/h:BICFI"], m4["h:AppHdr/h:To/h:FIId/h:FinInstnId/h:BICFI"], m4["h:AppHdr/h:MsgDefIdr"] });
-            Assert.Equal(new[] { sent.TransactionId, sent.TransactionId, "640", "USD", Alpha },
+            Assert.Equal(new[] { sent.TransactionId, sent.TransactionId, "640", "USD", Alpha, "Rowan Ellis", "1701234567" },
                 new[] { m4["d:Document/d:PmtRtr/d:OrgnlGrpInf/d:OrgnlMsgId"], m4["d:Document/d:PmtRtr/d:TxInf/d:OrgnlTxId"], m4["d:Document/d:PmtRtr/d:TxInf/d:RtrdIntrBkSttlmAmt"],
-                    m4["d:Document/d:PmtRtr/d:TxInf/d:RtrdIntrBkSttlmAmt/@Ccy"], m4["d:Document/d:PmtRtr/d:TxInf/d:InstgAgt/d:FinInstnId/d:BICFI"] });
+                    m4["d:Document/d:PmtRtr/d:TxInf/d:RtrdIntrBkSttlmAmt/@Ccy"], m4["d:Document/d:PmtRtr/d:TxInf/d:InstgAgt/d:FinInstnId/d:BICFI"],
+                    m4["d:Document/d:PmtRtr/d:TxInf/d:Cdtr/d:Nm"], m4["d:Document/d:PmtRtr/d:TxInf/d:CdtrAcct/d:Id/d:Othr/d:Id"] });
         }
     }
 }
