@@ -103,14 +103,16 @@ namespace RtgsWeb.Outward
                 {
                     List<EdrOutExcelBatch> itemList = new List<EdrOutExcelBatch>();
                     FileUploadExcel.SaveAs(Path.Combine(pathExcel, FileUploadExcel.FileName));
-                    itemfilename += "File name: " + FileUploadExcel.PostedFile.FileName + ". ";
+                    itemfilename += "File name: " + Server.HtmlEncode(FileUploadExcel.PostedFile.FileName) + ". ";
                     if (FileUploadExcel.FileName.ToLower().EndsWith(".xls"))
                     {
                         string folderpath = Path.Combine(pathExcel, FileUploadExcel.FileName);
-                        var fs = new FileStream(folderpath, FileMode.Open, FileAccess.Read);
-                        IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(fs);
-                        var dt = excelReader.AsDataSet().Tables[0];
-                        fs.Close();
+                        System.Data.DataTable dt;
+                        using (var fs = new FileStream(folderpath, FileMode.Open, FileAccess.Read))
+                        {
+                            IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(fs);
+                            dt = excelReader.AsDataSet().Tables[0];
+                        }
                         for (int i = 1; i < dt.Rows.Count; i++)
                         {
                             row = i + 1;
@@ -124,7 +126,7 @@ namespace RtgsWeb.Outward
                             item.ReceivingBankRt = dr[col++].ToString().PadLeft(9, '0');
                             if (!DALUtilities.VerifyCheckDigit(item.ReceivingBankRt))
                             {
-                                throw new Exception(string.Format("Check Digit Mismatch for <i>Routing no</i>:<b>{0}</b>",item.ReceivingBankRt));
+                                throw new Exception(string.Format("Check Digit Mismatch for <i>Routing no</i>:<b>{0}</b>",Server.HtmlEncode(item.ReceivingBankRt)));
                             }
                             var br = batchRepo.GetRecvBranchName(item.ReceivingBankRt);
                             if(br== null)
@@ -191,7 +193,7 @@ namespace RtgsWeb.Outward
                 var lim = UserLimitValue(item.Currency);
                 var userLimit = lim.MakerLimit;
                 if (item.Amount > userLimit)
-                    throw new Exception("Make Limit Exceeded! Limit: " + userLimit + " " + item.Currency);
+                    throw new Exception("Make Limit Exceeded! Limit: " + userLimit + " " + Server.HtmlEncode(item.Currency));
                 if (string.IsNullOrWhiteSpace(item.Currency))
                     throw new Exception("Invalid Currency");
                 if (string.IsNullOrWhiteSpace(item.SenderAcc))

@@ -189,7 +189,7 @@ namespace RtgsWeb.Outward
             else if (itemType == ItemType.Return)
             {
                 var data = outRepo.GetEdrReturnView(DateTime.Now, DateTime.MaxValue, branchId);
-                LabelItems.Text = status.ToString();
+                LabelItems.Text = "Reverse Received";
                 for (var i = 1; i <= 3; i++)
                 {
                     gridviewItems.Columns[gridviewItems.Columns.Count - i].Visible = true;
@@ -200,7 +200,7 @@ namespace RtgsWeb.Outward
 
         private void LoadItems(OutItemStatus status, ItemType itemType, long branchId)
         {
-            GetItems(status, itemType, branchId);
+            GetItems(status, itemType, branchId, true);
         }
 
         protected void LinkButtonClicked(object sender, EventArgs e)

@@ -221,7 +221,7 @@ namespace RtgsWeb.Outward
             else if (itemType == ItemType.Return)
             {
                 var items = this.outRepo.GetEdrReturnView(DateTime.Now, DateTime.MaxValue, branchId);
-                this.LabelItems.Text = status.ToString();
+                this.LabelItems.Text = "Reverse Received";
 
                 // A reversal list shows all three trailing columns. With fewer than three columns
                 // in the grid, Columns.Count - ctr goes negative and the indexer throws.
@@ -236,7 +236,7 @@ namespace RtgsWeb.Outward
 
         private void LoadItems(OutItemStatus status, ItemType itemType, long branchId)
         {
-            GetItems(status, itemType, branchId);
+            GetItems(status, itemType, branchId, true);
         }
 
         protected void LinkButtonClicked(object sender, EventArgs e)
@@ -263,8 +263,8 @@ namespace RtgsWeb.Outward
                 else if (link.ID == this.linkReadySend.ID) { status = OutItemStatus.ReadySend; }
 
                 // The reversal link matches none of the status checks, so status stays at 0. A
-                // reversal list then takes the Return branch, and its heading comes from the 0
-                // value, not from a chosen status.
+                // reversal list then takes the Return branch, which ignores the status and has its
+                // own heading.
                 var itemType = link.ID == this.linkReturn.ID ? ItemType.Return : ItemType.Item;
 
                 LoadItems(status, itemType, IsAdmin() ? 0 : BranchId);

@@ -99,7 +99,7 @@ namespace RtgsWeb.Outward
                 {
                     List<EdrOutExcel> edrOutList = new List<EdrOutExcel>();
                     FileUploadExcel.SaveAs(Path.Combine(pathExcel, FileUploadExcel.FileName));
-                    ret += "File name: " + FileUploadExcel.PostedFile.FileName +
+                    ret += "File name: " + Server.HtmlEncode(FileUploadExcel.PostedFile.FileName) +
                         ". ";
                     if (FileUploadExcel.FileName.ToLower().EndsWith(".xls"))
                     {
@@ -156,7 +156,7 @@ namespace RtgsWeb.Outward
                             {
                                 throw new Exception(string.Format(
                                     "Check Digit Mismatch for <i>Routing no</i>:<b>{0}</b>",
-                                    edrOutItem.ReceivingBankRt));
+                                    Server.HtmlEncode(edrOutItem.ReceivingBankRt)));
                             }
                             var branch = batchRepo.GetRecvBranchName(edrOutItem.ReceivingBankRt);
                             if (branch is null)

@@ -21,7 +21,7 @@ namespace RtgsWeb.Outward
 
         #region SAMPLE DATA
 
-        private static readonly Random rand;
+        private readonly Random rand = new Random(Guid.NewGuid().GetHashCode());
         private static readonly string[] OtherBanks;
         private static readonly string[] OtherBanksRt;
         private static readonly string[] Senders;
@@ -31,8 +31,6 @@ namespace RtgsWeb.Outward
 
         static Sample()
         {
-            rand = new Random(DateTime.Now.Millisecond);
-
             OtherBanks = new[] { "025", "010", "015", "020", "035", "065" };
             OtherBanksRt = new[] { "025272684", "010157398", "015150132", "020262981", "035510581", "065261721" };
             Senders = new[] { "Alan Porter", "Brian Keller", "Carl Danton", "Derek Fulton", "Evan Morrow" };

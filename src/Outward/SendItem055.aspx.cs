@@ -61,11 +61,11 @@ namespace RtgsWeb.Outward
 		private void LoadBalance()
 		{
 			var accountsAll = _outRepo.DB.BankAccounts.ToList();
-			LabelBdt.Text = accountsAll.FirstOrDefault(a => a.Currency == Currency.BDT.ToString() && a.AcType == SettAccType.OT.ToString()).Balance.ToString("N") + " BDT";
-			LabelUsd.Text = accountsAll.FirstOrDefault(a => a.Currency == Currency.USD.ToString() && a.AcType == SettAccType.OT.ToString()).Balance.ToString("N") + " USD";
-			LabelEur.Text = accountsAll.FirstOrDefault(a => a.Currency == Currency.EUR.ToString() && a.AcType == SettAccType.OT.ToString()).Balance.ToString("N") + " EUR";
-			LabelJpy.Text = accountsAll.FirstOrDefault(a => a.Currency == Currency.JPY.ToString() && a.AcType == SettAccType.OT.ToString()).Balance.ToString("N") + " JPY";
-			LabelGbp.Text = accountsAll.FirstOrDefault(a => a.Currency == Currency.GBP.ToString() && a.AcType == SettAccType.OT.ToString()).Balance.ToString("N") + " GBP";
+			LabelBdt.Text = accountsAll.FirstOrDefault(a => a.Currency == Currency.BDT.ToString() && a.AcType == SettAccType.OT.ToString())?.Balance.ToString("N") + " BDT";
+			LabelUsd.Text = accountsAll.FirstOrDefault(a => a.Currency == Currency.USD.ToString() && a.AcType == SettAccType.OT.ToString())?.Balance.ToString("N") + " USD";
+			LabelEur.Text = accountsAll.FirstOrDefault(a => a.Currency == Currency.EUR.ToString() && a.AcType == SettAccType.OT.ToString())?.Balance.ToString("N") + " EUR";
+			LabelJpy.Text = accountsAll.FirstOrDefault(a => a.Currency == Currency.JPY.ToString() && a.AcType == SettAccType.OT.ToString())?.Balance.ToString("N") + " JPY";
+			LabelGbp.Text = accountsAll.FirstOrDefault(a => a.Currency == Currency.GBP.ToString() && a.AcType == SettAccType.OT.ToString())?.Balance.ToString("N") + " GBP";
 		}
 
 		private void PageStart()
@@ -200,7 +200,7 @@ namespace RtgsWeb.Outward
 			var id = Convert.ToInt64(hdEdrOutId.Value);
 			string message;
 			SendOutItem(id, ddPriority.SelectedValue, out message);
-			ShowMessage(true, string.Format("ID:{0} " + message, id));
+			ShowMessage(true, string.Format("ID:{0} {1}", id, message));
 			LoadSummary();
 			LoadItems((OutItemPriority)Convert.ToInt32(hfSelectedPriority.Value), true);
 		}
@@ -255,6 +255,8 @@ namespace RtgsWeb.Outward
 			catch (Exception ex)
 			{
 				message = ex.FullMessage();
+				//Not sent: back to 'ReadyToSend', so it can be sent again
+				_outRepo.UpdateEdrOutStatusById(edroutid, OutItemStatus.ReadyToSend);
 				return false;
 			}
 		}
@@ -263,6 +265,9 @@ namespace RtgsWeb.Outward
 		{
 			var items = _outRepo.GetEdrBatchOutByIds(edroutids);
 			items = items.Where(a => a.Status == (int) OutItemStatus.ReadyToSend).ToList();
+			//Only the items still 'ReadyToSend' go, each with its own priority
+			priorityList = items.Select(a => priorityList[edroutids.IndexOf(a.EdrOutId)]).ToList();
+			edroutids = items.Select(a => a.EdrOutId).ToList();
 			if (items.Any(a => a.Amount > UserLimitValue(a.Currency).SendLimit))
 			{
 				message = "Amount Exceeds Send Limit";
@@ -293,6 +298,8 @@ namespace RtgsWeb.Outward
 			catch (Exception ex)
 			{
 				message = ex.FullMessage();
+				//Not sent: back to 'ReadyToSend', so they can be sent again
+				_outRepo.UpdateEdrOutStatusOfList(edroutids, OutItemStatus.ReadyToSend);
 				return false;
 			}
 		}

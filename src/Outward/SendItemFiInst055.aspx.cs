@@ -61,31 +61,31 @@ namespace RtgsWeb.Outward
         if (a.Currency == Core.Utilities.Currency.BDT.ToString())
           return a.AcType == SettAccType.SettDebtorAc.ToString();
         return false;
-      })).Balance.ToString("N") + " BDT";
+      }))?.Balance.ToString("N") + " BDT";
       this.LabelUsd.Text = list.FirstOrDefault<BankAccount>((Func<BankAccount, bool>) (a =>
       {
         if (a.Currency == Core.Utilities.Currency.USD.ToString())
           return a.AcType == SettAccType.SettDebtorAc.ToString();
         return false;
-      })).Balance.ToString("N") + " USD";
+      }))?.Balance.ToString("N") + " USD";
       this.LabelEur.Text = list.FirstOrDefault<BankAccount>((Func<BankAccount, bool>) (a =>
       {
         if (a.Currency == Core.Utilities.Currency.EUR.ToString())
           return a.AcType == SettAccType.SettDebtorAc.ToString();
         return false;
-      })).Balance.ToString("N") + " EUR";
+      }))?.Balance.ToString("N") + " EUR";
       this.LabelJpy.Text = list.FirstOrDefault<BankAccount>((Func<BankAccount, bool>) (a =>
       {
         if (a.Currency == Core.Utilities.Currency.JPY.ToString())
           return a.AcType == SettAccType.SettDebtorAc.ToString();
         return false;
-      })).Balance.ToString("N") + " JPY";
+      }))?.Balance.ToString("N") + " JPY";
       this.LabelGbp.Text = list.FirstOrDefault<BankAccount>((Func<BankAccount, bool>) (a =>
       {
         if (a.Currency == Core.Utilities.Currency.GBP.ToString())
           return a.AcType == SettAccType.SettDebtorAc.ToString();
         return false;
-      })).Balance.ToString("N") + " GBP";
+      }))?.Balance.ToString("N") + " GBP";
     }
 
     private void PageStart()
@@ -192,7 +192,7 @@ namespace RtgsWeb.Outward
       long edroutid = Convert.ToInt64(control1.Value);
       string message;
       this.SendOutItem(edroutid, control2.SelectedValue.ToString(), out message);
-      this.ShowMessage(true, string.Format("ID:{0} " + message, (object) edroutid));
+      this.ShowMessage(true, string.Format("ID:{0} {1}", (object) edroutid, (object) message));
       this.LoadSummary();
       this.LoadItems((OutItemPriority) Convert.ToInt32(this.hfSelectedPriority.Value), true);
     }

@@ -388,6 +388,71 @@ namespace RtgsWeb.Tests
             Assert.Equal((321.75m, (int)TransactionStatus.Batched, "0011"), (item.Amount, item.Status, item.ServiceLevel));
         }
 
+        /// <summary>A one-to-many sheet of one receiver.</summary>
+        private static byte[] OneToManyXls(string routingNo, string receiver)
+        {
+            return TestData.Xls(new object[] { "Sender Name", "Sender Account", "Currency", "Priority" },
+                new object[] { "SHAHIDUL ISLAM", Customer055, "BDT", "30" },
+                new object[] { "RT", "Amount", "Account", "Name", "Purpose" },
+                new object[] { routingNo, "10", "2001", receiver, "Salary" });
+        }
+
+        [Fact]
+        public void OneToManyUploadWithoutASettlementDateInsertsNothing()
+        {
+            var receiver = TestData.Unique("NODATE ");
+            var web = SignIn("maker055");
+            web.Get("/Outward/OneToMany.aspx");
+            web.Upload("btParseXlsFile", "FileUploadExcel", TestData.Unique("otm") + ".xls", OneToManyXls(AlphaMotijheel, receiver));
+
+            web.Post("BtInsertItems", ("tbsettDate", ""));
+
+            Assert.Equal("Settlement Date Error.", Error(web));
+            Assert.Null(LoadByReceiver(receiver));
+        }
+
+        [Fact]
+        public void FailedUploadDropsTheItemsOfTheUploadBefore()
+        {
+            var receiver = TestData.Unique("EARLIER ");
+            var web = SignIn("maker055");
+            web.Get("/Outward/OneToMany.aspx");
+            web.Upload("btParseXlsFile", "FileUploadExcel", TestData.Unique("otm") + ".xls", OneToManyXls(AlphaMotijheel, receiver));
+            web.Upload("btParseXlsFile", "FileUploadExcel", TestData.Unique("otm") + ".xls", OneToManyXls("020261011", "OTHER"));
+
+            web.Post("BtInsertItems");
+
+            Assert.Equal("No Items", Error(web));
+            Assert.Null(LoadByReceiver(receiver));
+        }
+
+        [Fact]
+        public void UploadErrorShowsTheFileNameAsText()
+        {
+            var web = SignIn("maker055");
+            web.Get("/Outward/OneToMany.aspx");
+
+            web.Upload("btParseXlsFile", "FileUploadExcel", "Salaries <draft>.xls", OneToManyXls("020261011", "DRAFT"));
+
+            Assert.StartsWith("File name: Salaries &lt;draft&gt;.xls. ", Error(web));
+        }
+
+        [Fact]
+        public void BatchUploadWithoutASettlementDateInsertsNothing()
+        {
+            var receiver = TestData.Unique("NODATE ");
+            var xls = TestData.Xls(new object[] { "SenderAcc", "SenderName", "RT", "Amount", "Currency", "ReceiverAcc", "ReceiverName", "Priority", "Purpose" },
+                new object[] { Customer055, "SHAHIDUL ISLAM", "020261010", "10", "BDT", "3001", receiver, "11", "Rent" });
+            var web = SignIn("maker055");
+            web.Get("/Outward/EditItemBatch.aspx");
+            web.Upload("btParseXlsFile", "FileUploadExcel", TestData.Unique("batch") + ".xls", xls);
+
+            web.Post("BtInsertItems", ("tbsettDate", ""));
+
+            Assert.Equal("Settlement Date Error.", Error(web));
+            Assert.Null(LoadByReceiver(receiver));
+        }
+
         [Fact]
         public void SentCustomerItemIsWrittenAsSignedPacs008AtTheChosenPriority()
         {
@@ -427,6 +492,41 @@ namespace RtgsWeb.Tests
         }
 
         [Fact]
+        public void TickedItemTakenOffTheQueueMeanwhileIsNotSentAndTheOthersKeepTheirPriority()
+        {
+            var a = Item();
+            var b = Item();
+            var c = Item();
+            var web = SignIn("sender055");
+            web.Get("/Outward/SendItem055.aspx");
+            web.PostBack("ctl00$MainContent$linkNormal", null);
+            var (ra, rb, rc) = (Row(web, a.EdrOutId), Row(web, b.EdrOutId), Row(web, c.EdrOutId));
+            new OutwardTransRepo().UpdateEdrOutStatusById(b.EdrOutId, OutItemStatus.Remake); // sent back meanwhile
+
+            web.Post("btnSendMultiple", (ra + "$chkRow", "on"), (rb + "$chkRow", "on"), (rb + "$ddPriority", "0011"),
+                (rc + "$chkRow", "on"), (rc + "$ddPriority", "0098"));
+
+            Assert.Equal((int)OutItemStatus.Remake, Load(b.EdrOutId).Status);
+            var xml = File.ReadAllText(Directory.GetFiles(OutwardPath, "RTGS_Out_*.xml").Single(f => File.ReadAllText(f).Contains(c.TransactionId)));
+            Assert.Contains("<SvcLvl><Prtry>0098</Prtry></SvcLvl>", xml);
+        }
+
+        [Fact]
+        public void ItemWhoseMessageCannotBeBuiltStaysReadyToSend()
+        {
+            var item = Item(otherBranch: "010260005"); // bank 010 has no settlement account in the seed
+            var web = SignIn("sender055");
+            web.Get("/Outward/SendItem055.aspx");
+            web.PostBack("ctl00$MainContent$linkNormal", null);
+
+            web.PostBack(Row(web, item.EdrOutId) + "$LinkButtonSend", null);
+
+            Assert.Contains("Settlement Acc of Recv Bank Not Found", Error(web));
+            Assert.Equal((int)OutItemStatus.ReadyToSend, Load(item.EdrOutId).Status);
+            new OutwardTransRepo().UpdateEdrOutStatusById(item.EdrOutId, OutItemStatus.Deleted);
+        }
+
+        [Fact]
         public void QueuedItemIsReturnedForRemakeOrDeleted()
         {
             var remade = Item();
@@ -458,6 +558,29 @@ namespace RtgsWeb.Tests
             Assert.Contains("<Signature", xml);
         }
 
+        [Fact]
+        public void BankSendPageOpensWithoutASettlementAccountInOneCurrency()
+        {
+            var web = SignIn("sender055");
+            using (var db = new EFT_NewEntities())
+            {
+                var jpy = db.BankAccounts.Where(a => a.Currency == "JPY" && a.AcType == SettAccType.SettDebtorAc.ToString()).ToList();
+                jpy.ForEach(a => a.AcType = "none");
+                db.SaveChanges();
+                try
+                {
+                    web.Get("/Outward/SendItemFiInst055.aspx");
+                }
+                finally
+                {
+                    jpy.ForEach(a => a.AcType = SettAccType.SettDebtorAc.ToString());
+                    db.SaveChanges();
+                }
+            }
+
+            Assert.Matches("LabelBdt\"[^>]*>[\\d,.]+ BDT<", web.Html);
+        }
+
         [Theory]
         [InlineData("btnGetStatus", "RTGS_Get_Tx_Req_", "Get Tx Request Generated")]
         [InlineData("btnCancelAll", "RTGS_Cancel_Tx_Req_", "")]
@@ -484,6 +607,16 @@ namespace RtgsWeb.Tests
 
             Assert.True(web.Has(item.TransactionId));
             Assert.Matches("linkForChecker\"[^>]*>[^<]*\\(\\d+\\)", web.Html);
+        }
+
+        [Fact]
+        public void BranchStatusLinksToTheBanksSendPageOnTheFirstVisit()
+        {
+            var web = SignIn("branch055");
+
+            web.Get("/Outward/ItemStatusBranch.aspx");
+
+            Assert.Matches("linkSendOutward\"[^>]*href=\"/Outward/SendItem055.aspx\"", web.Html);
         }
 
         [Theory]
