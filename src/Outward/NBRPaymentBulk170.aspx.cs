@@ -122,7 +122,7 @@ namespace RtgsWeb.Outward
                 try
                 {
                     List<EdrOutExcel> lstEdrExcel = new List<EdrOutExcel>();
-                    reason = reason + "File name: " + FileUploadExcel.PostedFile.FileName + ". ";
+                    reason = reason + "File name: " + Server.HtmlEncode(FileUploadExcel.PostedFile.FileName) + ". ";
                     if (FileUploadExcel.FileName.ToLower().EndsWith(".xls"))
                     {
                         string fileName = Path.Combine(pathExcel, Path.GetFileName(FileUploadExcel.FileName));
@@ -200,7 +200,7 @@ namespace RtgsWeb.Outward
                                 col = 1;
                                 edrOutExcel.ReceivingBankRt = dr[0].ToString().PadLeft(9, '0');
                                 if (!edrOutExcel.ReceivingBankRt.VerifyCheckDigit())
-                                    throw new Exception(String.Format("Check Digit Mismatch for <i>Routing no</i>:<b>{0}</b>", edrOutExcel.ReceivingBankRt));
+                                    throw new Exception(String.Format("Check Digit Mismatch for <i>Routing no</i>:<b>{0}</b>", Server.HtmlEncode(edrOutExcel.ReceivingBankRt)));
 
                                 OtherBranch recvBranch = batchRepo.GetRecvBranchName(edrOutExcel.ReceivingBankRt);
                                 if (recvBranch == null)

@@ -179,7 +179,7 @@ namespace RtgsWeb.Outward
                     List<EdrOutExcel> items = new List<EdrOutExcel>();
                     FileUploadExcel.SaveAs(Path.Combine(pathExcel, FileUploadExcel.FileName));
 
-                    excelMsg += "File name: " + FileUploadExcel.PostedFile.FileName + ". ";
+                    excelMsg += "File name: " + Server.HtmlEncode(FileUploadExcel.PostedFile.FileName) + ". ";
 
                     if (FileUploadExcel.FileName.ToLower().EndsWith(".xls"))
                     {
@@ -266,7 +266,7 @@ namespace RtgsWeb.Outward
                                 colIndex = 1;
                                 item.ReceivingBankRt = dataRow[0].ToString().PadLeft(9, '0');
                                 if(!DALUtilities.VerifyCheckDigit(item.ReceivingBankRt))
-                                    throw new Exception(string.Format("Check Digit Mismatch for <i>Routing no</i>:<b>{0}</b>",item.ReceivingBankRt));
+                                    throw new Exception(string.Format("Check Digit Mismatch for <i>Routing no</i>:<b>{0}</b>",Server.HtmlEncode(item.ReceivingBankRt)));
 
                                 //Get Additional Details
                                 OtherBranch recvBranch = batchRepo.GetRecvBranchName(item.ReceivingBankRt);
