@@ -171,23 +171,23 @@ namespace RtgsWeb
             // Several balance records may exist for one account and day. Only the most recently
             // created one is used.
             var bdtBalance = messageRepository.DB.BankAccountBalance052
-                .Where(a => a.AccId == bdtAcc.Id && a.DateBalance == today)
+                .Where(a => a.AccId == (bdtAcc == null ? 0 : bdtAcc.Id) && a.DateBalance == today)
                 .OrderByDescending(a => a.CreationTime).FirstOrDefault();
 
             var usdBalance = messageRepository.DB.BankAccountBalance052
-                .Where(a => a.AccId == usdAcc.Id && a.DateBalance == today)
+                .Where(a => a.AccId == (usdAcc == null ? 0 : usdAcc.Id) && a.DateBalance == today)
                 .OrderByDescending(a => a.CreationTime).FirstOrDefault();
 
             var eurBalance = messageRepository.DB.BankAccountBalance052
-                .Where(a => a.AccId == eurAcc.Id && a.DateBalance == today)
+                .Where(a => a.AccId == (eurAcc == null ? 0 : eurAcc.Id) && a.DateBalance == today)
                 .OrderByDescending(a => a.CreationTime).FirstOrDefault();
 
             var jpyBalance = messageRepository.DB.BankAccountBalance052
-                .Where(a => a.AccId == jpyAcc.Id && a.DateBalance == today)
+                .Where(a => a.AccId == (jpyAcc == null ? 0 : jpyAcc.Id) && a.DateBalance == today)
                 .OrderByDescending(a => a.CreationTime).FirstOrDefault();
 
             var gbpBalance = messageRepository.DB.BankAccountBalance052
-                .Where(a => a.AccId == gbpAcc.Id && a.DateBalance == today)
+                .Where(a => a.AccId == (gbpAcc == null ? 0 : gbpAcc.Id) && a.DateBalance == today)
                 .OrderByDescending(a => a.CreationTime).FirstOrDefault();
 
             var balances = new System.Collections.Generic.List<Core.DAL.Entities.BalanceRow>();

@@ -120,9 +120,12 @@ namespace RtgsWeb.Api
                }).ToList());
 
 
+            var banks = (Dictionary<string, BankDetail>)Application["bank_details"];
             foreach (var tx in txs)
             {
-                tx.BankName = ((Dictionary<string, BankDetail>)Application["bank_details"])[tx.BankCode].ShortName;
+                BankDetail bank;
+                if (tx.BankCode != null && banks.TryGetValue(tx.BankCode, out bank))
+                    tx.BankName = bank.ShortName;
             }
 
             return txs;

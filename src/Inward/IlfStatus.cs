@@ -45,6 +45,8 @@ namespace RtgsWeb.Inward
             {
                 ShowMessage(false, "");
                 PageStart(IsAdmin() ? 0 : BranchId);
+                // The send link targets the page whose name carries this bank's own code.
+                linkSendOutward.NavigateUrl = string.Format("/Outward/SendItem{0}.aspx", Settings.GetOwnBankCode());
 
                 var type = Request.QueryString["type"];
                 if (string.IsNullOrWhiteSpace(type)) return;
@@ -72,8 +74,6 @@ namespace RtgsWeb.Inward
                     else
                         ShowMessage(true, "Invalid Type");
                 }
-                // The send link targets the page whose name carries this bank's own code.
-                linkSendOutward.NavigateUrl = string.Format("/Outward/SendItem{0}.aspx", Settings.GetOwnBankCode());
             }
         }
         private void PageStart(long branchId)

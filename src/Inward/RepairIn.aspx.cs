@@ -133,6 +133,8 @@ namespace RtgsWeb.Inward
                             log = string.Format("ID:{0}, Field:{1}, New Value: {2} ", LabelItemId.Text,
                                 "SettlementDate", date);
                         }
+                        else
+                            throw new Exception("Invalid Date");
                         break;
                     case "ButtonOperBranch":
                         inTxRepo.ChangeEdrInFields(LabelItemId.Text, "OwnBranch", Convert.ToInt64(ddlOperBranch.SelectedValue), UserName);

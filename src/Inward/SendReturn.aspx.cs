@@ -31,11 +31,11 @@ namespace RtgsWeb.Inward
         #endregion
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (this.IsPostBack) return;
-            ShowMessage(false, "");
-
             if (!IsAdmin())
                 CheckOperationPermission();
+
+            if (this.IsPostBack) return;
+            ShowMessage(false, "");
 
             LoadItems();
         }

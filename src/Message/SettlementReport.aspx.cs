@@ -41,6 +41,8 @@ namespace RtgsWeb.Message
             var balances = messRepo.GetBankAccBalance(date);
             if (balances.Count() < 1)
                 ShowMessage(PanelError, labelError, true, "No Settlement Report for " + date.ToString("dd-MM-yyyy"));
+            else
+                ShowMessage(PanelError, labelError, false, "");
 
             gvBalance.DataSource = balances;
             gvBalance.DataBind();

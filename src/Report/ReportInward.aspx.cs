@@ -220,16 +220,15 @@ namespace RtgsWeb.Report
             string dateParam = "";
 
             getDateTime(ref fromDate, ref toDate, ref dateParam);
-            // Only a failed from-date stops the report here; a failed to-date is left as MinValue
-            // and the query runs with that range.
-            if (fromDate == DateTime.MinValue)
+            // A failed from-date or to-date (either left as MinValue) stops the report here.
+            if (fromDate == DateTime.MinValue || toDate == DateTime.MinValue)
             {
                 ShowMessage("Date Error");
                 return;
             }
             // The date parameter is added before the branch-specific ones, and every layout here
-            // expects "date", "ReportName" and "ownbankname"; if a branch's query throws, only
-            // "date" is set and SetParameters below fails quietly.
+            // expects "date", "ReportName" and "ownbankname"; if a branch's query throws, its
+            // error is shown and no report is made.
             rptParams.Add(new ReportParameter("date", dateParam));
 
             if (reportId == (int)ReportList.Inward_Items_Customer)
@@ -250,7 +249,11 @@ namespace RtgsWeb.Report
                     rptParams.Add(new ReportParameter("ownbankname", ownBankName));
                     reportDataSource.Value = zz;
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ShowMessage(ex.Message);
+                    return;
+                }
 
                 ReportViewer1.LocalReport.ReportPath = path + "InwardItemsCustomerBranch.rdlc";
             }
@@ -268,7 +271,11 @@ namespace RtgsWeb.Report
                     rptParams.Add(new ReportParameter("ownbankname", ownBankName));
                     reportDataSource.Value = zz;
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ShowMessage(ex.Message);
+                    return;
+                }
 
                 ReportViewer1.LocalReport.ReportPath = path + "InwardItemsFinInstBranch.rdlc";
             }
@@ -287,7 +294,11 @@ namespace RtgsWeb.Report
                     rptParams.Add(new ReportParameter("ownbankname", ownBankName));
                     reportDataSource.Value = yy;
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ShowMessage(ex.Message);
+                    return;
+                }
 
                 ReportViewer1.LocalReport.ReportPath = path + "OutwardReverseCustomerBranch.rdlc";
             }
@@ -304,7 +315,11 @@ namespace RtgsWeb.Report
                     rptParams.Add(new ReportParameter("ownbankname", ownBankName));
                     reportDataSource.Value = yy;
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ShowMessage(ex.Message);
+                    return;
+                }
 
                 ReportViewer1.LocalReport.ReportPath = path + "OutwardReverseCustomerBranch.rdlc";
             }
@@ -320,8 +335,9 @@ namespace RtgsWeb.Report
                 ReportViewer1.LocalReport.Refresh();
                 ReportViewer1.Visible = true;
             }
-            catch
+            catch (Exception ex)
             {
+                ShowMessage(ex.Message);
             }
         }
 

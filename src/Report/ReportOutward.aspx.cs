@@ -148,8 +148,7 @@ namespace RtgsWeb.Report
                 }
                 catch
                 {
-                    // A bad To date sets MinValue, which generateReport does not check; only
-                    // fromDateTime is tested there.
+                    // A bad To date sets MinValue, which generateReport reports as a date error.
                     toDateTime = DateTime.MinValue;
                 }
             }
@@ -218,8 +217,8 @@ namespace RtgsWeb.Report
             DateTime reportGenTimeLocal = DateTime.Now;
             string dateParam = "";
             getDateTime(ref fromDateTime, ref toDateTime, ref dateParam);
-            // Only the start date is validated; an unparsable end date still gets through.
-            if (fromDateTime == DateTime.MinValue)
+            // An unparsable start or end date (either left as MinValue) stops the report here.
+            if (fromDateTime == DateTime.MinValue || toDateTime == DateTime.MinValue)
             {
                 ShowMessage("Date Error");
                 return;
@@ -248,7 +247,11 @@ namespace RtgsWeb.Report
 
                     reportDataSource.Value = itemList;
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ShowMessage(ex.Message);
+                    return;
+                }
                 ReportViewer1.LocalReport.ReportPath = string.Format(rdlcPath + "OutwardItemsCustomerBranch.rdlc");
             }
             else if (reportIndex == (int)ReportList.Outward_Items_Bank)
@@ -268,7 +271,11 @@ namespace RtgsWeb.Report
 
                     reportDataSource.Value = itemList;
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ShowMessage(ex.Message);
+                    return;
+                }
                 ReportViewer1.LocalReport.ReportPath = string.Format(rdlcPath + "OutwardItemsFinInstBranch.rdlc");
             }
 
@@ -280,14 +287,16 @@ namespace RtgsWeb.Report
                 // named in the rdlc.
                 ReportViewer1.LocalReport.DataSources.Clear();
                 ReportViewer1.LocalReport.DataSources.Add(reportDataSource);
-                // Parameter names must match those declared in the rdlc, or SetParameters throws
-                // and the viewer stays hidden.
+                // Parameter names must match those declared in the rdlc, or SetParameters throws,
+                // the viewer stays hidden and the error is shown.
                 ReportViewer1.LocalReport.SetParameters(reportParameters.ToArray());
                 ReportViewer1.LocalReport.Refresh();
                 ReportViewer1.Visible = true;
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                ShowMessage(ex.Message);
+            }
         }
         private void ShowMessage(string message)
         {

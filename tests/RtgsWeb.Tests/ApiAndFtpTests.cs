@@ -157,6 +157,32 @@ namespace RtgsWeb.Tests
                 txs.Select(t => $"{t["Type"]}:{(decimal)t["Amount"]:0.00}:{t["BankCode"]}:{t["BankName"]}:{t["RecvSendAcc"]}:{t["RecvSendName"]}"));
         }
 
+        [Fact]
+        public void TxByAccListsAnItemOfABankItDoesNotKnow()
+        {
+            var id = TestData.Unique("IB");
+            using (var db = new EFT_NewEntities())
+            {
+                db.EdrIns.Add(new EdrIn
+                {
+                    TransactionId = id, ItemType = 10, Status = 1, Amount = 80m, Currency = "BDT", ServiceLevel = "0011",
+                    CategoryPurpose = "001", CreationDate = DateTime.Now, SettlementDate = DateTime.Now, ReceiverAccount = "ACC" + id,
+                    ReceiverName = "Rahim Uddin", SenderAccount = "9001234567", SenderName = "New Bank Customer", OtherRtNo = "999260001",
+                    OtherBank = "999", OwnBranch = 1,
+                });
+                db.SaveChanges();
+            }
+            var today = DateTime.Now.ToString("yyyyMMdd");
+
+            var reply = Call("/Api/TxByAcc.aspx", new Dictionary<string, string>
+            {
+                ["Account"] = "ACC" + id, ["DateFrom"] = today, ["DateTo"] = today, ["ApiUserName"] = "ibapi", ["Password"] = "ibapi123",
+            });
+
+            Assert.Equal("OK", (string)reply["ErrorMessage"]);
+            Assert.Equal("999:9001234567", string.Join(",", reply["Transactions"].Select(t => $"{t["BankCode"]}:{t["RecvSendAcc"]}")));
+        }
+
         [Theory]
         [InlineData("ibapi123", "2026-01-01", "Invalid Format: DateFrom. Format: yyyymmdd")]
         [InlineData("wrong", "20260101", "Invalid UserName or Password")]

@@ -179,6 +179,28 @@ namespace RtgsWeb.Tests
             Assert.Contains("AC04", xml);
         }
 
+        [Fact]
+        public void SendReturnIsRefusedOnceTheReturnTimeHasPassed()
+        {
+            var item = ItemWithReturn(InItemStatus.ReturnApproved);
+            var settings = new SettingsRepository();
+            var kept = settings.GetSettingsValue(DALSettings.BranchOutRetTime);
+            var web = SignInTests.SignIn(TestData.UserLike("sender170"));
+            web.Get("/Inward/SendReturn.aspx");
+            try
+            {
+                settings.SetSettingsValue(DALSettings.BranchOutRetTime, "00:00");
+                web.PostBack(InRow(web, "hdEdrInId", item.EdrInId, "lbSend"), "");
+            }
+            finally
+            {
+                settings.SetSettingsValue(DALSettings.BranchOutRetTime, kept);
+            }
+
+            Assert.Contains("/UnAuthorized.aspx?type=BranchOutRetTime", web.Url);
+            Assert.Equal((int)InItemStatus.ReturnApproved, Stored(item.EdrInId).Status);
+        }
+
         [Theory]
         [InlineData("maker055", "/Inward/MakeItem055.aspx", 3)]
         [InlineData("maker170", "/Inward/MakeItem170.aspx", 1)]
@@ -217,6 +239,15 @@ namespace RtgsWeb.Tests
             Assert.Equal(before + 1, Count(web, link));
             web.PostBack(Link(web, link), "");
             Assert.True(web.Has(item.TransactionId));
+        }
+
+        [Fact]
+        public void IlfStatusLinksToTheOwnBanksSendPage()
+        {
+            var web = SignInTests.SignIn(TestData.UserLike("sender170"));
+            web.Get("/Inward/IlfStatus.aspx");
+
+            Assert.Contains("href=\"/Outward/SendItem170.aspx\"", Regex.Match(web.Html, "<a[^>]*linkSendOutward[^>]*>").Value);
         }
 
         [Fact]

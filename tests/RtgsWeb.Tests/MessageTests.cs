@@ -76,6 +76,29 @@ namespace RtgsWeb.Tests
         }
 
         [Fact]
+        public void DashboardShowsZeroBalancesForACurrencyWithNoSettlementAccount()
+        {
+            var web = SignInTests.SignIn(TestData.UserLike("admin055"), "Admin@1234");
+            using (var db = new EFT_NewEntities())
+            {
+                var jpy = db.BankAccounts.First(a => a.BankCode == "055" && a.AcType == "S" && a.Currency == "JPY");
+                try
+                {
+                    jpy.AcType = "X";
+                    db.SaveChanges();
+                    web.Get("/About.aspx");
+                }
+                finally
+                {
+                    jpy.AcType = "S";
+                    db.SaveChanges();
+                }
+            }
+
+            Assert.Contains("<td>JPY</td><td>0.00</td><td>0.00</td>", web.Html);
+        }
+
+        [Fact]
         public void BranchDashboardCountsItsOwnItemsAndLinksWithNumbers()
         {
             var web = SignInTests.SignIn(TestData.UserLike("branch170"));

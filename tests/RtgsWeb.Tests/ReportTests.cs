@@ -152,13 +152,14 @@ namespace RtgsWeb.Tests
         }
 
         [Theory]
-        [InlineData("31/02/2024")]
-        [InlineData("")]
-        public void ACustomPeriodWithABadFromDateIsADateError(string from)
+        [InlineData("31/02/2024", "")]
+        [InlineData("", "")]
+        [InlineData("01/02/2024", "31/02/2024")]
+        public void ACustomPeriodWithABadDateIsADateError(string from, string to)
         {
             var web = SignInTests.SignIn(TestData.UserLike("admin"), "Admin@1234");
 
-            Generate(web, "/Report/ReportInward.aspx", "20", ((int)InItemStatus.Valid).ToString(), "BDT", "Custom", from);
+            Generate(web, "/Report/ReportInward.aspx", "20", ((int)InItemStatus.Valid).ToString(), "BDT", "Custom", from, to);
 
             Assert.True(web.Has("Date Error"));
             Assert.False(web.Has("EDRBatch"));
