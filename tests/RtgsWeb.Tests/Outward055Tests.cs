@@ -427,17 +427,6 @@ namespace RtgsWeb.Tests
         }
 
         [Fact]
-        public void UploadErrorShowsTheFileNameAsText()
-        {
-            var web = SignIn("maker055");
-            web.Get("/Outward/OneToMany.aspx");
-
-            web.Upload("btParseXlsFile", "FileUploadExcel", "Salaries <draft>.xls", OneToManyXls("020261011", "DRAFT"));
-
-            Assert.StartsWith("File name: Salaries &lt;draft&gt;.xls. ", Error(web));
-        }
-
-        [Fact]
         public void BatchUploadWithoutASettlementDateInsertsNothing()
         {
             var receiver = TestData.Unique("NODATE ");
@@ -751,14 +740,11 @@ namespace RtgsWeb.Tests
         public void UploadWithAWrongCheckDigitIsRefusedAndInsertsNothing()
         {
             var receiver = TestData.Unique("BAD ");
-            var xls = TestData.Xls(new object[] { "Sender Name", "Sender Account", "Currency", "Priority" },
-                new object[] { "SHAHIDUL ISLAM", Customer055, "BDT", "30" },
-                new object[] { "RT", "Amount", "Account", "Name", "Purpose" },
-                new object[] { "020261011", "10", "2001", receiver, "Salary" });
             var web = SignIn("maker055");
             web.Get("/Outward/OneToMany.aspx");
-            web.Upload("btParseXlsFile", "FileUploadExcel", TestData.Unique("bad") + ".xls", xls);
+            web.Upload("btParseXlsFile", "FileUploadExcel", "Salaries <draft>.xls", OneToManyXls("020261011", receiver));
 
+            Assert.StartsWith("File name: Salaries &lt;draft&gt;.xls. ", Error(web)); // the file name shows as text
             Assert.Contains("Check Digit Mismatch", Error(web));
             web.Post("BtInsertItems");
             Assert.Equal("No Items", Error(web));
