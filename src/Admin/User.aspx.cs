@@ -199,7 +199,7 @@ namespace RtgsWeb.Admin
                         ownerName: UserName,
                         passwordExpire: passwordExpire,
                         limits: limits,
-                        order: $"{UserName}:{UserId}",
+                        modifiedBy: $"{UserName}:{UserId}",
                         isDisabled: CheckBoxInactive.Checked,
                         initialStatus: (int)EFTUserStatus.Active,
                         empId: txtCode.TrimmedText(),

@@ -130,13 +130,13 @@ namespace Core.DAL.Repo
         /// <summary>
         /// Creates (userID 0) or updates a user and its limits. A new user gets the given password
         /// and waits for approval (status 2; approved it must change the password). An update keeps
-        /// the password and waits for approval too (status 4). order ("name:id" of the admin) is
+        /// the password and waits for approval too (status 4). modifiedBy ("name:id" of the admin) is
         /// stored in ModifiedBy, which the approval page checks. notification receives the changes
         /// for the audit log. Throws on failure.
         /// </summary>
         public void CreateUpdateUserEFT(long userID, string userName, byte[] password, int roleID, long branchId,
             string fullName, string cellPhone, bool isUpdate, string ownerName, int passwordExpire,
-            List<UserLimitEntity> limits, string order, bool isDisabled, int initialStatus, string empId,
+            List<UserLimitEntity> limits, string modifiedBy, bool isDisabled, int initialStatus, string empId,
             ref string notification)
         {
             Begin();
@@ -191,7 +191,7 @@ namespace Core.DAL.Repo
             user.RoleID = roleID;
             user.BranchID = branchId;
             user.IsDisabled = isDisabled;
-            user.ModifiedBy = order;
+            user.ModifiedBy = modifiedBy;
             user.ModifiedOn = DateTime.Now;
 
             foreach (var limit in limits ?? new List<UserLimitEntity>())
@@ -224,11 +224,11 @@ namespace Core.DAL.Repo
         /// count. A change by the user (ChPass) makes active only a user that sign-in sent to change
         /// its password (status 3, or an expired password); a user waiting for approval stays
         /// waiting, and a locked user stays locked until an admin unlocks it.
-        /// ModifiedBy becomes order, or "changedBy:userId" for a change by the user. The fifth
+        /// ModifiedBy becomes modifiedBy, or "changedBy:userId" for a change by the user. The fifth
         /// argument (4 from ChPass, 0 from a reset) is not used: no password history is kept.
         /// </summary>
         public bool UpdatePassword(UserEFT user, byte[] newPassword, int expiryDays, string changedBy, int history,
-            string order = null, UserStatus? userStatus = null)
+            string modifiedBy = null, UserStatus? userStatus = null)
         {
             Begin();
             try
@@ -244,7 +244,7 @@ namespace Core.DAL.Repo
                 {
                     user.ActivityStatus = (int)EFTUserStatus.Active;
                 }
-                user.ModifiedBy = order ?? string.Format("{0}:{1}", changedBy, user.UserID);
+                user.ModifiedBy = modifiedBy ?? string.Format("{0}:{1}", changedBy, user.UserID);
                 user.ModifiedOn = DateTime.Now;
                 DB.SaveChanges();
                 Done("Password changed.");
@@ -257,14 +257,14 @@ namespace Core.DAL.Repo
             }
         }
 
-        /// <summary>Saves the user's new status; order ("name:id" of the approver) goes to ModifiedBy.</summary>
-        public void UpdateUserStatus(UserEFT user, int status, string order)
+        /// <summary>Saves the user's new status; modifiedBy ("name:id" of the approver) goes to ModifiedBy.</summary>
+        public void UpdateUserStatus(UserEFT user, int status, string modifiedBy)
         {
             Begin();
             try
             {
                 user.ActivityStatus = status;
-                user.ModifiedBy = order;
+                user.ModifiedBy = modifiedBy;
                 user.ModifiedOn = DateTime.Now;
                 DB.SaveChanges();
                 Done("User status updated.");
