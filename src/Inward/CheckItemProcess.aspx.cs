@@ -170,7 +170,7 @@ namespace RtgsWeb.Inward
                         if (bank == null)
                             throw new Exception("Other Bank not found: " + initem.OtherRtNo.Substring(0, 3));
 
-                        var branch = br.GetOtherBrachByRt(initem.OtherRtNo);
+                        var branch = br.GetOtherBranchByRt(initem.OtherRtNo);
 
                         if (branch == null)
                             throw new Exception("Other Branch not found: " + initem.OtherRtNo);

@@ -187,7 +187,7 @@ namespace RtgsWeb.Outward
 
             tbAmount.Text = item.Amount + "";
 
-            var extraData = outRepo.GetEdroutExtraItemById(item.EdrOutId);
+            var extraData = outRepo.GetEdrOutExtraItemById(item.EdrOutId);
             if (item.ItemType == (int)BatchType.OUTWARD)
             {
                 tbRcvAccountNum.Text = item.ReceiverAccount;
@@ -377,7 +377,7 @@ namespace RtgsWeb.Outward
 
                     try
                     {
-                        outRepo.AddOrUpdateEroutExtraData(createdItem.EdrOutId, 
+                        outRepo.AddOrUpdateEdrOutExtraData(createdItem.EdrOutId, 
                             tbSenderEmail.Text.Trim(), tbReceiverEmail.Text.Trim());
 
                         // Create step 2: a transfer with flag "1" under the stored item's

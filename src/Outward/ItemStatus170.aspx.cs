@@ -435,7 +435,7 @@ namespace RtgsWeb.Outward
                 {
                     var otherBank = branchRepo.GetAllBanks().FirstOrDefault(a => a.BankCode == item.OtherBranch.Substring(0, 3));
                     if (otherBank == null) throw new Exception("Other Bank not found: " + item.OtherBranch.Substring(0, 3));
-                    var otherBranch = branchRepo.GetOtherBrachByRt(item.OtherBranch);
+                    var otherBranch = branchRepo.GetOtherBranchByRt(item.OtherBranch);
                     if (otherBranch == null) throw new Exception("Other Branch not found: " + item.OtherBranch);
                     // Only a return in bridge error is listed with a Reverse button.
                     if (item.Status != (int)OutItemStatus.BridgeError) throw new Exception("Item status should be 'BridgeError'");

@@ -148,7 +148,7 @@ namespace RtgsWeb.Outward
 
             btnDeleteItem.Visible = true;
             tbAmount.Text = item.Amount + "";
-            var ext = outRepo.GetEdroutExtraItemById(item.EdrOutId); // load extra data such as emails
+            var ext = outRepo.GetEdrOutExtraItemById(item.EdrOutId); // load extra data such as emails
 
             if (item.ItemType == 0) //Outward 
             {
@@ -400,7 +400,7 @@ namespace RtgsWeb.Outward
 
                     try
                     {
-                        outRepo.AddOrUpdateEroutExtraData(edrOut.EdrOutId, tbSenderEmail.Text.Trim(), tbReceiverEmail.Text.Trim()); // Add Extra Data (emails)
+                        outRepo.AddOrUpdateEdrOutExtraData(edrOut.EdrOutId, tbSenderEmail.Text.Trim(), tbReceiverEmail.Text.Trim()); // Add Extra Data (emails)
                         // Step 3, the "1" pass. It uses the item's own TransactionId as both id
                         // and reference. Its T24TxId is the one stored as CbsTxIdParking, which a
                         // later delete or remake reverses.

@@ -218,7 +218,7 @@ namespace Core.DAL.Repo
                 .OrderBy(a => a.RoutingNo).FirstOrDefault();
         }
 
-        public OtherBranch GetOtherBrachByRt(string routingNo)
+        public OtherBranch GetOtherBranchByRt(string routingNo)
         {
             Begin();
             return DB.OtherBranches.Include(a => a.Bank).FirstOrDefault(a => a.RoutingNo == routingNo);

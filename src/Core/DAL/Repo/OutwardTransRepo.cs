@@ -146,7 +146,7 @@ namespace Core.DAL.Repo
         }
 
         /// <summary>Stores the e-mail addresses of an item. Throws on failure.</summary>
-        public void AddOrUpdateEroutExtraData(long edrOutId, string senderEmail, string receiverEmail)
+        public void AddOrUpdateEdrOutExtraData(long edrOutId, string senderEmail, string receiverEmail)
         {
             Begin();
             try
@@ -169,7 +169,7 @@ namespace Core.DAL.Repo
             }
         }
 
-        public EdrOutExtra GetEdroutExtraItemById(long edrOutId)
+        public EdrOutExtra GetEdrOutExtraItemById(long edrOutId)
         {
             Begin();
             return DB.EdrOutExtras.FirstOrDefault(a => a.EdrOutId == edrOutId);
