@@ -223,13 +223,13 @@ namespace RtgsWeb
         }
 
         /// <summary>
-        /// Shows today's outward items of type 2 that are not completed.
+        /// Shows today's outward items of type ILF that are not completed.
         /// </summary>
         private void LoadIlfSummary(long branchId)
         {
-            var inwardItems = outwardTransRepo.GetOutwardBatchItemsByTypeAndDate(2, DateTime.Now.Date, DateTime.MaxValue, branchId);
-            int complete = inwardItems.Count(a => a.Status == (int)OutItemStatus.Completed);
-            int notcomplete = inwardItems.Count(a => a.Status != (int)OutItemStatus.Completed);
+            var outwardItems = outwardTransRepo.GetOutwardBatchItemsByTypeAndDate((int)ItemType.ILF, DateTime.Now.Date, DateTime.MaxValue, branchId);
+            int complete = outwardItems.Count(a => a.Status == (int)OutItemStatus.Completed);
+            int notcomplete = outwardItems.Count(a => a.Status != (int)OutItemStatus.Completed);
 
             linkIlfNotComp.Text = "Not Completed (" + notcomplete + ")";
         }
@@ -321,7 +321,7 @@ namespace RtgsWeb
             LabelNetIlfJ.Text = netIlfJ.ToString("N") + " JPY";
             LabelNetIlfG.Text = netIlfG.ToString("N") + " GBP";
 
-            LabelNetIlfDate.Text = string.Format("Net ILF");
+            LabelNetIlfDate.Text = "Net ILF";
 
             // The grid shows the settlement rows followed by the ILF rows, each part sorted by its
             // own Order. Union removes rows that compare equal, so identical rows appearing in
@@ -332,8 +332,8 @@ namespace RtgsWeb
             var dateTom = date2.AddDays(1);
             var fin = inwardTransRepo.GetEdrBatchIns().Where(a => a.ItemType == (int)ItemType.Financial && a.SettlementDate >= date2 && a.SettlementDate < dateTom).OrderByDescending(a => a.CreationDate).FirstOrDefault();
             var dd = inwardTransRepo.GetEdrBatchIns().Where(a => a.ItemType == (int)ItemType.ILF && a.SettlementDate >= date2 && a.SettlementDate < dateTom).OrderByDescending(a => a.CreationDate).FirstOrDefault();
-            // This lookup reads outward items of type 1 and fills the label for received returns.
-            var edrOut = outwardTransRepo.GetEdrOuts().Where(a => a.ItemType == 1 && a.SettlementDate >= date2 && a.SettlementDate < dateTom).OrderByDescending(a => a.CreationDate).FirstOrDefault();
+            // This lookup reads outward items of type Return and fills the label for received returns.
+            var edrOut = outwardTransRepo.GetEdrOuts().Where(a => a.ItemType == (int)ItemType.Return && a.SettlementDate >= date2 && a.SettlementDate < dateTom).OrderByDescending(a => a.CreationDate).FirstOrDefault();
 
             // Only the first message returned for today's date range supplies the text-message
             // time. Which message that is depends on the order GetMessages returns.
@@ -400,7 +400,7 @@ namespace RtgsWeb
                         seq.PadLeft(7, '0');
 
             // select own settlement account by currency
-            var dseAcNum = branchRepo.GetOwnAccounts().FirstOrDefault(a => a.Currency == currencyStr.ToString() && a.AcType == Constants.Settlement && a.BankCode == Settings.GetOwnBankCode()).Number;
+            var dseAcNum = branchRepo.GetOwnAccounts().FirstOrDefault(a => a.Currency == currencyStr && a.AcType == Constants.Settlement && a.BankCode == Settings.GetOwnBankCode()).Number;
 
             // A certificate is passed only when message signing is enabled. Otherwise the builder
             // receives null.
@@ -419,7 +419,7 @@ namespace RtgsWeb
             // The file name carries the currency and a timestamp to the second. Two requests for
             // the same currency within one second get the same name, and WriteAllText overwrites
             // the first file.
-            var fileName = prefix + currencyStr.ToString() + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xml";
+            var fileName = prefix + currencyStr + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xml";
 
             System.IO.File.WriteAllText(System.IO.Path.Combine(Settings.OutwardPath, fileName),
                 data);
