@@ -103,11 +103,11 @@ namespace RtgsWeb
             string password = LoginUser.Password;
             int loginAttempt = 0;
 
-            bool adLastUsed = !string.IsNullOrEmpty(RtgsWeb.Utilities.Settings.ADServer);
+            bool useAdLogin = !string.IsNullOrEmpty(Settings.ADServer);
 
             UserEFT user = userRepository.GetUserByUserName(userName);
 
-            if (adLastUsed)
+            if (useAdLogin)
             {
                 string ADDomainUser = string.Format("{0}@{1}", userName, Settings.ADDomain);
                 string msg;
@@ -177,7 +177,7 @@ namespace RtgsWeb
                             Session["user_name"] = userName;
                             Response.Redirect("ChPass.aspx");
                         }
-                        else if (user.ActivityStatus != 0)
+                        else if (user.ActivityStatus != (int)EFTUserStatus.Active)
                         {
                             LoginUser.FailureText = "Your account is not active.";
                             e.Authenticated = false;
@@ -225,10 +225,10 @@ namespace RtgsWeb
 
                     try
                     {
-                        string v2 = srepo.GetSettingsValue(Core.Utilities.DALSettings.CBS_Inputer_Pass);
-                        byte[] cipherBytes = Convert.FromBase64String(v2);
-                        string password1 = AESEncrypter.Decrypt(cipherBytes, Core.Utilities.DALSettings.CBS_AES_Key, Core.Utilities.DALSettings.CBS_AES_IV);
-                        Session[Core.Utilities.DALSettings.CBS_Inputer_Pass] = password1;
+                        string encryptedPassword = srepo.GetSettingsValue(Core.Utilities.DALSettings.CBS_Inputer_Pass);
+                        byte[] cipherBytes = Convert.FromBase64String(encryptedPassword);
+                        string cbsPassword = AESEncrypter.Decrypt(cipherBytes, Core.Utilities.DALSettings.CBS_AES_Key, Core.Utilities.DALSettings.CBS_AES_IV);
+                        Session[Core.Utilities.DALSettings.CBS_Inputer_Pass] = cbsPassword;
                     }
                     catch (Exception)
                     {
@@ -237,10 +237,10 @@ namespace RtgsWeb
 
                     try
                     {
-                        string v2 = srepo.GetSettingsValue(Core.Utilities.DALSettings.CBS_Authorizer_Pass);
-                        byte[] cipherBytes = Convert.FromBase64String(v2);
-                        string password1 = AESEncrypter.Decrypt(cipherBytes, Core.Utilities.DALSettings.CBS_AES_Key, Core.Utilities.DALSettings.CBS_AES_IV);
-                        Session[Core.Utilities.DALSettings.CBS_Authorizer_Pass] = password1;
+                        string encryptedPassword = srepo.GetSettingsValue(Core.Utilities.DALSettings.CBS_Authorizer_Pass);
+                        byte[] cipherBytes = Convert.FromBase64String(encryptedPassword);
+                        string cbsPassword = AESEncrypter.Decrypt(cipherBytes, Core.Utilities.DALSettings.CBS_AES_Key, Core.Utilities.DALSettings.CBS_AES_IV);
+                        Session[Core.Utilities.DALSettings.CBS_Authorizer_Pass] = cbsPassword;
                     }
                     catch (Exception)
                     {
