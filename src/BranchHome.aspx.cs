@@ -120,26 +120,26 @@ namespace RtgsWeb
 			foreach (var count in counts)
 			{
 				HyperLink link = null;
-				var strs = "";
+				var name = "";
 				var status = (OutItemStatus)count.status;
 				switch (status)
 				{
-					case OutItemStatus.Cancelled: link = linkCancelled; strs = status.ToString(); break;
-					case OutItemStatus.FutureDated: link = linkFutureDated; strs = "Inactive"; break;
-					case OutItemStatus.Pending: link = linkPending; strs = status.ToString(); break;
-					case OutItemStatus.Processing: link = linkProcessing; strs = "In Process"; break;
-					case OutItemStatus.Rejected: link = linkRejected; strs = status.ToString(); break;
-					case OutItemStatus.SentFailed: link = linkSentFailed; strs = status.ToString(); break;
-					case OutItemStatus.SentAck: link = linkSentAck; strs = status.ToString(); break;
-					case OutItemStatus.SentNak: link = linkSentNak; strs = status.ToString(); break;
-					case OutItemStatus.Sent: link = linkSent; strs = status.ToString(); break;
-					case OutItemStatus.ReadySend: link = linkReadySend; strs = status.ToString(); break;
-					case OutItemStatus.ReadyToCheck: link = linkReadyToCheck; strs = status.ToString(); break;
-					case OutItemStatus.Remake: link = linkRemake; strs = status.ToString(); break;
+					case OutItemStatus.Cancelled: link = linkCancelled; name = status.ToString(); break;
+					case OutItemStatus.FutureDated: link = linkFutureDated; name = "Inactive"; break;
+					case OutItemStatus.Pending: link = linkPending; name = status.ToString(); break;
+					case OutItemStatus.Processing: link = linkProcessing; name = "In Process"; break;
+					case OutItemStatus.Rejected: link = linkRejected; name = status.ToString(); break;
+					case OutItemStatus.SentFailed: link = linkSentFailed; name = status.ToString(); break;
+					case OutItemStatus.SentAck: link = linkSentAck; name = status.ToString(); break;
+					case OutItemStatus.SentNak: link = linkSentNak; name = status.ToString(); break;
+					case OutItemStatus.Sent: link = linkSent; name = status.ToString(); break;
+					case OutItemStatus.ReadySend: link = linkReadySend; name = status.ToString(); break;
+					case OutItemStatus.ReadyToCheck: link = linkReadyToCheck; name = status.ToString(); break;
+					case OutItemStatus.Remake: link = linkRemake; name = status.ToString(); break;
 				}
 				if (link != null)
 				{
-					link.Text = $"{strs} ({count.count})";
+					link.Text = $"{name} ({count.count})";
 					if (count.count > 0)
 					{
 						link.ForeColor = Color.Red;
@@ -155,7 +155,7 @@ namespace RtgsWeb
 		private void LoadOutRetSummary(long branchId)
 		{
 			var all = inwardTransRepo.GetEdrBatchInReturnByDate(DateTime.Now.Date, branchId);
-			var type = (int)ItemTypes.ExchRtnIn;
+			var type = ItemTypes.ExchRtnIn;
 			var status = (int)InItemStatus.Complete;
 			var comp = all.Count(a => a.ItemType == type && a.Status == status);
 			var ncomp = all.Count() - comp;

@@ -107,12 +107,12 @@ namespace RtgsWeb
 					return;
 				}
 
-				var ss = passwordSpecialChar.Equals("yES", StringComparison.OrdinalIgnoreCase) ? 1 : 0;
-				var newPasswordPolicyViolated = new PasswordPolicy(Convert.ToInt32(passwordMinLength), 1, 1,
-					ss, 1).IsValid(TextBoxNew1.Text);
-				if (!newPasswordPolicyViolated)
+				var specialCharCount = passwordSpecialChar.Equals("yES", StringComparison.OrdinalIgnoreCase) ? 1 : 0;
+				var newPasswordValid = new PasswordPolicy(Convert.ToInt32(passwordMinLength), 1, 1,
+					specialCharCount, 1).IsValid(TextBoxNew1.Text);
+				if (!newPasswordValid)
 				{
-					showMessage(true, string.Format("Password Policy Violated! Min length {0}, at least 1 uppercase, 1 lowercase, 1 numeric character", passwordMinLength) + (ss > 0 ? string.Format(", {0} special character", ss) : ""));
+					showMessage(true, string.Format("Password Policy Violated! Min length {0}, at least 1 uppercase, 1 lowercase, 1 numeric character", passwordMinLength) + (specialCharCount > 0 ? string.Format(", {0} special character", specialCharCount) : ""));
 					return;
 				}
 

@@ -83,14 +83,14 @@ namespace RtgsWeb
         /// </summary>
         protected UserLimitEntity UserLimitValue(string currency)
         {
-            UserLimitEntity obj;
+            UserLimitEntity limit;
             try
             {
-                obj = ((List<UserLimitEntity>)Session["UserLimitList"]).FirstOrDefault(a => a.Currency == currency); 
-                if (obj == null)
+                limit = ((List<UserLimitEntity>)Session["UserLimitList"]).FirstOrDefault(a => a.Currency == currency); 
+                if (limit == null)
                     throw new Exception();
 
-                return obj;
+                return limit;
             }
             catch
             {
@@ -221,13 +221,13 @@ namespace RtgsWeb
             int endHr = Convert.ToInt32(((string)Application[Settings.EndTime]).Split(new Char[] { '.' })[0]);
             int endMin = Convert.ToInt32(((string)Application[Settings.EndTime]).Split(new Char[] { '.' })[1]);
 
-            TimeSpan currHr = DateTime.Now.TimeOfDay;
-            TimeSpan currHr1 = new TimeSpan(stHr, stMin, 0);
-            TimeSpan currHr2 = new TimeSpan(endHr, endMin, 0);
+            TimeSpan currentTime = DateTime.Now.TimeOfDay;
+            TimeSpan startTime = new TimeSpan(stHr, stMin, 0);
+            TimeSpan endTime = new TimeSpan(endHr, endMin, 0);
 
             // The window is inclusive at both ends and assumes start is before end; a window
             // crossing midnight would block the whole day.
-            if (currHr < currHr1 || currHr > currHr2)
+            if (currentTime < startTime || currentTime > endTime)
                 return true;
 
             return false;

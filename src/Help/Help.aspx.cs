@@ -11,7 +11,7 @@ namespace RtgsWeb.Help
 {
     public partial class Help : SecuredPage
     {
-        Core.DAL.Repo.BranchRepo b = new Core.DAL.Repo.BranchRepo();
+        Core.DAL.Repo.BranchRepo branchRepo = new Core.DAL.Repo.BranchRepo();
         protected Help() { BypassChecking = true; }
 
         protected void Page_Load(object sender, EventArgs e)
