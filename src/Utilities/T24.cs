@@ -86,14 +86,14 @@ namespace RtgsWeb.Utilities
         {
             try
             {
-                var numReg = new System.Text.RegularExpressions.Regex(@"[/\\~!@#$%^&*();:.,'|\-_+=]+", System.Text.RegularExpressions.RegexOptions.IgnoreCase
+                var specialChars = new System.Text.RegularExpressions.Regex(@"[/\\~!@#$%^&*();:.,'|\-_+=]+", System.Text.RegularExpressions.RegexOptions.IgnoreCase
                     | System.Text.RegularExpressions.RegexOptions.Multiline
                     | System.Text.RegularExpressions.RegexOptions.Compiled
                     | System.Text.RegularExpressions.RegexOptions.IgnorePatternWhitespace);
-                traceNo = numReg.Replace(traceNo.Trim().subStringOurs(35), "");
+                traceNo = specialChars.Replace(traceNo.Trim().subStringOurs(35), "");
                 bankname = bankname.Trim().subStringOurs(35);
                 otherBranch = otherBranch.Trim().subStringOurs(35);
-                name = numReg.Replace(name.Trim().subStringOurs(35), "");
+                name = specialChars.Replace(name.Trim().subStringOurs(35), "");
 
 
                 using (WebClient wc = new WebClient())
@@ -106,15 +106,15 @@ namespace RtgsWeb.Utilities
                     wc.QueryString.Add("ftVersion", ftVersion);
                     wc.QueryString.Add("ftFunction", "I");
                     wc.QueryString.Add("ftMode", ftMode);
-                    wc.QueryString.Add("requestId", numReg.Replace(txId, ""));
+                    wc.QueryString.Add("requestId", specialChars.Replace(txId, ""));
                     wc.QueryString.Add("transactionType", Settings.T_FtTxType);
-                    wc.QueryString.Add("ftCompanyId", numReg.Replace(cbsBranchId, ""));
-                    wc.QueryString.Add("debitAccount", numReg.Replace(drAcc.Trim(), ""));
+                    wc.QueryString.Add("ftCompanyId", specialChars.Replace(cbsBranchId, ""));
+                    wc.QueryString.Add("debitAccount", specialChars.Replace(drAcc.Trim(), ""));
                     wc.QueryString.Add("debitCurrency", currency);
-                    wc.QueryString.Add("creditAccount", numReg.Replace(crAcc.Trim(), ""));
+                    wc.QueryString.Add("creditAccount", specialChars.Replace(crAcc.Trim(), ""));
                     wc.QueryString.Add("amount", amount);
-                    wc.QueryString.Add("debitNarration", numReg.Replace(details, ""));
-                    wc.QueryString.Add("creditNarration", numReg.Replace(details, ""));
+                    wc.QueryString.Add("debitNarration", specialChars.Replace(details, ""));
+                    wc.QueryString.Add("creditNarration", specialChars.Replace(details, ""));
                     wc.QueryString.Add("paymentDetails", !isInward 
                         ? $"{name}~{bankname}~{otherBranch}~" 
                         : $"{name}~{bankname}~{otherBranch}~{traceNo}");
@@ -296,7 +296,7 @@ namespace RtgsWeb.Utilities
 
             try
             {
-                repo.UpdateCbsTxId(itemIn.EdrInId, t24TxId, 10);
+                repo.UpdateCbsTxId(itemIn.EdrInId, t24TxId, (int)InItemStatus.Completed);
                 if (repo.IsError)
                     throw new Exception();
 
