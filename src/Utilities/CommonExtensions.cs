@@ -60,13 +60,13 @@ namespace RtgsWeb.Utilities
 
         public static bool QueryStringHasKeyValue(this Page page, string key, string value)
         {
-            string query_sting_value = page.Request.QueryString[key];
-            return (query_sting_value != null && query_sting_value.Equals(value));
+            string queryStringValue = page.Request.QueryString[key];
+            return (queryStringValue != null && queryStringValue.Equals(value));
         }
 
         public static void ShowNotificationMessage(this Page page)
         {
-            // Nothing is shown unless a status was stored by SetupNotifcationMessage.
+            // Nothing is shown unless a status was stored by SetupNotificationMessage.
             if (page.Session["op_status"] == null) return;
 
             string message_status = (string)page.Session["op_status"];
@@ -74,7 +74,7 @@ namespace RtgsWeb.Utilities
 
             ShowNotificationMessage(page, message_status, message);
             // Clearing both keys after showing makes the message appear once only.
-            SetupNotifcationMessage(page, null, null);
+            SetupNotificationMessage(page, null, null);
         }
 
         public static void ShowNotificationMessage(this Page page, string isSuccess, string message)
@@ -100,7 +100,7 @@ namespace RtgsWeb.Utilities
             page.ClientScript.RegisterStartupScript(typeof(Page), "notification", "$(\r\n                        function () {\r\n                            $(\"#" + divMessage.ClientID + "\").fadeOut(10000);\r\n                        }\r\n                    );", true);
         }
 
-        public static void SetupNotifcationMessage(this Page page, string status, string message)
+        public static void SetupNotificationMessage(this Page page, string status, string message)
         {
             page.Session["op_status"] = status;
             page.Session["notify_message"] = message;

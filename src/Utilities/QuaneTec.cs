@@ -16,38 +16,38 @@ namespace RtgsWeb.Utilities
             {
                 using (WebReferenceNew.Service1 ws = new WebReferenceNew.Service1())
                 {
-                    DataSet table = ws.RTGS(Settings.B_UserName, Settings.B_Password, accNo);
+                    DataSet dataSet = ws.RTGS(Settings.B_UserName, Settings.B_Password, accNo);
 
                     // "N/A" marks any field the service did not return.
-                    var Name = "N/A";
+                    var name = "N/A";
                     var balance = "N/A";
-                    var OpMode = "N/A";
-                    var Status = "N/A";
+                    var opMode = "N/A";
+                    var status = "N/A";
                     var mobile = "N/A";
 
-                    if (table.Tables["ACCTINFO"] != null)
+                    if (dataSet.Tables["ACCTINFO"] != null)
                     {
-                        var rows = table.Tables["ACCTINFO"].Rows;
+                        var rows = dataSet.Tables["ACCTINFO"].Rows;
                         if (rows.Count > 0)
                         {
                             // Columns are read by position from the first row only. Column 3 is
                             // skipped, and fewer than 6 columns throws into the catch.
-                            if (rows[0][0] != DBNull.Value) Name = rows[0][0].ToString();
+                            if (rows[0][0] != DBNull.Value) name = rows[0][0].ToString();
                             if (rows[0][1] != DBNull.Value) balance = rows[0][1].ToString();
-                            if (rows[0][2] != DBNull.Value) OpMode = rows[0][2].ToString();
-                            if (rows[0][4] != DBNull.Value) Status = rows[0][4].ToString();
+                            if (rows[0][2] != DBNull.Value) opMode = rows[0][2].ToString();
+                            if (rows[0][4] != DBNull.Value) status = rows[0][4].ToString();
                             if (rows[0][5] != DBNull.Value) mobile = rows[0][5].ToString();
                         }
                     }
 
-                    byte[] images = null;
-                    if (table.Tables["SIGNATURE"] != null)
+                    byte[] image = null;
+                    if (dataSet.Tables["SIGNATURE"] != null)
                     {
-                        var image_rows = table.Tables["SIGNATURE"].Rows;
+                        var imageRows = dataSet.Tables["SIGNATURE"].Rows;
                         // The signature bytes come from column 2 of the first SIGNATURE row. Image
                         // stays null when there is no row or the value is DBNull.
-                        if (image_rows.Count > 0 && image_rows[0][2] != DBNull.Value)
-                            images = (byte[])image_rows[0][2];
+                        if (imageRows.Count > 0 && imageRows[0][2] != DBNull.Value)
+                            image = (byte[])imageRows[0][2];
                     }
 
                     // Success depends on the balance alone. An account that has a name but a
@@ -55,14 +55,14 @@ namespace RtgsWeb.Utilities
                     return new GetAccResponse
                     {
                         AccNo = accNo,
-                        Name = Name,
+                        Name = name,
                         Balance = balance,
                         Success = !balance.Equals("N/A"),
                         ErrorCode = balance.Equals("N/A") ? "1" : "0",
                         ErrorMessage = balance.Equals("N/A") ? "Account not found" : "",
-                        Image = images,
-                        OpMode = OpMode,
-                        Status = Status,
+                        Image = image,
+                        OpMode = opMode,
+                        Status = status,
                         Mobile = mobile
                     };
                 }

@@ -44,28 +44,28 @@ namespace RtgsWeb.Utilities
         {
             string list = T_HOParkingAcc;
 
-            var v = list.Split(',').ToList().FirstOrDefault(a=>a.EndsWith(":"+currency));
-            if(string.IsNullOrEmpty(v))
+            var entry = list.Split(',').ToList().FirstOrDefault(a=>a.EndsWith(":"+currency));
+            if(string.IsNullOrEmpty(entry))
             {
                 return null;
             }
 
-            var p = v.Replace(":" + currency, "");
-            return p;
+            var account = entry.Replace(":" + currency, "");
+            return account;
         }
 
         public static decimal GetCurrencyLimit(string currency)
         {
             string list = CurrencyLimit;
 
-            var v = list.Split(';').ToList().FirstOrDefault(a => a.StartsWith(currency +":"));
-            if (string.IsNullOrEmpty(v))
+            var entry = list.Split(';').ToList().FirstOrDefault(a => a.StartsWith(currency +":"));
+            if (string.IsNullOrEmpty(entry))
             {
                 return 0;
             }
 
-            var p = v.Replace(currency+":", "");
-            return Convert.ToDecimal(p);
+            var limit = entry.Replace(currency+":", "");
+            return Convert.ToDecimal(limit);
         }
 
         public static string GetOwnBankCode()

@@ -27,10 +27,10 @@ namespace RtgsWeb.Utilities
 
         public static string GetActiveSessionId(long userId)
         {
-            string sesisonId;
-            return !ActiveSession.TryGetValue(userId, out sesisonId)
+            string sessionId;
+            return !ActiveSession.TryGetValue(userId, out sessionId)
                 ? null
-                : sesisonId;
+                : sessionId;
         }
         internal static int BranchLimit(HttpApplicationState application)
         {
@@ -81,14 +81,14 @@ namespace RtgsWeb.Utilities
             if (application == null)
                 return new BankDetail();
 
-            var obj = (Dictionary<string, BankDetail>)application["bank_details"];
-            if (obj == null)
+            var bankDetails = (Dictionary<string, BankDetail>)application["bank_details"];
+            if (bankDetails == null)
             {
-                obj = branchRepo.GetBankDetail();
-                application["bank_details"] = obj;
+                bankDetails = branchRepo.GetBankDetail();
+                application["bank_details"] = bankDetails;
             }
 
-            return obj[bankCode];
+            return bankDetails[bankCode];
         }
 
         public static string GetOwnAccFromApp(this HttpApplicationState application, SettAccType accType, string curr)
@@ -176,8 +176,8 @@ namespace RtgsWeb.Utilities
             try
             {
                 var branch = (string)((Page)HttpContext.Current.CurrentHandler).Session["branch_code"];
-                var xxBatchSeq = string.Concat(Extensions.GetSequenceNumber(DB, "BatchOut", 1));
-                var batchNumber = string.Format("{0:ddMMMyy}-{1}-{2}", DateTime.Now, branch, xxBatchSeq.PadLeft(7, '0'));
+                var batchSeq = string.Concat(Extensions.GetSequenceNumber(DB, "BatchOut", 1));
+                var batchNumber = string.Format("{0:ddMMMyy}-{1}-{2}", DateTime.Now, branch, batchSeq.PadLeft(7, '0'));
                 return batchNumber;
             }
             catch
