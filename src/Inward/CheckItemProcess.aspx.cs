@@ -189,7 +189,7 @@ namespace RtgsWeb.Inward
                                 BankName = fromB != null ? fromB.Bank.BankName : "",
                                 BranchName = fromB != null ? fromB.BranchName : "",
                                 TransactionReceiverName = initem.ReceiverName,
-                                TransectionAccountNumber = initem.ReceiverAccount,
+                                TransactionAccountNumber = initem.ReceiverAccount,
                                 TransactionReference = initem.CbsTxId,
                                 TransactionAmount = initem.Amount,
                                 TransactionCurrency = initem.Currency,

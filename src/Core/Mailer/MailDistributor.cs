@@ -68,7 +68,7 @@ namespace Core.Mailer
             body.AppendLine("Transaction ID: " + m.TransactionId);
             body.AppendLine("Reference: " + m.TransactionReference);
             body.AppendLine("Receiver: " + m.TransactionReceiverName);
-            body.AppendLine("Account: " + m.TransectionAccountNumber);
+            body.AppendLine("Account: " + m.TransactionAccountNumber);
             body.AppendLine("Amount: " + m.TransactionCurrency + " " + m.TransactionAmount.ToString("N2"));
             body.AppendLine("Sending bank: " + m.BankName);
             body.AppendLine("Sending branch: " + m.BranchName);

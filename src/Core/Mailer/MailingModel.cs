@@ -7,7 +7,7 @@ namespace Core.Mailer
         public string BankName { get; set; }
         public string BranchName { get; set; }
         public string TransactionReceiverName { get; set; }
-        public string TransectionAccountNumber { get; set; }
+        public string TransactionAccountNumber { get; set; }
         public string TransactionReference { get; set; }
         public decimal TransactionAmount { get; set; }
         public string TransactionCurrency { get; set; }
