@@ -328,34 +328,34 @@ namespace RtgsWeb
             // both parts are shown once.
             gridviewItems.DataBindShortcut(result.OrderBy(a => a.Order).Union(ilfResult.OrderBy(a => a.Order)));
 
-            var date2 = date.Date;
-            var dateTom = date2.AddDays(1);
-            var fin = inwardTransRepo.GetEdrBatchIns().Where(a => a.ItemType == (int)ItemType.Financial && a.SettlementDate >= date2 && a.SettlementDate < dateTom).OrderByDescending(a => a.CreationDate).FirstOrDefault();
-            var dd = inwardTransRepo.GetEdrBatchIns().Where(a => a.ItemType == (int)ItemType.ILF && a.SettlementDate >= date2 && a.SettlementDate < dateTom).OrderByDescending(a => a.CreationDate).FirstOrDefault();
+            var today = date.Date;
+            var tomorrow = today.AddDays(1);
+            var fin = inwardTransRepo.GetEdrBatchIns().Where(a => a.ItemType == (int)ItemType.Financial && a.SettlementDate >= today && a.SettlementDate < tomorrow).OrderByDescending(a => a.CreationDate).FirstOrDefault();
+            var ilf = inwardTransRepo.GetEdrBatchIns().Where(a => a.ItemType == (int)ItemType.ILF && a.SettlementDate >= today && a.SettlementDate < tomorrow).OrderByDescending(a => a.CreationDate).FirstOrDefault();
             // This lookup reads outward items of type Return and fills the label for received returns.
-            var edrOut = outwardTransRepo.GetEdrOuts().Where(a => a.ItemType == (int)ItemType.Return && a.SettlementDate >= date2 && a.SettlementDate < dateTom).OrderByDescending(a => a.CreationDate).FirstOrDefault();
+            var edrOut = outwardTransRepo.GetEdrOuts().Where(a => a.ItemType == (int)ItemType.Return && a.SettlementDate >= today && a.SettlementDate < tomorrow).OrderByDescending(a => a.CreationDate).FirstOrDefault();
 
             // Only the first message returned for today's date range supplies the text-message
             // time. Which message that is depends on the order GetMessages returns.
-            var text = messageRepository.GetMessages(date2, date2, true, false).FirstOrDefault();
+            var textMessage = messageRepository.GetMessages(today, today, true, false).FirstOrDefault();
 
             // Each time label shows "Never" when no matching record settles today. Today runs from
             // midnight up to, but not including, the next midnight.
             lbInRecvTime.Text = fin == null ? "Never" : fin.CreationDate.ToString("dd-MM-yyyy HH:mm:ss");
             lbInRetRecvTime.Text = edrOut == null ? "Never" : edrOut.CreationDate.ToString("dd-MM-yyyy HH:mm:ss");
-            lbInDirDr.Text = dd == null ? "Never" : dd.CreationDate.ToString("dd-MM-yyyy HH:mm:ss");
-            lbTxtMessage.Text = text == null ? "Never" : text.CreationTime.ToString("dd-MM-yyyy HH:mm:ss");
+            lbInDirDr.Text = ilf == null ? "Never" : ilf.CreationDate.ToString("dd-MM-yyyy HH:mm:ss");
+            lbTxtMessage.Text = textMessage == null ? "Never" : textMessage.CreationTime.ToString("dd-MM-yyyy HH:mm:ss");
 
             // Counts today's financial outward items that are ready to send across all branches,
             // since branch 0 is passed. The link text says "& ILF", but only the financial type is
             // queried here.
-            var itms = outwardTransRepo.GetOutItemsByBrStatusLimit(DateTime.Now.Date, 0, (short)OutItemStatus.ReadyToSend, (short)ItemType.Financial);
-            int reTyFin = itms.Count();
-            linkSendOutward.Text = "Send Outward & ILF (" + reTyFin + ")";
+            var readyItems = outwardTransRepo.GetOutItemsByBrStatusLimit(DateTime.Now.Date, 0, (short)OutItemStatus.ReadyToSend, (short)ItemType.Financial);
+            int count = readyItems.Count();
+            linkSendOutward.Text = "Send Outward & ILF (" + count + ")";
 
             // Counts financial inward items waiting to send, for branch 0.
-            reTyFin = inwardTransRepo.InwardItemsByTypeStatusBranch(0, ItemType.Financial, InItemStatus.WaitingToSend).Count();
-            linkSendReturn.Text = "Send Outward Reverse (" + reTyFin + ")";
+            count = inwardTransRepo.InwardItemsByTypeStatusBranch(0, ItemType.Financial, InItemStatus.WaitingToSend).Count();
+            linkSendReturn.Text = "Send Outward Reverse (" + count + ")";
         }
 
         /// <summary>
