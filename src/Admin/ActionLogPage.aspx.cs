@@ -100,18 +100,18 @@ namespace RtgsWeb.Admin
                 return;
             }
 
-            var preferedUser = new List<string>();
+            var preferredUsers = new List<string>();
             if (ddlUser.SelectedValue != "0")
             {
-                preferedUser.Add(ddlUser.SelectedValue);
+                preferredUsers.Add(ddlUser.SelectedValue);
             }
             else
             {
                 var branchUsers = userRepo.GetUserByBranch(long.Parse(ddlBranch.SelectedValue));
-                preferedUser.AddRange(branchUsers.Select(userEft => userEft.Name));
+                preferredUsers.AddRange(branchUsers.Select(userEft => userEft.Name));
             }
 
-            var res = logRepo.GetLog(fromDate, toDate, Convert.ToInt32(ddlType.SelectedValue), preferedUser);
+            var res = logRepo.GetLog(fromDate, toDate, Convert.ToInt32(ddlType.SelectedValue), preferredUsers);
             this.gridviewItems.DataBindShortcut(res);
             this.label.Text = res.Count() + " Entries Found.";
         }
