@@ -40,7 +40,7 @@
         <asp:Button ID="ButtonSearch" runat="server" Text="Search" />
     </p>
     <asp:GridView ID="gvBranchList" runat="server" AutoGenerateColumns="false"
-        OnSelectedIndexChanging="gvPageList_SelectedIndexChanging">
+        OnSelectedIndexChanging="gvBranchList_SelectedIndexChanging">
         <Columns>
             <asp:TemplateField>
                 <ItemTemplate>

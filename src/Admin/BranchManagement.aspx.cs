@@ -181,15 +181,15 @@ namespace RtgsWeb.Admin
             this.SetButtonStatus(true, false);
         }
 
-        protected void gvPageList_SelectedIndexChanging(object sender, System.Web.UI.WebControls.GridViewSelectEventArgs e)
+        protected void gvBranchList_SelectedIndexChanging(object sender, System.Web.UI.WebControls.GridViewSelectEventArgs e)
         {
             try
             {
                 var row = gvBranchList.Rows[e.NewSelectedIndex];
 
-                var id = (System.Web.UI.WebControls.HiddenField)row.FindControl("hdBranchID");
+                var hdBranchID = (System.Web.UI.WebControls.HiddenField)row.FindControl("hdBranchID");
 
-                var branchId=Convert.ToInt64(id.Value);
+                var branchId=Convert.ToInt64(hdBranchID.Value);
                 this.hfSelectedBranchID.Value = branchId.ToString();
 
                 var branch = branchRepository.GetBranchById(branchId);
