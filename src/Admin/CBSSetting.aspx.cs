@@ -32,9 +32,9 @@ namespace RtgsWeb.Admin
             }
 
             var encrypted = AESEncrypter.Encrypt(pass1 + pass2, DALSettings.CBS_AES_Key, DALSettings.CBS_AES_IV);
-            var str = Convert.ToBase64String(encrypted);
+            var encryptedBase64 = Convert.ToBase64String(encrypted);
 
-            settingRepo.SetSettingsValue(DALSettings.CBS_Inputer_Pass, str);
+            settingRepo.SetSettingsValue(DALSettings.CBS_Inputer_Pass, encryptedBase64);
             this.messagePnl.Visible = true;
             this.messageLbl.Text = "Inputer password successfully updated.";
         }
@@ -52,9 +52,9 @@ namespace RtgsWeb.Admin
             }
 
             var encrypted = AESEncrypter.Encrypt(pass1 + pass2, DALSettings.CBS_AES_Key, DALSettings.CBS_AES_IV);
-            var str = Convert.ToBase64String(encrypted);
+            var encryptedBase64 = Convert.ToBase64String(encrypted);
 
-            settingRepo.SetSettingsValue(DALSettings.CBS_Authorizer_Pass, str);
+            settingRepo.SetSettingsValue(DALSettings.CBS_Authorizer_Pass, encryptedBase64);
             this.messagePnl.Visible = true;
             this.messageLbl.Text = "Authorizer password successfully updated.";
         }
