@@ -215,20 +215,20 @@ namespace RtgsWeb.Admin
                         List<OtherBranch> result = new List<OtherBranch>();
                         List<OtherBranch> brs = branchRepository.DB.OtherBranches.ToList();
 
-                        int rt = 1;
-                        int bankName = 1;
+                        int row = 1;
+                        int nameColumn = 1;
                         string start = "";
 
-                        for (int r = rt; r < dt.Rows.Count; r++)
+                        for (int r = row; r < dt.Rows.Count; r++)
                         {
                             DataRow dr = dt.Rows[r];
-                            if (!string.IsNullOrWhiteSpace(dr[bankName].ToString()))
+                            if (!string.IsNullOrWhiteSpace(dr[nameColumn].ToString()))
                             {
-                                string RT = dr[bankName + 1].ToString().Trim().PadLeft(9, '0');
+                                string RT = dr[nameColumn + 1].ToString().Trim().PadLeft(9, '0');
 
-                                if (r == rt)
+                                if (r == row)
                                 {
-                                    start = dr[bankName].ToString() + " - " + RT;
+                                    start = dr[nameColumn].ToString() + " - " + RT;
                                 }
 
                                 bool rtExists = brs.Any(b => b.RoutingNo == RT);
@@ -238,7 +238,7 @@ namespace RtgsWeb.Admin
                                     result.Add(new OtherBranch()
                                     {
                                         BankCodeFK = RT.Substring(0, 3),
-                                        BranchName = dr[bankName].ToString().Trim().subStringOurs(80),
+                                        BranchName = dr[nameColumn].ToString().Trim().subStringOurs(80),
                                         RoutingNo = RT
                                     });
                                 }
@@ -284,16 +284,16 @@ namespace RtgsWeb.Admin
 
                     List<Branch> branches = branchRepository.DB.Branches.ToList();
 
-                    int rt = 1;
-                    int bankName = 1;
+                    int row = 1;
+                    int nameColumn = 1;
                     List<string> branchCodesInDb = new List<string>();
 
-                    for (int r = rt; r < dt.Rows.Count; r++)
+                    for (int r = row; r < dt.Rows.Count; r++)
                     {
                         DataRow dr = dt.Rows[r];
-                        if (!string.IsNullOrWhiteSpace(dr[bankName].ToString()))
+                        if (!string.IsNullOrWhiteSpace(dr[nameColumn].ToString()))
                         {
-                            branchCodesInDb.Add(dr[bankName] + " - " + dr[bankName + 1].ToString().PadLeft(9, '0'));
+                            branchCodesInDb.Add(dr[nameColumn] + " - " + dr[nameColumn + 1].ToString().PadLeft(9, '0'));
                         }
                     }
 
@@ -315,7 +315,7 @@ namespace RtgsWeb.Admin
             }
         }
 
-        void LoadBranchedFromMDB(string filename)
+        void LoadBranchesFromMDB(string filename)
         {
             string cn = "Provider=Microsoft.JET.OLEDB.4.0;data source=" + filename;
             OleDbConnection conn1 = new OleDbConnection(cn);
@@ -356,10 +356,10 @@ namespace RtgsWeb.Admin
                 "<br><br>" + sResult);
         }
 
-        #region MDV DB Branches
+        #region MDB DB Branches
         protected void ButtonMDB_Click(object sender, EventArgs e)
         {
-            LoadBranchedFromMDB(Settings.TempFolder + "/media/BankDB.mdb");
+            LoadBranchesFromMDB(Settings.TempFolder + "/media/BankDB.mdb");
         }
         #endregion
 
@@ -369,7 +369,7 @@ namespace RtgsWeb.Admin
         }
 
 
-        void LoadBranchedFromExcel(string filename)
+        void LoadBranchesFromExcel(string filename)
         {
         }
         #endregion
@@ -420,15 +420,15 @@ namespace RtgsWeb.Admin
                             bool convertToCurr = Enum.TryParse(curr, true, out currency);
                             if (convertToCurr)
                             {
-                                BankAccountOther accExists = accList.Where(b => b.BankCode == bankCode && b.Currency == curr).FirstOrDefault();
+                                BankAccountOther existingAcc = accList.Where(b => b.BankCode == bankCode && b.Currency == curr).FirstOrDefault();
 
                                 if (!string.IsNullOrWhiteSpace(AC))
                                 {
-                                    if (accExists != null)
+                                    if (existingAcc != null)
                                     {
-                                        if (accExists.Number != AC)
+                                        if (existingAcc.Number != AC)
                                         {
-                                            accExists.Number = AC;
+                                            existingAcc.Number = AC;
                                             updatedC++;
                                         }
                                     }
@@ -518,20 +518,20 @@ namespace RtgsWeb.Admin
                             bool convertToCurr = Enum.TryParse(curr, true, out currency);
                             if (convertToCurr)
                             {
-                                BankAccountOther accExists = accList.Where(b => b.BankCode.Equals(bankCode) && b.Currency == curr).FirstOrDefault();
+                                BankAccountOther existingAcc = accList.Where(b => b.BankCode.Equals(bankCode) && b.Currency == curr).FirstOrDefault();
 
-                                if (accExists == null)
+                                if (existingAcc == null)
                                 {
                                     newAcc = newAcc + bankCode + ", ";
                                 }
 
                                 if (!string.IsNullOrWhiteSpace(AC))
                                 {
-                                    if (accExists != null)
+                                    if (existingAcc != null)
                                     {
-                                        if (accExists.Number != AC)
+                                        if (existingAcc.Number != AC)
                                         {
-                                            accExists.Number = AC;
+                                            existingAcc.Number = AC;
                                             updatedC++;
                                         }
                                     }
@@ -585,16 +585,16 @@ namespace RtgsWeb.Admin
                     int row = 1;
                     int updatedC = 0;
                     int newC = 0;
-                    int type = 4;
-                    int rt = 6;
+                    int typeColumn = 4;
+                    int rtColumn = 6;
                     string start = "";
                     for (int r = row; r < dt.Rows.Count; r++)
                     {
                         DataRow dr = dt.Rows[r];
-                        if (!string.IsNullOrWhiteSpace(dr[type].ToString()) && !string.IsNullOrWhiteSpace(dr[rt].ToString()))
+                        if (!string.IsNullOrWhiteSpace(dr[typeColumn].ToString()) && !string.IsNullOrWhiteSpace(dr[rtColumn].ToString()))
                         {
-                            string curr = dr[type].ToString().Trim();
-                            string RT = dr[rt].ToString().Trim();
+                            string typeText = dr[typeColumn].ToString().Trim();
+                            string RT = dr[rtColumn].ToString().Trim();
 
                             if (r == row)
                             {
@@ -603,17 +603,17 @@ namespace RtgsWeb.Admin
 
                             short rtype = 0;
                             string message = "";
-                            if (curr.Contains("MISCELLANEOUS"))
+                            if (typeText.Contains("MISCELLANEOUS"))
                             {
                                 rtype = (short)RTGSType.MISC;
                                 message = "RTGS-BANKS MISCELLANEOUS";
                             }
-                            else if (curr.Contains("FOREX"))
+                            else if (typeText.Contains("FOREX"))
                             {
                                 rtype = (short)RTGSType.FOREX;
                                 message = "RTGS-INTERBANK FOREX";
                             }
-                            else if (curr.Contains("LOCAL"))
+                            else if (typeText.Contains("LOCAL"))
                             {
                                 rtype = (short)RTGSType.LOCAL;
                                 message = "RTGS-INTERBANK LOCAL CURRENCY";
@@ -624,9 +624,9 @@ namespace RtgsWeb.Admin
                                 message = "Invalid";
                             }
 
-                            var inExistingBranches = branchesInDb.Where(b => b.RoutingNo.Equals(RT)).FirstOrDefault();
+                            var existingBranch = branchesInDb.Where(b => b.RoutingNo.Equals(RT)).FirstOrDefault();
                             {
-                                if (inExistingBranches == null)
+                                if (existingBranch == null)
                                 {
                                     branchRepository.DB.OtherBranches.AddObject(new OtherBranch()
                                     {
@@ -640,9 +640,9 @@ namespace RtgsWeb.Admin
 
                                     newC++;
                                 }
-                                else if (inExistingBranches.Type != rtype)
+                                else if (existingBranch.Type != rtype)
                                 {
-                                    inExistingBranches.Type = rtype;
+                                    existingBranch.Type = rtype;
                                     branchRepository.DB.SaveChanges();
 
                                     updatedC++;
