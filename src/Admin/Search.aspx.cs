@@ -151,7 +151,7 @@ namespace RtgsWeb.Admin
 
             // Types 10 and 11 are searched as inward items; every other type goes to the outward
             // search.
-            if (intType == 10 || intType == 11)
+            if (intType == (int)Core.Utilities.ItemType.Inward || intType == (int)Core.Utilities.ItemType.Dd)
             {
                 var results = batchRepo.SearchInwardItems(from, to, amntFrom, amntTo, recv_name, ddlBanks.SelectedValue, recv_acc, intType, send_acc, send_name);
                 // Count() runs the query once for the message and the grid binding enumerates it
