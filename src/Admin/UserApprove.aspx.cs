@@ -91,7 +91,7 @@ namespace RtgsWeb.Admin
 
                     else if(user.ActivityStatus == 4)
                     {
-                        user.ActivityStatus = 0;
+                        user.ActivityStatus = (int)EFTUserStatus.Active;
                     }
 
                     // The approver is stored in the same "name:id" form that the check above
