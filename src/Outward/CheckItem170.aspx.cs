@@ -62,18 +62,18 @@ namespace RtgsWeb.Outward
             {
                 var button = (LinkButton)sender;
                 var hiddenField = (HiddenField)button.Parent.FindControl("hdEdrOutId");
-                var x = Convert.ToInt64(hiddenField.Value);
+                var id = Convert.ToInt64(hiddenField.Value);
                 
                 // The id is checked again at action time, so an item that is already processed or
                 // outside the user's limits gets "not found" rather than an update.
-                if (!IsPendingItem(x))
+                if (!IsPendingItem(id))
                 {
-                    this.ShowMessage(true, "Item ID - " + x + ": Item not found.");
+                    this.ShowMessage(true, "Item ID - " + id + ": Item not found.");
                 }
                 else if (button.ID == "LinkButtonRm")
                 {
-                    this.batchRepo.UpdateEdrOutStatusById(x, OutItemStatus.Remake);
-                    this.ShowMessage(true, "Item ID - " + x + ": " + (this.batchRepo.IsError ? " Failed:" + this.batchRepo.Message : this.batchRepo.Message) );
+                    this.batchRepo.UpdateEdrOutStatusById(id, OutItemStatus.Remake);
+                    this.ShowMessage(true, "Item ID - " + id + ": " + (this.batchRepo.IsError ? " Failed:" + this.batchRepo.Message : this.batchRepo.Message) );
 
                     // Failures while writing the audit log are swallowed, so the result message
                     // already shown stays in place.
@@ -81,7 +81,7 @@ namespace RtgsWeb.Outward
                     {
                         if (!this.batchRepo.IsError)
                         {
-                            this.logRepo.AddLog(String.Format("Sent to Remake: ID:{0},", x)
+                            this.logRepo.AddLog(String.Format("Sent to Remake: ID:{0},", id)
                                 , ActionType.Modify, this.UserName);
                         }
                     }
@@ -98,7 +98,7 @@ namespace RtgsWeb.Outward
                         {
                             throw new Exception("BranchIdCbs not found");
                         }
-                        var trx = batchRepo.GetEdrOutById(x);
+                        var trx = batchRepo.GetEdrOutById(id);
 
                         // The core system authorizes first, so a failure here leaves the local
                         // status untouched and the item stays pending.
@@ -111,7 +111,7 @@ namespace RtgsWeb.Outward
 
                         // By this point T24 has already authorized the item, so a failed status
                         // update leaves the two systems out of step.
-                        this.batchRepo.UpdateEdrOutStatusWithSettDateById(x, OutItemStatus.Checked,DateTime.Now);
+                        this.batchRepo.UpdateEdrOutStatusWithSettDateById(id, OutItemStatus.Checked,DateTime.Now);
                         
                         if (this.batchRepo.IsError)
                         {
@@ -134,14 +134,14 @@ namespace RtgsWeb.Outward
                         }
                         else
                         {
-                            this.ShowMessage(true, "Item ID - " + x + ": " + this.batchRepo.Message);
+                            this.ShowMessage(true, "Item ID - " + id + ": " + this.batchRepo.Message);
                         }
                         
                         try
                         {
                             if (!this.batchRepo.IsError)
                             {
-                                this.logRepo.AddLog(String.Format("Checked: ID:{0},", x), ActionType.Modify, this.UserName);
+                                this.logRepo.AddLog(String.Format("Checked: ID:{0},", id), ActionType.Modify, this.UserName);
                             }
                         }
                         catch (Exception)
@@ -149,16 +149,16 @@ namespace RtgsWeb.Outward
 
                         }
                     }
-                    catch (Exception ex1)
+                    catch (Exception ex)
                     {
-                        this.ShowMessage(true, "Item Authorization Failed (T24):: " + ex1.Message);
+                        this.ShowMessage(true, "Item Authorization Failed (T24):: " + ex.Message);
                     }
 
 
                 }
                 else  
                 {
-                    this.ShowMessage(true, "Item ID - " + x + ": Unknown Action.");
+                    this.ShowMessage(true, "Item ID - " + id + ": Unknown Action.");
                 }
 
                 // A failure while reloading is ignored so it does not overwrite the action's
@@ -230,7 +230,7 @@ namespace RtgsWeb.Outward
             // An item is shown only when its currency is one of these five, its amount is at or
             // below the user's checker limit for that currency (the limit itself counts), and
             // LocalInstrument is 0. Items in any other currency never appear.
-            var items = this.batchRepo.GetOutwardBatchItemsByStatusAndDate(0, 1,
+            var items = this.batchRepo.GetOutwardBatchItemsByStatusAndDate(ItemType.Outward, (int)OutItemStatus.ForChecker,
                 DateTime.Now, DateTime.MaxValue, BranchId)
                 .Where(a => 
                         ((a.Currency == bdt && a.Amount <= bdtLimit) || 
@@ -273,7 +273,7 @@ namespace RtgsWeb.Outward
 
             // This filter must match the one in GetItems, or an action could reach an item the
             // grid never showed.
-            var pending = new HashSet<long>(this.batchRepo.GetOutwardBatchItemsByStatusAndDate(0, 1,
+            var pending = new HashSet<long>(this.batchRepo.GetOutwardBatchItemsByStatusAndDate(ItemType.Outward, (int)OutItemStatus.ForChecker,
                 DateTime.Now, DateTime.MaxValue, BranchId)
                 .Where(a =>
                         ((a.Currency == bdt && a.Amount <= bdtLimit) ||
@@ -282,7 +282,7 @@ namespace RtgsWeb.Outward
                         (a.Currency == jpy && a.Amount <= jpyLimit) ||
                         (a.Currency == gbp && a.Amount <= gbpLimit))
                         && (a.LocalInstrument == 0))
-                .Select(a => (long)a.EdrOutId));
+                .Select(a => a.EdrOutId));
 
             // Using a HashSet keeps each lookup constant time, however many items are pending.
             return requested.Where(pending.Contains).ToList();
@@ -325,9 +325,9 @@ namespace RtgsWeb.Outward
             {
                 if (!this.batchRepo.IsError)
                 {
-                    foreach (var x in selectedIds)
+                    foreach (var id in selectedIds)
                     {
-                        this.logRepo.AddLog(String.Format("Checked: ID:{0},", x), ActionType.Modify, this.UserName);
+                        this.logRepo.AddLog(String.Format("Checked: ID:{0},", id), ActionType.Modify, this.UserName);
                     }
                 }
             }
@@ -356,9 +356,9 @@ namespace RtgsWeb.Outward
             {
                 if (!this.batchRepo.IsError)
                 {
-                    foreach (var x in selectedIds)
+                    foreach (var id in selectedIds)
                     {
-                        this.logRepo.AddLog(String.Format("Sent to Remake: ID:{0},", x)
+                        this.logRepo.AddLog(String.Format("Sent to Remake: ID:{0},", id)
                             , ActionType.Modify, this.UserName);
                     }
                 }
@@ -442,7 +442,7 @@ namespace RtgsWeb.Outward
 
             // The status is set to Checked before the core system authorizes the item, so a T24
             // failure below must restore the saved old status.
-            foreach (var sl in selectedIds)
+            foreach (var id in selectedIds)
             {
                 try
                 {
@@ -454,10 +454,10 @@ namespace RtgsWeb.Outward
                         throw new Exception("BranchIdCbs not found");
                     }
 
-                    var item = batchRepo.GetEdrOutById(sl);
+                    var item = batchRepo.GetEdrOutById(id);
                     var oldstatus = item.Status;
 
-                    batchRepo.UpdateEdrOutStatusWithSettDateById(sl, OutItemStatus.Checked, DateTime.Now);
+                    batchRepo.UpdateEdrOutStatusWithSettDateById(id, OutItemStatus.Checked, DateTime.Now);
                     
                     if (batchRepo.IsError)
                     {
@@ -482,7 +482,7 @@ namespace RtgsWeb.Outward
                         {
                             if (!this.batchRepo.IsError)
                             {
-                                this.logRepo.AddLog(String.Format("Checked: ID:{0},", sl), ActionType.Modify, this.UserName);
+                                this.logRepo.AddLog(String.Format("Checked: ID:{0},", id), ActionType.Modify, this.UserName);
                             }
                         }
                         catch (Exception)
@@ -500,11 +500,11 @@ namespace RtgsWeb.Outward
                         {
                             // This rolls the item back to the status it held before this loop, so
                             // it shows as pending again after the reload.
-                            batchRepo.UpdateEdrOutStatusWithSettDateById(sl, (OutItemStatus)oldstatus, DateTime.Now);
+                            batchRepo.UpdateEdrOutStatusWithSettDateById(id, (OutItemStatus)oldstatus, DateTime.Now);
 
                             this.logRepo.AddLog(batchRepo.IsError
                                     ? String.Format("Item Status Update (after T24 Authorize Failure): ID:{0}, Amount:{1} {2}", item.EdrOutId, item.Amount, item.Currency)
-                                    : String.Format("Undo Outward Check: ID:{0},", sl),
+                                    : String.Format("Undo Outward Check: ID:{0},", id),
                                 batchRepo.IsError ? ActionType.Operational_Error : ActionType.Reject, this.UserName);
                         }
                         catch (Exception)
