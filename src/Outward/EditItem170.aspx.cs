@@ -320,7 +320,7 @@ namespace RtgsWeb.Outward
                 // The "bank_details" application entry must contain the own bank code with a
                 // routing number of at least 3 characters. Only its first three characters are
                 // passed to CreateEdrOutward.
-                string ownRt2 = bankDets[Utilities.Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);
+                string ownBankRt = bankDets[Utilities.Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);
 
                 // Whether a charge applies is decided once by the sender account and used in every
                 // transfer call of this request.
@@ -350,9 +350,9 @@ namespace RtgsWeb.Outward
                         if (!resFirst.Success)
                             throw new Exception($"Acc to Ho Parking-0 Failed::{resFirst.ErrorMessage}");
                     }
-                    catch (Exception P24Exp)
+                    catch (Exception ex)
                     {
-                        throw new Exception(P24Exp.Message);
+                        throw new Exception(ex.Message);
                     }
 
                     var item = new EdrOut
@@ -371,7 +371,7 @@ namespace RtgsWeb.Outward
 
                     // The row must exist before step 2, because step 2 uses the transaction id it
                     // is given.
-                    var createdItem = outRepo.CreateEdrOutward(item, ownRt2);
+                    var createdItem = outRepo.CreateEdrOutward(item, ownBankRt);
                     if (createdItem == null)
                         throw new Exception("Item Creation Failed.");
 
@@ -494,9 +494,9 @@ namespace RtgsWeb.Outward
                     if (!resFirst.Success)
                         throw new Exception($"Acc to Ho Parking-0 Failed::{resFirst.ErrorMessage}");
                 }
-                catch (Exception P24Exp)
+                catch (Exception ex)
                 {
-                    throw new Exception(P24Exp.Message);
+                    throw new Exception(ex.Message);
                 }
                 // Delete from T24
                 var delT24Res = T24.DelRevAuth("D", edrItem.TransactionId, branch.BranchIdCbs, edrItem.CbsTxIdParking);
