@@ -62,8 +62,8 @@ namespace RtgsWeb.Outward
             LoadBanks();
             tbsettDate.Text = DateTime.Now.Date.ToString("dd/MM/yyyy");
 
-            string edrOutWordIdStr = Request.QueryString.Get("id");
-            if (string.IsNullOrWhiteSpace(edrOutWordIdStr))
+            string edrOutwardIdStr = Request.QueryString.Get("id");
+            if (string.IsNullOrWhiteSpace(edrOutwardIdStr))
             {
                 // The length limits are set only for new items; an item loaded by id keeps the
                 // markup's limits.
@@ -75,11 +75,11 @@ namespace RtgsWeb.Outward
             }
             try
             {
-                hfEdrOutId.Value = edrOutWordIdStr;
-                long edrOutWordId = GetIdFromHiddenField();
-                if (edrOutWordId == 0) throw new Exception("Invalid Id");
-                EdrBatchOut item = outRepo.GetEdrBatchOutById(edrOutWordId);
-                if (item == null) throw new Exception("Item Not Found with Id:" + edrOutWordId);
+                hfEdrOutId.Value = edrOutwardIdStr;
+                long edrOutwardId = GetIdFromHiddenField();
+                if (edrOutwardId == 0) throw new Exception("Invalid Id");
+                EdrBatchOut item = outRepo.GetEdrBatchOutById(edrOutwardId);
+                if (item == null) throw new Exception("Item Not Found with Id:" + edrOutwardId);
                 LoadItemDetails(item);
             }
             catch (Exception ex)
@@ -216,7 +216,7 @@ namespace RtgsWeb.Outward
                 // The sender side uses the first three characters of this bank's own routing
                 // number from the application-level bank_details cache; a missing own-bank entry
                 // throws KeyNotFoundException, which reaches the user as the error message.
-                string ownBankCode2 = ((Dictionary<string, BankDetail>)Application["bank_details"])[Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);
+                string ownBankRt = ((Dictionary<string, BankDetail>)Application["bank_details"])[Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);
 
                 List<BankAccount> acc = outRepo.DB.BankAccounts.ToList();
                 // The sender account is this bank's settlement account in the chosen currency;
@@ -265,7 +265,7 @@ namespace RtgsWeb.Outward
                         MakerName = UserName,
                         Purpose = string.IsNullOrWhiteSpace(tbPurpose.Text) ? "N.A." : tbPurpose.Text
                     };
-                    EdrOut outItem = outRepo.CreateEdrOutward(edrOut, ownBankCode2);
+                    EdrOut outItem = outRepo.CreateEdrOutward(edrOut, ownBankRt);
                     if (outItem == null || outRepo.IsError)
                         throw new Exception("Item Creation Failed. " + outRepo.Message);
                     // Log failures are ignored so that an item that has already been saved is not
@@ -308,9 +308,9 @@ namespace RtgsWeb.Outward
                     return;
                 }
             }
-            catch (Exception x)
+            catch (Exception ex)
             {
-                showBatchMessage(true, x.Message);
+                showBatchMessage(true, ex.Message);
             }
         }
 
@@ -365,9 +365,9 @@ namespace RtgsWeb.Outward
                 }
                 catch {}
             }
-            catch (Exception x)
+            catch (Exception ex)
             {
-                showBatchMessage(true, "Item Deletion Failed:: " + x.Message);
+                showBatchMessage(true, "Item Deletion Failed:: " + ex.Message);
             }
         }
 
