@@ -74,8 +74,8 @@ namespace RtgsWeb.Outward
 
         private void LoadSummary(Int64 branchId)
         {
-            var et = outRepo.GetOutwardStatusSummary(DateTime.Now, DateTime.MaxValue, branchId);
-            foreach (var item in et)
+            var statusSummary = outRepo.GetOutwardStatusSummary(DateTime.Now, DateTime.MaxValue, branchId);
+            foreach (var item in statusSummary)
             {
                 LinkButton link = null;
                 var status = (OutItemStatus)item.status;
@@ -147,11 +147,11 @@ namespace RtgsWeb.Outward
 
             int completed = (int)OutItemStatus.Completed;
             int bridge = (int)OutItemStatus.BridgeError;
-            var et1 = outRepo.GetEdrReturnView(DateTime.Now, DateTime.MaxValue, branchId);
+            var returnItems = outRepo.GetEdrReturnView(DateTime.Now, DateTime.MaxValue, branchId);
 
 
-            linkReturn.Text = "Completed (" + et1.Count(a => a.Status == completed) + ")";
-            linkReturnBrigde.Text = "Bridge Error (" + et1.Count(a => a.Status == bridge) + ")";
+            linkReturn.Text = "Completed (" + returnItems.Count(a => a.Status == completed) + ")";
+            linkReturnBrigde.Text = "Bridge Error (" + returnItems.Count(a => a.Status == bridge) + ")";
         }
         protected void GetItems(OutItemStatus status, ItemType itemType, Int64 branchId, bool reset = false)
         {
@@ -350,8 +350,8 @@ namespace RtgsWeb.Outward
 
         protected void ButtonReverseClick(object sender, EventArgs e)
         {
-            var s = (LinkButton)sender;
-            var holderControl = ((HiddenField)s.Parent.FindControl("hdEdrOutId"));
+            var button = (LinkButton)sender;
+            var holderControl = ((HiddenField)button.Parent.FindControl("hdEdrOutId"));
             var edrOutId = Convert.ToInt64(holderControl.Value);
             var item = outRepo.GetEdrOutById(edrOutId);
             if (item == null) throw new Exception("Item not found");
@@ -457,7 +457,7 @@ namespace RtgsWeb.Outward
                                           "RTGS Reverse Tx", null, false, false, item.TransactionId, otherBank.ShortName, otherBranch.BranchName, item.SenderAccount, item.SenderName, false);
                         if (!ftRes.Success) { throw new Exception("Tx(1) Failed: " + ftRes.ErrorMessage); }
                     }
-                    catch (Exception ex1)
+                    catch (Exception)
                     {
                         outRepo.UpdateEdrOutStatusById(item.EdrOutId, OutItemStatus.BridgeError);
                         if (outRepo.IsError)
@@ -474,7 +474,7 @@ namespace RtgsWeb.Outward
                         if (outRepo.IsError) { throw new Exception(outRepo.Message); }
                         ShowMessage(this.PanelError, this.labelError, true, "Inward Return Reverse Tx with T24 Transaction:" + ftRes.T24TxId);
                     }
-                    catch (Exception ex2)
+                    catch (Exception)
                     {
                         throw new Exception("FATAL: Could Not Save T24 FT ID or Reversed Status: " + ftRes.T24TxId + " for TxId:" + item.EdrOutId);
                     }
