@@ -37,10 +37,10 @@ namespace RtgsWeb.Outward
         {
             // Form state is set up on first load only. On postbacks the user's entries are kept.
             if (IsPostBack) return;
-            var selected = settingsRepo.GetSettingsValue(DALSettings.StopOutward);
+            var stopOutward = settingsRepo.GetSettingsValue(DALSettings.StopOutward);
             // A StopOutward setting of "yes", in any case, blocks the whole page for new and
             // existing items alike.
-            if (selected.Equals("yES", StringComparison.OrdinalIgnoreCase))
+            if (stopOutward.Equals("yES", StringComparison.OrdinalIgnoreCase))
             {
                 Response.Redirect("/UnAuthorized.aspx?type=" + DALSettings.StopOutward);
                 return;
@@ -135,12 +135,12 @@ namespace RtgsWeb.Outward
         // loads EDR Item and Batch Details by given Item Id
         private void LoadItemDetails(EdrBatchOut item)
         {
-            if (item.ItemType != 0)
+            if (item.ItemType != (int)ItemType.Outward)
                 throw new Exception("Item type should be 'Outward'");
             // An item can only be edited while it is in Remake status, status 3. The same rule is
             // checked again on save and on delete against the current row, because the page may be
             // stale.
-            if (item.ItemType == 0 && item.Status != 3)
+            if (item.ItemType == (int)ItemType.Outward && item.Status != (int)OutItemStatus.Remake)
                 throw new Exception("Item status should be 'Remake'");
             // Items can only be loaded by their owning branch. BranchId comes from SecuredPage.
             if (item.BranchId != BranchId)
@@ -150,7 +150,7 @@ namespace RtgsWeb.Outward
             tbAmount.Text = item.Amount + "";
             var ext = outRepo.GetEdrOutExtraItemById(item.EdrOutId); // load extra data such as emails
 
-            if (item.ItemType == 0) //Outward 
+            if (item.ItemType == (int)ItemType.Outward)
             {
                 tbRcvAccountNum.Text = item.ReceiverAccount;
                 tbRcvName.Text = item.ReceiverName;
@@ -278,7 +278,7 @@ namespace RtgsWeb.Outward
                     throw new Exception("HO Parking Account not found for " + ddlCurrency.SelectedValue);
                 // end channel/session account fetch
 
-                var ownBranchRtgsCode = ((Dictionary<string, BankDetail>)Application["bank_details"])[RtgsWeb.Utilities.Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);                
+                var ownBankRt = ((Dictionary<string, BankDetail>)Application["bank_details"])[RtgsWeb.Utilities.Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);                
                 // Whether a charge applies is looked up once and passed to every transfer in this
                 // request.
                 var chargeApplicable = accRepo.IsChargeApplicable(tbSenderAcc.TrimmedText());
@@ -373,8 +373,8 @@ namespace RtgsWeb.Outward
                     {
                         Amount = amount,
                         Currency = ddlCurrency.SelectedValue,
-                        ItemType = 0, // Outward
-                        Status = (byte)OutItemStatus.Unauthorized,
+                        ItemType = (int)ItemType.Outward,
+                        Status = (int)OutItemStatus.Unauthorized,
                         CategoryPurpose = TransactionCodeRtgs.NBRPay170.ToString("D").PadLeft(3, '0'),
                         ServiceLevel = ddlPriority.SelectedValue,
                         LocalInstrument = 0,
@@ -393,7 +393,7 @@ namespace RtgsWeb.Outward
                     };
                     // The own bank's routing prefix is passed so the repository can build the
                     // TransactionId. Steps 3 and 4 reuse that id as the T24 reference.
-                    var edrOut = outRepo.CreateEdrOutward(item, ownBranchRtgsCode);
+                    var edrOut = outRepo.CreateEdrOutward(item, ownBankRt);
                     if (edrOut == null)
                         throw new Exception("Item Creation Failed.");
                     #endregion
@@ -477,9 +477,9 @@ namespace RtgsWeb.Outward
                     var item = outRepo.GetEdrOutById(itemId);
                     if (item == null)
                         throw new Exception("Item Not Found with Id:" + itemId);
-                    if (item.ItemType != 0)
+                    if (item.ItemType != (int)ItemType.Outward)
                         throw new Exception("Item type should be 'Outward'");
-                    if (item.Status != (byte)OutItemStatus.Remake)
+                    if (item.Status != (int)OutItemStatus.Remake)
                         throw new Exception("Item status should be 'Remake'");
                     if (item.OwnBranch != BranchId)
                         throw new Exception("Not an Item of this Branch");
@@ -527,7 +527,7 @@ namespace RtgsWeb.Outward
 
                     // (Step.3) update RTGS Item
                     outRepo.UpdateEdrOut(itemId, amount, ddlCurrency.SelectedValue,
-                        itemType: 0 /*Outward*/, status: (byte)OutItemStatus.Unauthorized, TransactionCodeRtgs.NBRPay170.ToString("D").PadLeft(3, '0'), ddlPriority.SelectedValue,
+                        itemType: (int)ItemType.Outward, status: (int)OutItemStatus.Unauthorized, TransactionCodeRtgs.NBRPay170.ToString("D").PadLeft(3, '0'), ddlPriority.SelectedValue,
                         localInstrument: 0, DateTime.Now, dateSett, brRtNew, tbRcvAccountNum.Text, tbRcvName.Text,
                         BranchId, tbSenderName.Text, tbSenderAcc.Text,
                         UserName,
@@ -659,9 +659,9 @@ namespace RtgsWeb.Outward
                 var item = outRepo.GetEdrOutById(itemId);
                 if (item == null)
                     throw new Exception("Item Not Found with Id:" + itemId);
-                if (item.ItemType != 0)
+                if (item.ItemType != (int)ItemType.Outward)
                     throw new Exception("Item type should be 'Outward'");
-                if (item.Status != (byte)OutItemStatus.Remake)
+                if (item.Status != (int)OutItemStatus.Remake)
                     throw new Exception("Item status should be 'Remake'");
                 if (item.OwnBranch != BranchId)
                     throw new Exception("Not an Item of this Branch");
