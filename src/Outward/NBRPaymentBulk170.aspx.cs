@@ -100,7 +100,7 @@ namespace RtgsWeb.Outward
 
         protected void btParseXlsFile_Click(object sender, EventArgs e)
         {
-            if (InsetFromOrValidateExcelFile(false) == false)
+            if (InsertFromOrValidateExcelFile(false) == false)
             {
                 BtInsertItems.Enabled = false;
             }
@@ -111,7 +111,7 @@ namespace RtgsWeb.Outward
             if (gridviewItems.Rows.Count > 0) { BtnCancelItems.Enabled = true; } else { BtnCancelItems.Enabled = false; }
         }
 
-        private bool InsetFromOrValidateExcelFile(bool isValidate = false)
+        private bool InsertFromOrValidateExcelFile(bool isValidate = false)
         {
             showBatchMessage(false, "");
             string reason = "";
@@ -127,7 +127,7 @@ namespace RtgsWeb.Outward
                     {
                         string fileName = Path.Combine(pathExcel, Path.GetFileName(FileUploadExcel.FileName));
                         FileUploadExcel.SaveAs(fileName);
-                        FileLog fileLogItem = batchRepo.GetFileLogItem(FileUploadExcel.FileName, 1);
+                        FileLog fileLogItem = batchRepo.GetFileLogItem(FileUploadExcel.FileName, (int)FileType.EXCEL_170);
                         if (fileLogItem != null)
                         {
                             showBatchMessage(true, "Duplicate file found!");
@@ -278,7 +278,7 @@ namespace RtgsWeb.Outward
 
                                 edrOutExcel.RemitInfo = RemitInfo;
 
-                                edrOutExcel.Status = 100;
+                                edrOutExcel.Status = (int)EFTStatus.SprintPaymentExcelFormatAccepted;
 
                                 lstEdrExcel.Add(edrOutExcel);
                             }
@@ -299,8 +299,8 @@ namespace RtgsWeb.Outward
                                 lstEdrExcel[i].ErrorMessage = errMessage;
                             }
 
-                            int maxFiftyTwo = Convert.ToInt32(Settings.MaxOutExcel);
-                            if (lstEdrExcel.Count <= maxFiftyTwo)
+                            int maxItems = Convert.ToInt32(Settings.MaxOutExcel);
+                            if (lstEdrExcel.Count <= maxItems)
                             {
                                 totalCr = 0;
                                 Session["SessionExcelTrList"] = lstEdrExcel;
@@ -309,7 +309,7 @@ namespace RtgsWeb.Outward
                             }
                             else
                             {
-                                showBatchMessage(true, "Maximum " + maxFiftyTwo + " items allowed.");
+                                showBatchMessage(true, "Maximum " + maxItems + " items allowed.");
                                 return false;
                             }
 
@@ -386,22 +386,22 @@ namespace RtgsWeb.Outward
             }
             List<EdrOut> outList = new List<EdrOut>();
 
-            foreach (var obj in lstEdrExcel)
+            foreach (var excelItem in lstEdrExcel)
             {
                 outList.Add(new EdrOut
                 {
                     AdviceNo = 1,
-                    Amount = obj.Amount,
+                    Amount = excelItem.Amount,
                     OwnBranch = this.BranchId,
-                    OtherBranch = obj.ReceivingBankRt,
-                    ReceiverAccount = obj.ReceiverAcc,
-                    ReceiverName = obj.ReceiverName,
+                    OtherBranch = excelItem.ReceivingBankRt,
+                    ReceiverAccount = excelItem.ReceiverAcc,
+                    ReceiverName = excelItem.ReceiverName,
                     SenderAccount = lbSenderAcc.Text,
                     SenderName = this.lbSenderName.Text,
-                    Purpose = obj.Purpose,
+                    Purpose = excelItem.Purpose,
                     Currency = ddlCurrency.SelectedValue,
-                    ItemType = 0,
-                    Status = 1,
+                    ItemType = (int)ItemType.Outward,
+                    Status = (int)OutItemStatus.Created,
                     CategoryPurpose = TransactionCodeRtgs.NBR_PAYMENT.ToString("D").PadLeft(3, '0'),
                     ServiceLevel = ddlPriority.SelectedValue,
                     LocalInstrument = 0,
@@ -409,9 +409,9 @@ namespace RtgsWeb.Outward
                     SettlementDate = settlementDate,
                     MakerName = this.UserName,
                     SenderEmail = this.lbSenderEmail.Text,
-                    ReceiverEmail = obj.ReceiverEmail,
+                    ReceiverEmail = excelItem.ReceiverEmail,
                     //Excel Additional Columns added starts;
-                    RemittanceInfo = obj.RemitInfo
+                    RemittanceInfo = excelItem.RemitInfo
                 });
             }
 
@@ -422,10 +422,10 @@ namespace RtgsWeb.Outward
             string recvBranchCode;
 
             
-            string parkingCode = ((Dictionary<string, BankDetail>)Application["bank_details"])[Settings.GetOwnBankCode()].RoutingNo.Substring(
+            string ownBankRt = ((Dictionary<string, BankDetail>)Application["bank_details"])[Settings.GetOwnBankCode()].RoutingNo.Substring(
                 0, 3);
 
-            List<EdrOut> edrOutResult = outRepo.CreateEdrOutward170(outList, parkingCode);
+            List<EdrOut> edrOutResult = outRepo.CreateEdrOutward170(outList, ownBankRt);
 
             if (outRepo.IsError)
             {
@@ -497,10 +497,10 @@ namespace RtgsWeb.Outward
                 {
                     foreach (KeyValuePair<string, string> dictionaryItem in txIdDictionary)
                     {
-                        FtResponse response1 = T24.DelRevAuth("D", dictionaryItem.Key, branch.BranchIdCbs, dictionaryItem.Value);
-                        if (!response1.Success)
+                        FtResponse deleteResponse = T24.DelRevAuth("D", dictionaryItem.Key, branch.BranchIdCbs, dictionaryItem.Value);
+                        if (!deleteResponse.Success)
                         {
-                            cbsErrorMessage += "Failed to Delete back T24 Tx for txId " + dictionaryItem.Key + ":: " + response1.ErrorMessage + ". ";
+                            cbsErrorMessage += "Failed to Delete back T24 Tx for txId " + dictionaryItem.Key + ":: " + deleteResponse.ErrorMessage + ". ";
                         }
                     }
                 }
@@ -527,18 +527,18 @@ namespace RtgsWeb.Outward
 
             //===============================================================================================/
 
-            foreach (var obj in outList)
+            foreach (var item in outList)
             {
                 try
                 {
                     logRepo.AddLog(string.Format("New: ID:{0}, Amount:{1} {2}",
-                        obj.EdrOutId, obj.Amount, obj.Currency), ActionType.OutwardTransactionNew, this.UserName);
+                        item.EdrOutId, item.Amount, item.Currency), ActionType.OutwardTransactionNew, this.UserName);
                 }
                 catch { }
             }
             string excelFileName = (string)Session["SessionExcelFileName"];
             if (!String.IsNullOrEmpty(excelFileName))
-                batchRepo.InsertFileLog(excelFileName, 1);
+                batchRepo.InsertFileLog(excelFileName, (int)FileType.EXCEL_170);
 
             lstEdrExcel.Clear(); // added to stop double insert from F5 key
             Session["SessionExcelTrList"] = null;
@@ -621,7 +621,7 @@ namespace RtgsWeb.Outward
 
         protected void btnValidateXlsFile_Click(object sender, EventArgs e)
         {
-            if (InsetFromOrValidateExcelFile(true))
+            if (InsertFromOrValidateExcelFile(true))
             {
                 showBatchMessage(true, "Validation Success.");
 
