@@ -143,7 +143,7 @@ namespace RtgsWeb.Outward
 
         protected void btParseXlsFile_Click(object sender, EventArgs e)
         {
-            var isInserted = InsetFromOrValidateExcelFile();
+            var isInserted = InsertFromOrValidateExcelFile();
             if (!isInserted)
             {
                 //Failed
@@ -166,7 +166,7 @@ namespace RtgsWeb.Outward
            
         }
 
-        private bool InsetFromOrValidateExcelFile(bool isValidate = false)
+        private bool InsertFromOrValidateExcelFile(bool isValidate = false)
         {
             showBatchMessage(false, "");
             var excelMsg = "";
@@ -209,14 +209,14 @@ namespace RtgsWeb.Outward
 
                             var TempSenderName = row[0].ToString();
                             var TempSenderAccNo = row[1].ToString();
-                            var TempCurrencyNPR = row[2].ToString();
+                            var TempCurrency = row[2].ToString();
                             var TempPriority = row[3].ToString();
                             var TempSenderEmail = row[4].ToString();
 
                             if (String.IsNullOrWhiteSpace(TempSenderName)) throw new Exception("Invalid Sender Name"); ;
                             if (String.IsNullOrWhiteSpace(TempSenderAccNo)) throw new Exception("Invalid Sender Account Number"); ;
-                            if (String.IsNullOrWhiteSpace(TempCurrencyNPR)) throw new Exception("Invalid Currency"); ;
-                            if (ddlCurrency.Items.FindByText(TempCurrencyNPR) == null) throw new Exception("Invalid Currency"); ;
+                            if (String.IsNullOrWhiteSpace(TempCurrency)) throw new Exception("Invalid Currency"); ;
+                            if (ddlCurrency.Items.FindByText(TempCurrency) == null) throw new Exception("Invalid Currency"); ;
                             if (String.IsNullOrWhiteSpace(TempPriority)) throw new Exception("Invalid Priority"); ;
                             if (ddlPriority.Items.FindByValue(TempPriority.PadLeft(4, '0')) == null) throw new Exception("Invalid Priority");
                             if (!string.IsNullOrEmpty(TempSenderEmail) && !TempSenderEmail.IsValidEmail()) throw new Exception("Invalid Sender Email");
@@ -230,7 +230,7 @@ namespace RtgsWeb.Outward
 
                                 try
                                 {
-                                    ddlCurrency.SelectedValue = TempCurrencyNPR;
+                                    ddlCurrency.SelectedValue = TempCurrency;
                                     ddlPriority.SelectedValue = TempPriority.PadLeft(4, '0');
                                 }
                                 catch { throw new Exception("Invalid Currency or Priority"); }
@@ -304,14 +304,14 @@ namespace RtgsWeb.Outward
                         if (!isValidate)
                         {
                             //If both validation and excel reading is complemented
-                            string parkingAccountErrMessage = "";
+                            string validationMessage = "";
 
                             decimal totalAmount = 0;
                             for (int i = 0; i < items.Count(); i++)
                             {
-                                if (!ValidateExcelItem(items[i], out parkingAccountErrMessage))
+                                if (!ValidateExcelItem(items[i], out validationMessage))
                                 {
-                                    throw new Exception("Item: " + i + ", Reason: " + parkingAccountErrMessage);
+                                    throw new Exception("Item: " + i + ", Reason: " + validationMessage);
                                 }
 
                                 string cbsErrorMessage = "";
@@ -341,13 +341,13 @@ namespace RtgsWeb.Outward
                         else
                         {
 
-                            string parkingAccountErrMessage = "";
+                            string validationMessage = "";
 
                             for (int i = 0; i < items.Count(); i++)
                             {
-                                if (!ValidateExcelItem(items[i], out parkingAccountErrMessage))
+                                if (!ValidateExcelItem(items[i], out validationMessage))
                                 {
-                                    throw new Exception("Item: " + i + ", Reason: " + parkingAccountErrMessage);
+                                    throw new Exception("Item: " + i + ", Reason: " + validationMessage);
                                 }
 
                             }
@@ -463,8 +463,8 @@ namespace RtgsWeb.Outward
 
             #region Act to Head Office Parking-1
 
-            var ownBankCode = ((Dictionary<string, BankDetail>)Application["bank_details"])[Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);
-            var createdEdrs = outRepo.CreateEdrOutward170(allItem, ownBankCode);
+            var ownBankRt = ((Dictionary<string, BankDetail>)Application["bank_details"])[Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);
+            var createdEdrs = outRepo.CreateEdrOutward170(allItem, ownBankRt);
             if (outRepo.IsError)
             {
                 showBatchMessage(true, "Item Insertion Failed: " + outRepo.Message);
@@ -485,8 +485,8 @@ namespace RtgsWeb.Outward
                 {
 
 
-                    var expenseGlAccount = Settings.GetHoParkingAcc(ddlCurrency.SelectedValue, ownBranch.BranchIdCbs);
-                    if (expenseGlAccount == null)
+                    var hoParkingAcc = Settings.GetHoParkingAcc(ddlCurrency.SelectedValue, ownBranch.BranchIdCbs);
+                    if (hoParkingAcc == null)
                     {
                         outRepo.DeleteEdrOutList(createdEdrs);
                         cbsMessage += $"No Gl Account found for CBS:: for ItemId {item.EdrOutId}. ";
@@ -504,7 +504,7 @@ namespace RtgsWeb.Outward
                         Settings.T_FtVersionAuth,
                         "1",
                         lbSenderAcc.Text, // fromaccount
-                        expenseGlAccount, // toaccount
+                        hoParkingAcc, // toaccount
                         DateTime.Now.ToString("yyyyMMddHHmmss" + new Random().Next(1000, 9999)), // customerref
                         ownBranch.BranchIdCbs, // companyCode
                         ddlCurrency.SelectedValue, // currency
@@ -640,8 +640,8 @@ namespace RtgsWeb.Outward
             {
                 var ownBranch = branchRepository.GetBranchById(BranchId);
 
-                string expenseGlAccount2 = Settings.GetHoParkingAcc(ddlCurrency.SelectedValue, ownBranch.BranchIdCbs);
-                if (expenseGlAccount2 == null)
+                string hoParkingAcc = Settings.GetHoParkingAcc(ddlCurrency.SelectedValue, ownBranch.BranchIdCbs);
+                if (hoParkingAcc == null)
                 {
                     errorMessage = "Gl Account not found for " + ddlCurrency.SelectedValue;
                     return false;
@@ -656,7 +656,7 @@ namespace RtgsWeb.Outward
                             Settings.T_FtVersionAuth,
                             "0",
                             lbSenderAcc.Text, // fromaccount
-                            expenseGlAccount2, // toaccount
+                            hoParkingAcc, // toaccount
                             DateTime.Now.ToString("yyyyMMddHHmmss" + new Random().Next(1000, 9999)), // customerref
                             ownBranch.BranchIdCbs, // companyCode
                             ddlCurrency.SelectedValue, // currency
@@ -689,7 +689,7 @@ namespace RtgsWeb.Outward
 
         protected void btnValidateXlsFile_Click(object sender, EventArgs e)
         {
-            var isValidated = InsetFromOrValidateExcelFile(true);
+            var isValidated = InsertFromOrValidateExcelFile(true);
             if (isValidated)
                 showBatchMessage(true, "Validation Success.");
         }
