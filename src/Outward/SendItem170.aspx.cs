@@ -84,9 +84,9 @@ namespace RtgsWeb.Outward
             linkNormal.Text = "Normal (0)";
             linkLow.Text = "Low (0)";
 
-            var  list   = _outRepo.GetOutwardPrioritySummary(DateTime.Now, 4);
+            var  prioritySummary   = _outRepo.GetOutwardPrioritySummary(DateTime.Now, (int)OutItemStatus.ReadyToSend);
 
-            foreach (var item in list)
+            foreach (var item in prioritySummary)
             {
                 LinkButton linkButton = null;
                 OutItemPriority priority  = (OutItemPriority)Convert.ToInt32(item.keyStr);
@@ -151,9 +151,9 @@ namespace RtgsWeb.Outward
                     throw new Exception("Item not found");
                 }
 
-                if (editem.ItemType == (short)TransactionTypeRtgs.Customer
+                if (editem.ItemType == (int)TransactionTypeRtgs.Customer
                     &&
-                    editem.LocalInstrument == (short)LocalInstrument.Transfer)
+                    editem.LocalInstrument == (int)LocalInstrument.Transfer)
                 {
                     if (editem.Branch.BranchIdCbs == null)
                     {
@@ -188,9 +188,9 @@ namespace RtgsWeb.Outward
                     LoadItems((OutItemPriority)Convert.ToInt32(hfSelectedPriority.Value), true);
 
                 }
-                else if (editem.ItemType == (short)TransactionTypeRtgs.Customer
+                else if (editem.ItemType == (int)TransactionTypeRtgs.Customer
                     &&
-                    editem.LocalInstrument == (short)LocalInstrument.Fcy)
+                    editem.LocalInstrument == (int)LocalInstrument.Fcy)
                 {
                     _outRepo.UpdateEdrOutStatusWithSettDateById(edrOutId, OutItemStatus.Reversed54, DateTime.Now);
                     if (_outRepo.IsError)
@@ -216,9 +216,9 @@ namespace RtgsWeb.Outward
                 }
                 
             }
-            catch (Exception ee)
+            catch (Exception ex)
             {
-                ShowMessage(true, "Item Reversal Failed:: " + ee.Message);
+                ShowMessage(true, "Item Reversal Failed:: " + ex.Message);
             }
 
         }
@@ -231,7 +231,7 @@ namespace RtgsWeb.Outward
             {
                 gridviewItems.PageIndex = 0;
             }
-            var result = _outRepo.GetOutItemsByBrStatusLimit(DateTime.Now.Date, 0, 4, 10)
+            var result = _outRepo.GetOutItemsByBrStatusLimit(DateTime.Now.Date, 0, (int)OutItemStatus.ReadyToSend, 10)
                                 .Where(a => a.ServiceLevel == priorStr);
 
             gridviewItems.DataBindShortcut(result);
@@ -270,11 +270,11 @@ namespace RtgsWeb.Outward
             try
             {
                 string xmlOut;
-                if (edr.LocalInstrument == (short) LocalInstrument.Transfer)
+                if (edr.LocalInstrument == (int) LocalInstrument.Transfer)
                 {
                     xmlOut = XMLBuilder008.GenerateXml(edr, priority, Application);
                 }
-                else if (edr.LocalInstrument == (short) LocalInstrument.Fcy)
+                else if (edr.LocalInstrument == (int) LocalInstrument.Fcy)
                 {
                     xmlOut = XMLBuilder009.GenerateXml(edr, priority, Application);
                 }
@@ -372,9 +372,9 @@ namespace RtgsWeb.Outward
                         var hdEdrOutId = (HiddenField)gvRow.Cells[0].FindControl("hdEdrOutId");
                         var ddPriority = (DropDownList)gvRow.Cells[0].FindControl("ddPriority");
                         
-                        string outmesage;
-                        SendOutItem(Convert.ToInt64(hdEdrOutId.Value), ddPriority.SelectedValue, out outmesage);
-                        allmessage = allmessage + "ID:" + hdEdrOutId.Value + " :" + outmesage + ", ";
+                        string outMessage;
+                        SendOutItem(Convert.ToInt64(hdEdrOutId.Value), ddPriority.SelectedValue, out outMessage);
+                        allmessage = allmessage + "ID:" + hdEdrOutId.Value + " :" + outMessage + ", ";
                     }
                 }
             }
@@ -432,9 +432,9 @@ namespace RtgsWeb.Outward
                 return;
             }
 
-            string outmesage;
-            SendOutItemMultiple(edroutids, priorityList,out outmesage);
-            multimessage = multimessage + "Item Count:" + edroutids.Count() + " :" + outmesage + ", ";
+            string outMessage;
+            SendOutItemMultiple(edroutids, priorityList,out outMessage);
+            multimessage = multimessage + "Item Count:" + edroutids.Count() + " :" + outMessage + ", ";
             
             ShowMessage(true, multimessage);
 
