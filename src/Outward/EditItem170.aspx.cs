@@ -324,7 +324,7 @@ namespace RtgsWeb.Outward
 
                 // Whether a charge applies is decided once by the sender account and used in every
                 // transfer call of this request.
-                bool chargable = accRepo.IsChargeApplicable(tbSenderAcc.TrimmedText());
+                bool chargeable = accRepo.IsChargeApplicable(tbSenderAcc.TrimmedText());
 
                 long id = GetIdFromHiddenField();
                 if (id == 0)
@@ -342,7 +342,7 @@ namespace RtgsWeb.Outward
                             DateTime.Now.ToString("yyyyMMddHHmmss") + (new Random().Next(1000, 9999)),
                             branch.BranchIdCbs, ddlCurrency.SelectedValue, amount.ToString("0.00"), // Branch Id; Currency
                             String.IsNullOrWhiteSpace(txtPurpose.Text) ? "RTGS" : txtPurpose.Text.subStringOurs(16),
-                            null, true, chargable, // password; fundReq; charge
+                            null, true, chargeable, // password; fundReq; charge
                             "temp", DropDownListBank.SelectedItem.Text, otherBranch, // Inter-bank details
                             tbRcvAccountNum.TrimmedText(), tbRcvName.TrimmedText(), false); // Receiver Info
 
@@ -389,7 +389,7 @@ namespace RtgsWeb.Outward
                             createdItem.TransactionId,
                             branch.BranchIdCbs, ddlCurrency.SelectedValue, amount.ToString("0.00"), // Branch Id; Currency
                             createdItem.Purpose,
-                            null, true, chargable,
+                            null, true, chargeable,
                             createdItem.TransactionId,
                             DropDownListBank.SelectedItem.Text, otherBranch, // Inter-bank details
                             tbRcvAccountNum.TrimmedText(), tbRcvName.TrimmedText(), false); // Receiver Info
@@ -486,7 +486,7 @@ namespace RtgsWeb.Outward
                         hoAccount, // Dr Account
                         DateTime.Now.ToString("yyyyMMddHHmmss") + (new Random().Next(1000, 9999)),
                         branch.BranchIdCbs, ddlCurrency.SelectedValue, amount.ToString("0.00"), // Branch Id; Currency
-                        string.IsNullOrWhiteSpace(txtPurpose.Text) ? "Empty" : txtPurpose.Text, null, true, chargable,
+                        string.IsNullOrWhiteSpace(txtPurpose.Text) ? "Empty" : txtPurpose.Text, null, true, chargeable,
                         edrItem.TransactionId,
                         DropDownListBank.SelectedItem.Text, otherBranch, // Inter-bank details
                         tbRcvAccountNum.TrimmedText(), tbRcvName.TrimmedText(), false); // Receiver Info
@@ -523,7 +523,7 @@ namespace RtgsWeb.Outward
                         edrItem.TransactionId + (new Random().Next(1000, 9999)),
                         branch.BranchIdCbs, ddlCurrency.SelectedValue, amount.ToString("0.00"), // Branch Id; Currency
                         edrItem.Purpose,
-                        null, true, chargable,
+                        null, true, chargeable,
                         edrItem.TransactionId,
                         DropDownListBank.SelectedItem.Text, otherBranch, // Inter-bank details
                         tbRcvAccountNum.TrimmedText(), tbRcvName.TrimmedText(), false); // Receiver Info
