@@ -55,37 +55,17 @@ namespace RtgsWeb.Outward
 
     private void LoadBalance()
     {
-      List<BankAccount> list = this._outRepo.DB.BankAccounts.ToList<BankAccount>();
-      this.LabelBdt.Text = list.FirstOrDefault<BankAccount>((Func<BankAccount, bool>) (a =>
-      {
-        if (a.Currency == Core.Utilities.Currency.BDT.ToString())
-          return a.AcType == SettAccType.SettDebtorAc.ToString();
-        return false;
-      }))?.Balance.ToString("N") + " BDT";
-      this.LabelUsd.Text = list.FirstOrDefault<BankAccount>((Func<BankAccount, bool>) (a =>
-      {
-        if (a.Currency == Core.Utilities.Currency.USD.ToString())
-          return a.AcType == SettAccType.SettDebtorAc.ToString();
-        return false;
-      }))?.Balance.ToString("N") + " USD";
-      this.LabelEur.Text = list.FirstOrDefault<BankAccount>((Func<BankAccount, bool>) (a =>
-      {
-        if (a.Currency == Core.Utilities.Currency.EUR.ToString())
-          return a.AcType == SettAccType.SettDebtorAc.ToString();
-        return false;
-      }))?.Balance.ToString("N") + " EUR";
-      this.LabelJpy.Text = list.FirstOrDefault<BankAccount>((Func<BankAccount, bool>) (a =>
-      {
-        if (a.Currency == Core.Utilities.Currency.JPY.ToString())
-          return a.AcType == SettAccType.SettDebtorAc.ToString();
-        return false;
-      }))?.Balance.ToString("N") + " JPY";
-      this.LabelGbp.Text = list.FirstOrDefault<BankAccount>((Func<BankAccount, bool>) (a =>
-      {
-        if (a.Currency == Core.Utilities.Currency.GBP.ToString())
-          return a.AcType == SettAccType.SettDebtorAc.ToString();
-        return false;
-      }))?.Balance.ToString("N") + " GBP";
+      List<BankAccount> accounts = this._outRepo.DB.BankAccounts.ToList();
+      this.LabelBdt.Text = accounts.FirstOrDefault(a =>
+        a.Currency == Core.Utilities.Currency.BDT.ToString() && a.AcType == SettAccType.SettDebtorAc.ToString())?.Balance.ToString("N") + " BDT";
+      this.LabelUsd.Text = accounts.FirstOrDefault(a =>
+        a.Currency == Core.Utilities.Currency.USD.ToString() && a.AcType == SettAccType.SettDebtorAc.ToString())?.Balance.ToString("N") + " USD";
+      this.LabelEur.Text = accounts.FirstOrDefault(a =>
+        a.Currency == Core.Utilities.Currency.EUR.ToString() && a.AcType == SettAccType.SettDebtorAc.ToString())?.Balance.ToString("N") + " EUR";
+      this.LabelJpy.Text = accounts.FirstOrDefault(a =>
+        a.Currency == Core.Utilities.Currency.JPY.ToString() && a.AcType == SettAccType.SettDebtorAc.ToString())?.Balance.ToString("N") + " JPY";
+      this.LabelGbp.Text = accounts.FirstOrDefault(a =>
+        a.Currency == Core.Utilities.Currency.GBP.ToString() && a.AcType == SettAccType.SettDebtorAc.ToString())?.Balance.ToString("N") + " GBP";
     }
 
     private void PageStart()
@@ -98,12 +78,12 @@ namespace RtgsWeb.Outward
       this.linkHigh.Text = "High (0)";
       this.linkNormal.Text = "Normal (0)";
       this.linkLow.Text = "Low (0)";
-      List<KeyCount> prioritySumamry = this._outRepo.GetOutwardPrioritySummary(DateTime.Now, 4, LocalInstrumentEnum.F055_InterBank_FundTransfer);
-      foreach (KeyCount keyCount in prioritySumamry)
+      List<KeyCount> prioritySummary = this._outRepo.GetOutwardPrioritySummary(DateTime.Now, (int) OutItemStatus.ReadyToSend, LocalInstrumentEnum.F055_InterBank_FundTransfer);
+      foreach (KeyCount keyCount in prioritySummary)
       {
-        LinkButton linkButton = (LinkButton) null;
-        OutItemPriority keyNum = (OutItemPriority) Convert.ToInt32(keyCount.keyStr);
-        switch (keyNum)
+        LinkButton linkButton = null;
+        OutItemPriority priority = (OutItemPriority) Convert.ToInt32(keyCount.keyStr);
+        switch (priority)
         {
           case OutItemPriority.High:
             linkButton = this.linkHigh;
@@ -116,7 +96,7 @@ namespace RtgsWeb.Outward
             break;
         }
         if (linkButton != null)
-          linkButton.Text = keyNum.ToString() + " (" + (object) keyCount.count + ")";
+          linkButton.Text = priority.ToString() + " (" + keyCount.count + ")";
       }
     }
 
@@ -142,8 +122,8 @@ namespace RtgsWeb.Outward
       try
       {
         LinkButton linkButton = (LinkButton) sender;
-        HiddenField control = (HiddenField) linkButton.Parent.FindControl("hdEdrOutId");
-        this._outRepo.DeleteEdrOutItem(Convert.ToInt64(control.Value));
+        HiddenField hdEdrOutId = (HiddenField) linkButton.Parent.FindControl("hdEdrOutId");
+        this._outRepo.DeleteEdrOutItem(Convert.ToInt64(hdEdrOutId.Value));
         this.PageStart();
       }
       catch (Exception ex)
@@ -167,8 +147,8 @@ namespace RtgsWeb.Outward
       Decimal eurLimit = this.UserLimitValue(Core.Utilities.Currency.EUR.ToString()).SendLimit;
       Decimal jpyLimit = this.UserLimitValue(Core.Utilities.Currency.JPY.ToString()).SendLimit;
       Decimal gbpLimit = this.UserLimitValue(Core.Utilities.Currency.GBP.ToString()).SendLimit;
-      IQueryable<EdrBatchOut> queryable = this._outRepo.GetOutItemsByBrStatusLimit(DateTime.Now.Date, 0L, 4, 10, LocalInstrumentEnum.F055_InterBank_FundTransfer).Where<EdrBatchOut>(a => a.ServiceLevel == priorStr).Where<EdrBatchOut>(a => a.Currency == bdt && a.Amount <= bdtLimit || a.Currency == usd && a.Amount <= usdLimit || a.Currency == eur && a.Amount <= eurLimit || a.Currency == jpy && a.Amount <= jpyLimit || a.Currency == gbp && a.Amount <= gbpLimit);
-      this.gridviewItems.DataBindShortcut((object) queryable);
+      IQueryable<EdrBatchOut> items = this._outRepo.GetOutItemsByBrStatusLimit(DateTime.Now.Date, 0L, (int) OutItemStatus.ReadyToSend, 10, LocalInstrumentEnum.F055_InterBank_FundTransfer).Where(a => a.ServiceLevel == priorStr).Where(a => a.Currency == bdt && a.Amount <= bdtLimit || a.Currency == usd && a.Amount <= usdLimit || a.Currency == eur && a.Amount <= eurLimit || a.Currency == jpy && a.Amount <= jpyLimit || a.Currency == gbp && a.Amount <= gbpLimit);
+      this.gridviewItems.DataBindShortcut(items);
     }
 
     private void LoadItems(OutItemPriority priority, bool reset)
@@ -187,37 +167,37 @@ namespace RtgsWeb.Outward
     protected void SendOutwardItem(object sender, EventArgs e)
     {
       LinkButton linkButton = (LinkButton) sender;
-      HiddenField control1 = (HiddenField) linkButton.Parent.FindControl("hdEdrOutId");
-      DropDownList control2 = (DropDownList) linkButton.Parent.FindControl("ddPriority");
-      long edroutid = Convert.ToInt64(control1.Value);
+      HiddenField hdEdrOutId = (HiddenField) linkButton.Parent.FindControl("hdEdrOutId");
+      DropDownList ddPriority = (DropDownList) linkButton.Parent.FindControl("ddPriority");
+      long edroutid = Convert.ToInt64(hdEdrOutId.Value);
       string message;
-      this.SendOutItem(edroutid, control2.SelectedValue.ToString(), out message);
-      this.ShowMessage(true, string.Format("ID:{0} {1}", (object) edroutid, (object) message));
+      this.SendOutItem(edroutid, ddPriority.SelectedValue, out message);
+      this.ShowMessage(true, string.Format("ID:{0} {1}", edroutid, message));
       this.LoadSummary();
       this.LoadItems((OutItemPriority) Convert.ToInt32(this.hfSelectedPriority.Value), true);
     }
 
     protected bool SendOutItem(long edroutid, string priority, out string message)
     {
-      EdrBatchOut edrBatchOutById = this._outRepo.GetEdrBatchOutById(edroutid);
+      EdrBatchOut item = this._outRepo.GetEdrBatchOutById(edroutid);
       try
       {
-        if (edrBatchOutById.LocalInstrument == 0)
+        if (item.LocalInstrument == (int) LocalInstrumentEnum.CUSTOMER)
           throw new Exception("Invalid Transaction Type");
-        if (!this.IsSendableItem(edrBatchOutById))
+        if (!this.IsSendableItem(item))
           throw new Exception("Item is not available for sending");
         string xml;
-        if (edrBatchOutById.LocalInstrument == 1)
-          xml = XMLBuilder009.GenerateXml(edrBatchOutById, priority, this.Application);
+        if (item.LocalInstrument == (int) LocalInstrumentEnum.F055_InterBank_FundTransfer)
+          xml = XMLBuilder009.GenerateXml(item, priority, this.Application);
         else
           throw new Exception("Invalid Transaction Type");
-        string str = DateTime.Now.ToString("_DyyyyMMdd-THHmmss");
-        System.IO.File.WriteAllText(System.IO.Path.Combine(this._pathOutward, "RTGS_Out_" + edrBatchOutById.TransactionId) + str + ".xml", xml);
+        string stamp = DateTime.Now.ToString("_DyyyyMMdd-THHmmss");
+        System.IO.File.WriteAllText(System.IO.Path.Combine(this._pathOutward, "RTGS_Out_" + item.TransactionId) + stamp + ".xml", xml);
         this._outRepo.UpdateEdrOutStatusNPriorityById(edroutid, OutItemStatus.Sent, priority);
         message = this._outRepo.IsError ? "Message Sent but Could not update Status to 'Sent'" : "Message Sent";
         try
         {
-          this.logRepo.AddLog(string.Format("Sent: ID:{0}, {1}", (object) edroutid, (object) message), ActionType.Security_ActionSucceed, this.UserName);
+          this.logRepo.AddLog(string.Format("Sent: ID:{0}, {1}", edroutid, message), ActionType.Security_ActionSucceed, this.UserName);
         }
         catch
         {
@@ -236,36 +216,36 @@ namespace RtgsWeb.Outward
       string currency = item.Currency;
       Decimal limit = this.UserLimitValue(currency).SendLimit;
       var transactionId = item.TransactionId;
-      return this._outRepo.GetOutItemsByBrStatusLimit(DateTime.Now.Date, 0L, 4, 10, LocalInstrumentEnum.F055_InterBank_FundTransfer).Any<EdrBatchOut>(a => a.TransactionId == transactionId && a.Currency == currency && a.Amount <= limit);
+      return this._outRepo.GetOutItemsByBrStatusLimit(DateTime.Now.Date, 0L, (int) OutItemStatus.ReadyToSend, 10, LocalInstrumentEnum.F055_InterBank_FundTransfer).Any(a => a.TransactionId == transactionId && a.Currency == currency && a.Amount <= limit);
     }
 
     protected void RadioButton_CheckedChanged(object sender, EventArgs e)
     {
       foreach (GridViewRow row in this.gridviewItems.Rows)
       {
-        if (row.RowType == DataControlRowType.DataRow && row.Cells[0].FindControl("chkRow") is CheckBox control)
-          control.Checked = this.RadioButton1.Checked;
+        if (row.RowType == DataControlRowType.DataRow && row.Cells[0].FindControl("chkRow") is CheckBox chkRow)
+          chkRow.Checked = this.RadioButton1.Checked;
       }
     }
 
     protected void SendSelected(object sender, EventArgs e)
     {
-      string str1 = "";
+      string message = "";
       foreach (GridViewRow row in this.gridviewItems.Rows)
       {
         if (row.RowType == DataControlRowType.DataRow)
         {
-          CheckBox control1 = row.Cells[0].FindControl("chkRow") as CheckBox;
-          if (control1 != null && control1.Checked)
+          CheckBox chkRow = row.Cells[0].FindControl("chkRow") as CheckBox;
+          if (chkRow != null && chkRow.Checked)
           {
-            HiddenField control2 = (HiddenField) row.Cells[0].FindControl("hdEdrOutId");
-            DropDownList control3 = (DropDownList) row.Cells[0].FindControl("ddPriority");
-            this.SendOutItem(Convert.ToInt64(control2.Value), control3.SelectedValue.ToString(), out string str2);
-            str1 = str1 + "ID:" + control2.Value + " :" + str2 + ", ";
+            HiddenField hdEdrOutId = (HiddenField) row.Cells[0].FindControl("hdEdrOutId");
+            DropDownList ddPriority = (DropDownList) row.Cells[0].FindControl("ddPriority");
+            this.SendOutItem(Convert.ToInt64(hdEdrOutId.Value), ddPriority.SelectedValue, out string itemMsg);
+            message = message + "ID:" + hdEdrOutId.Value + " :" + itemMsg + ", ";
           }
         }
       }
-      this.ShowMessage(true, str1);
+      this.ShowMessage(true, message);
       this.LoadSummary();
       this.LoadItems((OutItemPriority) Convert.ToInt32(this.hfSelectedPriority.Value), true);
     }
@@ -275,23 +255,23 @@ namespace RtgsWeb.Outward
       try
       {
         LinkButton linkButton = (LinkButton) sender;
-        HiddenField control = (HiddenField) linkButton.Parent.FindControl("hdEdrOutId");
-        long num = Convert.ToInt64(control.Value);
+        HiddenField hdEdrOutId = (HiddenField) linkButton.Parent.FindControl("hdEdrOutId");
+        long edroutid = Convert.ToInt64(hdEdrOutId.Value);
         if (linkButton.ID == "LinkButtonRm")
         {
-          this._outRepo.UpdateEdrOutStatusById(num, OutItemStatus.RemakeRequested);
-          this.ShowMessage(true, "Item ID - " + (object) num + ": " + (this._outRepo.IsError ? " Failed:" + this._outRepo.Message : this._outRepo.Message));
+          this._outRepo.UpdateEdrOutStatusById(edroutid, OutItemStatus.RemakeRequested);
+          this.ShowMessage(true, "Item ID - " + edroutid + ": " + (this._outRepo.IsError ? " Failed:" + this._outRepo.Message : this._outRepo.Message));
           try
           {
             if (!this._outRepo.IsError)
-              this.logRepo.AddLog(string.Format("Sent to Remake: ID:{0},", (object) num), ActionType.Security_ActionSucceed, this.UserName);
+              this.logRepo.AddLog(string.Format("Sent to Remake: ID:{0},", edroutid), ActionType.Security_ActionSucceed, this.UserName);
           }
           catch (Exception)
           {
           }
         }
         else
-          this.ShowMessage(true, "Item ID - " + (object) num + ": Unknown Action.");
+          this.ShowMessage(true, "Item ID - " + edroutid + ": Unknown Action.");
         try
         {
           this.LoadItems((OutItemPriority) Convert.ToInt32(this.hfSelectedPriority.Value), true);
