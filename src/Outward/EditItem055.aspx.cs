@@ -37,11 +37,11 @@ namespace RtgsWeb.Outward
                 var id = Request.QueryString.Get("id");
                 if (string.IsNullOrWhiteSpace(id))
                 {
-                    tbSenderAcc.MaxLength = Convert.ToInt32(34);
-                    tbRcvAccountNum.MaxLength = Convert.ToInt32(34);
-                    tbSenderName.MaxLength = Convert.ToInt32(70);
-                    tbRcvName.MaxLength = Convert.ToInt32(70);
-                    txtPurpose.MaxLength = Convert.ToInt32(200);
+                    tbSenderAcc.MaxLength = 34;
+                    tbRcvAccountNum.MaxLength = 34;
+                    tbSenderName.MaxLength = 70;
+                    tbRcvName.MaxLength = 70;
+                    txtPurpose.MaxLength = 200;
                     this.tbBalance.Text = "";
                     this.lbAccOpMode.Text = "";
                     hfEdrOutId.Value = "";
@@ -111,7 +111,7 @@ namespace RtgsWeb.Outward
                 && item.ItemType != (int)EdrType.INWARD_REJECT)
                 throw new Exception("Item type should be 'Outward'");
 
-            if (item.ItemType == (int)EdrType.REMIT_OUT && item.Status != (int)EdrStatus.Rejected_by_NRTA)
+            if (item.ItemType == (int)EdrType.REMIT_OUT && item.Status != (int)OutItemStatus.Remake)
                 throw new Exception("Item status should be 'Remake'");
 
             if (item.BranchId != this.BranchId)
@@ -156,7 +156,7 @@ namespace RtgsWeb.Outward
             EdrBatchOut item = outRepo.GetEdrBatchOutById(batchId);
             if (item == null)
                 throw new Exception("Item Not Found with Id:" + batchId);
-            if (item.ItemType != (int)EdrType.REMIT_OUT || item.Status != (int)EdrStatus.Rejected_by_NRTA)
+            if (item.ItemType != (int)EdrType.REMIT_OUT || item.Status != (int)OutItemStatus.Remake)
                 throw new Exception("Item status should be 'Remake'");
             if (item.BranchId != this.BranchId)
                 throw new Exception("Not an Item of this Branch");
@@ -182,8 +182,8 @@ namespace RtgsWeb.Outward
                 if (DropDownListBranch.SelectedValue == "0")
                     throw new Exception("Mandatory Field Missing: Receiving Branch");
 
-                string branchName_empty = DropDownListBranch.SelectedItem.Text;
-                string branchName = branchName_empty.Substring(0, branchName_empty.LastIndexOf(':'));
+                string branchText = DropDownListBranch.SelectedItem.Text;
+                string branchName = branchText.Substring(0, branchText.LastIndexOf(':'));
                 string rt = DropDownListBranch.SelectedValue;
                 if (string.IsNullOrWhiteSpace(rt) || string.IsNullOrWhiteSpace(branchName))
                     throw new Exception("Invalid Receiver Branch Name and/or Routing No: ");
@@ -191,8 +191,7 @@ namespace RtgsWeb.Outward
                 if (!(rt.VerifyCheckDigit()))
                     throw new Exception("Invalid Receiver Routing No: " + rt);
 
-                bool flag = outRepo.CheckRecvBranch(rt, branchName);
-                if (!flag)
+                if (!outRepo.CheckRecvBranch(rt, branchName))
                     throw new Exception("Invalid Receiver Branch Name and/or Routing No: ");
 
                 Decimal amount;
@@ -253,10 +252,10 @@ namespace RtgsWeb.Outward
                         Amount = amount,
                         Currency = this.ddlCurrency.SelectedValue,
                         ItemType = (int)EdrType.REMIT_OUT,  //Outward Edr
-                        Status = 1,
+                        Status = (int)OutItemStatus.Created,
                         CategoryPurpose = ((int)TransactionCodeRtgs.InstitutionalCreditTransfer).ToString("D").PadLeft(3, '0'),
                         ServiceLevel = this.ddlPriority.SelectedValue,
-                        LocalInstrument = (int)EdrType.REMIT_OUT,
+                        LocalInstrument = (int)LocalInstrumentEnum.CUSTOMER,
                         CreationDate = DateTime.Now,
                         SettlementDate = settDate,
                         OtherBranch = rt,
@@ -288,9 +287,9 @@ namespace RtgsWeb.Outward
                 {
                     GetEditableItem(batchId);
                     outRepo.UpdateEdrOut(batchId, amount, ddlCurrency.SelectedValue,
-                        (int)EdrType.REMIT_OUT, 1,
+                        (int)EdrType.REMIT_OUT, (int)OutItemStatus.Created,
                         ((int)TransactionCodeRtgs.InstitutionalCreditTransfer).ToString("D").PadLeft(3, '0'), 
-                        ddlPriority.SelectedValue, (int)EdrType.REMIT_OUT, DateTime.Now, settDate, rt,
+                        ddlPriority.SelectedValue, (int)LocalInstrumentEnum.CUSTOMER, DateTime.Now, settDate, rt,
                         tbRcvAccountNum.Text, tbRcvName.Text, BranchId, tbSenderName.Text,
                         tbSenderAcc.Text, UserName, (string.IsNullOrWhiteSpace(txtPurpose.Text) ? "N/A" : txtPurpose.Text), null
                         );
