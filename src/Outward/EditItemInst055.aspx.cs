@@ -191,7 +191,7 @@ namespace RtgsWeb.Outward
                         Status = (int) OutItemStatus.EditPending,
                         CategoryPurpose = ((int) TransactionCodeRtgs.IssuerInitiated).ToString("D").PadLeft(3, '0'),
                         ServiceLevel = ddlPriority.SelectedValue,
-                        LocalInstrument = (int) Instruments.InwardSessionClose,
+                        LocalInstrument = (int) LocalInstrumentEnum.F055_InterBank_FundTransfer,
                         CreationDate = DateTime.Now,
                         SettlementDate = settDate,
                         OtherBranch = tbOtherRt.TrimmedText(),
@@ -222,7 +222,7 @@ namespace RtgsWeb.Outward
                     outRepo.UpdateEdrOut(idItem, amtItem, ddlCurrency.SelectedValue,
                         (int) OutItemType.Rtgs, (int) OutItemStatus.EditPending,
                         ((int) TransactionCodeRtgs.IssuerInitiated).ToString("D").PadLeft(3, '0'),
-                        ddlPriority.SelectedValue, (int) Instruments.InwardSessionClose, DateTime.Now, settDate,
+                        ddlPriority.SelectedValue, (int) LocalInstrumentEnum.F055_InterBank_FundTransfer, DateTime.Now, settDate,
                         tbOtherRt.TrimmedText(), tbRcvAccountNum.Text, "N/A", BranchId, "N/A",
                         ownAc.Number, //own settlement account as Sender
                         UserName, string.IsNullOrWhiteSpace(tbPurpose.Text) ? "N/A" : tbPurpose.Text);
