@@ -9,13 +9,13 @@ namespace RtgsWeb.Outward
 {
     public partial class ItemDetails : System.Web.UI.Page
     {
-        private readonly OutwardTransRepo _inTrxRepo = new OutwardTransRepo();
+        private readonly OutwardTransRepo _outRepo = new OutwardTransRepo();
         private readonly BranchRepo _branchRepo;
         private readonly ApplicationRepository _appRepo;
         protected ItemDetails()
         {
-            _branchRepo = RepositoryBase.GetNew<BranchRepo>(_inTrxRepo.DB);
-            _appRepo = RepositoryBase.GetNew<ApplicationRepository>(_inTrxRepo.DB);
+            _branchRepo = RepositoryBase.GetNew<BranchRepo>(_outRepo.DB);
+            _appRepo = RepositoryBase.GetNew<ApplicationRepository>(_outRepo.DB);
         }
 
         protected void Page_Load(object sender, EventArgs e)
@@ -33,7 +33,7 @@ namespace RtgsWeb.Outward
         {
             var lstReceiver = new List<NameValue>();
             var lstOriginator = new List<NameValue>();
-            var info = _inTrxRepo.GetEdrBatchOutById(edrId);
+            var info = _outRepo.GetEdrBatchOutById(edrId);
             if (info == null)
             {
                 lstReceiver.Add(new NameValue { Name = "Error", Value = "No Item Found; ID=" + edrId });
