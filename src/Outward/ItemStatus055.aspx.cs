@@ -63,7 +63,7 @@ namespace RtgsWeb.Outward
                 var type = -1;
                 if (int.TryParse(queryType, out type))
                 {
-                    if (type == 0)
+                    if (type == ItemTypes.Outward)
                     {
                         var status = Request.QueryString["status"];
                         if (string.IsNullOrWhiteSpace(status))
@@ -75,7 +75,7 @@ namespace RtgsWeb.Outward
                             GetItems((OutItemStatus)Convert.ToInt32(status), ItemType.Transfer, branchId);
                         }
                     }
-                    else if (type == 1) // return request
+                    else if (type == ItemTypes.ExchRtnIn) // return request
                     {
                         GetItems(OutItemStatus.Settled, ItemType.Return, branchId);
                     }
@@ -286,8 +286,8 @@ namespace RtgsWeb.Outward
                 var seqNo = outRepo.GetNextSeq();
                 var xmlString = XmlBuilderCamt005.GenerateXml(seqNo.ToString(), GetTxReqType.GetTxOrig, txItem.TransactionId, txItem.SettlementDate, Application);
                 
-                var xxfile = Path.Combine(PathOutward, "RTGS_Get_Tx_Req_" + txItem.TransactionId + "_" + seqNo + "_" + DateTime.Now.ToString("_DyyyyMMdd-THHmmss") + ".xml");
-                File.WriteAllText(xxfile, xmlString);
+                var filePath = Path.Combine(PathOutward, "RTGS_Get_Tx_Req_" + txItem.TransactionId + "_" + seqNo + "_" + DateTime.Now.ToString("_DyyyyMMdd-THHmmss") + ".xml");
+                File.WriteAllText(filePath, xmlString);
                 message = "Get Tx Request Generated";
             }
             catch (Exception ex)
@@ -305,8 +305,8 @@ namespace RtgsWeb.Outward
                 var seqNo = outRepo.GetNextSeq();
                 var xmlString = XmlBuilderCamt008.GenerateXml(seqNo.ToString(), txItem.TransactionId, txItem.SettlementDate, Application);
                 
-                var xxfile = Path.Combine(PathOutward, "RTGS_Cancel_Tx_Req_" + txItem.TransactionId + "_" + seqNo + "_" + DateTime.Now.ToString("_DyyyyMMdd-THHmmss") + ".xml");
-                File.WriteAllText(xxfile, xmlString);
+                var filePath = Path.Combine(PathOutward, "RTGS_Cancel_Tx_Req_" + txItem.TransactionId + "_" + seqNo + "_" + DateTime.Now.ToString("_DyyyyMMdd-THHmmss") + ".xml");
+                File.WriteAllText(filePath, xmlString);
                 message = "Cancel Tx Request Generated";
             }
             catch (Exception ex)
@@ -325,10 +325,10 @@ namespace RtgsWeb.Outward
                 var xmlString = XmlBuilderCamt007.GenerateXml(seqNo.ToString(), txItem.TransactionId, txItem.SettlementDate, ddPriority.SelectedValue, Application
                     );
 
-                var xxfile = Path.Combine(PathOutward,
+                var filePath = Path.Combine(PathOutward,
                     "RTGS_Change_Pty_Tx_Req_" + txItem.TransactionId + "_" + seqNo + "_" +
                     DateTime.Now.ToString("_DyyyyMMdd-THHmmss") + ".xml");
-                File.WriteAllText(xxfile, xmlString);
+                File.WriteAllText(filePath, xmlString);
                 message = "Change Priority Request Generated";
             }
             catch (Exception ex)

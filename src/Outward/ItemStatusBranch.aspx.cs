@@ -72,7 +72,7 @@ namespace RtgsWeb.Outward
                 int typeNum = -1;
                 if (Int32.TryParse(typeStr, out typeNum))
                 {
-                    if (typeNum == 0)
+                    if (typeNum == ItemTypes.Outward)
                     {
                         var statusStr = Request.QueryString["status"];
 
@@ -82,7 +82,7 @@ namespace RtgsWeb.Outward
                         else
                             GetItems((OutItemStatus)(Convert.ToInt32(statusStr)), ItemType.Item, branchId);
                     }
-                    else if (typeNum == 1)
+                    else if (typeNum == ItemTypes.ExchRtnIn)
                     {
                         // A type of 1 lists received reversals and ignores any status parameter.
                         // Any other number only shows the summary.
@@ -173,10 +173,10 @@ namespace RtgsWeb.Outward
             }
 
             {
-                var items1 = this.outRepo.GetEdrReturnView(DateTime.Now, DateTime.MaxValue, branchId);
+                var reversals = this.outRepo.GetEdrReturnView(DateTime.Now, DateTime.MaxValue, branchId);
                 // The reversals count uses the same query and range as the reversals list that
                 // GetItems shows.
-                this.linkReturn.Text = "Reverse Received (" + items1.Count() + ")";
+                this.linkReturn.Text = "Reverse Received (" + reversals.Count() + ")";
             }
         }
 
