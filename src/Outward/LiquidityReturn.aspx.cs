@@ -78,7 +78,7 @@ namespace RtgsWeb.Outward
         {
             ddlCurrency.DataBindWithEnumWithNameOnly<Currency>();
             showBatchMessage(false, "");
-            CleartemDetails();
+            ClearItemDetails();
             labelSettDate.Text = DateTime.Now.ToString("dd/MM/yyyy");
             tbSenderAcc.MaxLength = 34;
             tbRcvAccountNum.MaxLength = 34;
@@ -179,7 +179,7 @@ namespace RtgsWeb.Outward
                         Status = (int)OutItemStatus.EditPending,
                         CategoryPurpose = ((int)TransactionCodeRtgs.IssuerInitiated).ToString("D").PadLeft(3, '0'),
                         ServiceLevel = ((int)Service.Ilf).ToString().PadLeft(4, '0'),
-                        LocalInstrument = (int)Instruments.InwardSessionClose,
+                        LocalInstrument = (int)LocalInstrumentEnum.RTGS_FICT,
                         CreationDate = DateTime.Now,
                         SettlementDate = settDate,
                         OtherBranch = otherRt.RoutingNo,
@@ -201,7 +201,7 @@ namespace RtgsWeb.Outward
                     }
                     catch { } //do nothing
                     showBatchMessage(true, "Item Creation Successful.");
-                    CleartemDetails();
+                    ClearItemDetails();
                 }
                 else
                 {
@@ -220,7 +220,7 @@ namespace RtgsWeb.Outward
                     }
                     catch { } //do nothing
                     showBatchMessage(true, "Item Updated Successfully and Sent to Checker.");
-                    CleartemDetails();
+                    ClearItemDetails();
                 }
             }
             catch (Exception exc)
@@ -233,7 +233,7 @@ namespace RtgsWeb.Outward
 
         #region Private Methods
 
-        private void CleartemDetails()
+        private void ClearItemDetails()
         {
             tbAmount.Text = "";
             hfEdrOutId.Value = "";
