@@ -250,7 +250,7 @@ namespace RtgsWeb.Outward
                               Status = (int)TransactionStatus.Batched, //1 = added to batch
                               CategoryPurpose =((int)TransactionCodeRtgs.FundTransfer).ToString("D").PadLeft(3, '0'),
                               ServiceLevel = item.Priority.PadLeft(4,'0'),
-                              LocalInstrument = 0,
+                              LocalInstrument = (int)LocalInstrumentEnum.CUSTOMER,
                               CreationDate = DateTime.Now,
                               SettlementDate = sd,
                               MakerName = UserName

@@ -134,7 +134,7 @@ namespace RtgsWeb.Outward
             // Only outward items (ItemType 0) sent back in Remake status, belonging to the current
             // branch, may be updated or deleted; this is checked again on the server at save and
             // delete time because the hidden field value comes back from the browser.
-            if (item.ItemType != 0 || item.Status != (int)OutItemStatus.Remake)
+            if (item.ItemType != (int)ItemType.Outward || item.Status != (int)OutItemStatus.Remake)
             { throw new Exception("Item status should be 'Remake'"); }
             if (item.BranchId != BranchId)
             { throw new Exception("Not an Item of this Branch"); }
@@ -142,12 +142,12 @@ namespace RtgsWeb.Outward
 
         private void LoadItemDetails(EdrBatchOut item)
         {
-            if (item.ItemType == 0 || item.ItemType == 1) { }
+            if (item.ItemType == (int)ItemType.Outward || item.ItemType == (int)ItemType.InwardReturn) { }
             else { throw new Exception("Item type should be 'Outward'"); }
 
             // Outward items can be loaded for editing only in Remake status; ItemType 1 items skip
             // this check because they are copied into a new entry rather than edited.
-            if (item.ItemType == 0 && item.Status != (int)OutItemStatus.Remake)
+            if (item.ItemType == (int)ItemType.Outward && item.Status != (int)OutItemStatus.Remake)
             { throw new Exception("Item status should be 'Remake'"); }
 
             if (item.BranchId != BranchId)
@@ -156,12 +156,12 @@ namespace RtgsWeb.Outward
             // An item with ItemType 1 is used only as a template: the id is cleared so saving
             // creates a new outward item instead of updating the loaded one, and sender and
             // receiver are swapped below.
-            if (item.ItemType == 1) { hfEdrOutId.Value = ""; }            
+            if (item.ItemType == (int)ItemType.InwardReturn) { hfEdrOutId.Value = ""; }            
 
             tbAmount.Text = Convert.ToString(item.Amount);
             tbBalance.Text = "";
             lbAccOpMode.Text = "";
-            if (item.ItemType == 0)
+            if (item.ItemType == (int)ItemType.Outward)
             {
                 tbRcvAccountNum.Text = item.ReceiverAccount;
                 tbRcvName.Text = item.ReceiverName;
@@ -169,7 +169,7 @@ namespace RtgsWeb.Outward
                 tbSenderName.Text = item.SenderName;
                 btnDeleteItem.Visible = true;
             }
-            else if (item.ItemType == 1)
+            else if (item.ItemType == (int)ItemType.InwardReturn)
             {
                 tbRcvAccountNum.Text = item.SenderAccount;
                 tbRcvName.Text = item.SenderName;
@@ -230,12 +230,12 @@ namespace RtgsWeb.Outward
 
                 if (DropDownListBranch.SelectedValue == "0") { throw new Exception("Mandatory Field Missing: Receiving Branch"); }
 
-                string branchName = DropDownListBranch.SelectedItem.Text;
+                string branchText = DropDownListBranch.SelectedItem.Text;
                 // The branch list text is expected to end in ":" followed by more text; the part
                 // before the last colon is the branch name checked against the routing number.
                 // Text without a colon makes LastIndexOf return -1 and Substring throw, which is
                 // reported through the outer catch.
-                string receiverBranchName = branchName.Substring(0, branchName.LastIndexOf(':'));
+                string receiverBranchName = branchText.Substring(0, branchText.LastIndexOf(':'));
                 string receiverRoutingNo = DropDownListBranch.SelectedValue;
                 if (string.IsNullOrWhiteSpace(receiverRoutingNo) || string.IsNullOrWhiteSpace(receiverBranchName)) { throw new Exception("Invalid Receiver Branch Name and/or Routing No: "); }
 
@@ -290,7 +290,7 @@ namespace RtgsWeb.Outward
                 // The leading three characters of this bank's own routing number are handed to
                 // CreateEdrOutward with every new item; the lookup assumes
                 // Application["bank_details"] holds an entry for the own bank code.
-                string bankLeadingCbsrsNo = ((Dictionary<string, BankDetail>)Application["bank_details"])[Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);
+                string ownBankRt = ((Dictionary<string, BankDetail>)Application["bank_details"])[Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);
                 // Each remittance field is checked for whitespace because the fields are joined
                 // with single spaces and later split on spaces; an embedded space would misalign
                 // every following field when the item is reloaded.
@@ -334,7 +334,7 @@ namespace RtgsWeb.Outward
                         Status = (int) OutItemStatus.MakeToCheck,
                         CategoryPurpose = ((int) TransactionCodeRtgs.NbrPayment055).ToString("D").PadLeft(3, '0'),
                         ServiceLevel = this.ddlPriority.SelectedValue,
-                        LocalInstrument = 0,
+                        LocalInstrument = (int) LocalInstrumentEnum.CUSTOMER,
                         CreationDate = DateTime.Now,
                         SettlementDate = settlementDate,
                         OtherBranch = receiverRoutingNo,
@@ -351,7 +351,7 @@ namespace RtgsWeb.Outward
 
                     // The audit log write below happens only after the item exists, and a failure
                     // there is ignored so a created item is never reported as failed.
-                    var edrRes = outRepo.CreateEdrOutward(edrOut, bankLeadingCbsrsNo);
+                    var edrRes = outRepo.CreateEdrOutward(edrOut, ownBankRt);
 
                 if (edrRes == null)
                 {
@@ -368,7 +368,7 @@ namespace RtgsWeb.Outward
                     else {
                         EnsureEditableItem(edrOutId);
                         outRepo.UpdateEdrOut(
-                                edrOutId, amount, ddlCurrency.SelectedValue, (int) ItemType.Outward, (int) OutItemStatus.MakeToCheck, TransactionCodeRtgs.NbrPayment055.ToString("D").PadLeft(3, '0'), ddlPriority.SelectedValue, 0,
+                                edrOutId, amount, ddlCurrency.SelectedValue, (int) ItemType.Outward, (int) OutItemStatus.MakeToCheck, TransactionCodeRtgs.NbrPayment055.ToString("D").PadLeft(3, '0'), ddlPriority.SelectedValue, (int) LocalInstrumentEnum.CUSTOMER,
                                 DateTime.Now, settlementDate, receiverRoutingNo, tbRcvAccountNum.Text, tbRcvName.Text,
                                 BranchId, tbSenderName.Text, tbSenderAcc.Text, UserName, string.IsNullOrWhiteSpace(this.txtPurpose.Text) ? "N/A" : this.txtPurpose.Text, strRemInfo.ToString());
 
@@ -413,9 +413,9 @@ namespace RtgsWeb.Outward
                     // The file name combines the account number with a timestamp to the second, so
                     // repeated lookups of one account get separate image files unless made within
                     // the same second.
-                    string path = response.AccNo + DateTime.Now.ToString("yyyyMMddHHmmss") + ".png";
-                    File.WriteAllBytes(Path.Combine(Server.MapPath("~"), Settings.TempImageFolder, path), response.Image);
-                    imgSign.Src = "/" + Settings.TempImageFolder + "/" + path;
+                    string imgName = response.AccNo + DateTime.Now.ToString("yyyyMMddHHmmss") + ".png";
+                    File.WriteAllBytes(Path.Combine(Server.MapPath("~"), Settings.TempImageFolder, imgName), response.Image);
+                    imgSign.Src = "/" + Settings.TempImageFolder + "/" + imgName;
                 }
                 else
                 {
