@@ -278,12 +278,12 @@ namespace RtgsWeb.Outward
             outRepo.CreateEdrOutward(edrOutlist, bankRtPre);
             if (!outRepo.IsError)
             {
-                foreach (var log in edrOutlist)
+                foreach (var edrOut in edrOutlist)
                 {
                     try
                     {
                         logRepo.AddLog(String.Format("New: ID:{0}, Amount:{1} {2}",
-                                            log.EdrOutId, log.Amount, log.Currency),
+                                            edrOut.EdrOutId, edrOut.Amount, edrOut.Currency),
                                         ActionType.OutwardCreation, UserName);
                     }
                     catch
