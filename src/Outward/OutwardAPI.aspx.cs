@@ -44,7 +44,7 @@ namespace RtgsWeb.Outward
                 {
                     SendResponse(new OutwardResponse()
                     {
-                        ErrorCode = 0,
+                        ErrorCode = (int)Core.Utilities.ApiSuccessCode.Success,
                         ErrorMessage = "Validation OK",
                         TransactionId = ""
                     });
@@ -59,7 +59,7 @@ namespace RtgsWeb.Outward
                     EdrOut outward = InsertTx(inputData);
                     SendResponse(new OutwardResponse()
                     {
-                        ErrorCode = 0,
+                        ErrorCode = (int)Core.Utilities.ApiSuccessCode.Success,
                         ErrorMessage = "Tranasaction OK",
                         TransactionId = outward.TransactionId
                     });
@@ -69,7 +69,7 @@ namespace RtgsWeb.Outward
             {
                 SendResponse(new OutwardResponse()
                 {
-                    ErrorCode = 1,
+                    ErrorCode = (int)Core.Utilities.ApiSuccessCode.Error,
                     ErrorMessage = ex.Message,
                     TransactionId = ""
                 });
@@ -82,11 +82,11 @@ namespace RtgsWeb.Outward
             {
                 Amount = input.Amount,
                 Currency = input.Currency,
-                ItemType = 0,
-                Status = 4,
+                ItemType = (int)Core.Utilities.ItemType.Outward,
+                Status = (int)Core.Utilities.OutItemStatus.ReadyToSend,
                 CategoryPurpose = input.Prtry,
                 ServiceLevel = "0011",
-                LocalInstrument = 0,
+                LocalInstrument = (int)Core.Utilities.LocalInstrumentEnum.CUSTOMER,
                 CreationDate = DateTime.Now,
                 SettlementDate = DateTime.Now,
                 OtherBranch = input.ReceivingBranchRt,
@@ -103,20 +103,20 @@ namespace RtgsWeb.Outward
                 InstructionForNextAgent = input.InstructionForNextAgent
             };
             
-            EdrOut o = outRepo.CreateEdrOutward(outcomingTransaction, input.BankCode);
-            if (o == null)
+            EdrOut created = outRepo.CreateEdrOutward(outcomingTransaction, input.BankCode);
+            if (created == null)
             {
                 throw new Exception(outRepo.Message);
             }
 
             try
             {
-                logRepo.AddLog($"New through OutwardApi: ID:{o.EdrOutId}, Amount:{input.Amount} {input.Currency}", Core.Utilities.ActionType.Our_New, input.MakerName);
-                logRepo.AddLog($"Checked: ID:{o.EdrOutId},", Core.Utilities.ActionType.OurChecker, Settings.ApiCheckerName);
+                logRepo.AddLog($"New through OutwardApi: ID:{created.EdrOutId}, Amount:{input.Amount} {input.Currency}", Core.Utilities.ActionType.Our_New, input.MakerName);
+                logRepo.AddLog($"Checked: ID:{created.EdrOutId},", Core.Utilities.ActionType.OurChecker, Settings.ApiCheckerName);
             }
             catch { }
             
-            return o;
+            return created;
         }
 
         private void SendResponse(OutwardResponse response)
