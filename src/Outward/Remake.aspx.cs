@@ -112,9 +112,9 @@ namespace RtgsWeb.Outward
                 gridviewItems.PageIndex = 0;
             }
 
-            // Only items in WaitingExecution status for this branch are fetched, with a limit of
+            // Only items in Remake status for this branch are fetched, with a limit of
             // 10.
-            var itemsToRemake = batchRepo.GetOutItemsByBrStatusLimit(BranchId, (int)Core.Utilities.EdrStatus.WaitingExecution, 10);
+            var itemsToRemake = batchRepo.GetOutItemsByBrStatusLimit(BranchId, (int)OutItemStatus.Remake, 10);
             gridviewItems.DataBindShortcut(itemsToRemake);
         }
 
