@@ -138,13 +138,13 @@ namespace RtgsWeb.Outward
             {
                 var item = new EdrOut();
 
-                var ownPartcipent = Application["bank_details"];
-                var ownBank = ((System.Collections.Generic.Dictionary<string, Core.DAL.Entities.BankDetail>)ownPartcipent)[Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);
+                var bankDetails = Application["bank_details"];
+                var ownBank = ((System.Collections.Generic.Dictionary<string, Core.DAL.Entities.BankDetail>)bankDetails)[Settings.GetOwnBankCode()].RoutingNo.Substring(0, 3);
 
                 var serviceLevel = "0011";
                 var localInstrument = LocalInstrumentEnum.Customer;
 
-                item.ItemType = (int)InstructionType.Sent;
+                item.ItemType = (int)ItemType.Outward;
                 item.Status = (int)TransactionStatus.Submitted;
                 item.OtherBranch = OtherBanksRt[rand.Next(OtherBanksRt.Count())]; // contain 9 digit sort code
                 item.Amount = rand.Next(10, 90) * 100;
@@ -188,7 +188,7 @@ namespace RtgsWeb.Outward
                 var msg = "";
                 var ilfCreditConf = "";
 
-                var backs = _outRepo.DB.BankAccounts;
+                var accounts = _outRepo.DB.BankAccounts;
 
                 if (ddlOutStatus.SelectedValue == "ERRC")
                 {
@@ -196,16 +196,16 @@ namespace RtgsWeb.Outward
                 }
                 else if (ddlOutStatus.SelectedValue == TransactionGroupStatus3Code.ACSP.ToString())
                 {
-                    var setAcount = backs.FirstOrDefault(a => a.AcType == Constants.Settlement && a.Currency == edrBatchOut.Currency);
-                    if (setAcount == null)
+                    var settlementAccount = accounts.FirstOrDefault(a => a.AcType == Constants.Settlement && a.Currency == edrBatchOut.Currency);
+                    if (settlementAccount == null)
                         throw new Exception("Settlement A/C not found");
-                    msg = XmlBuilderCamt054.GenerateOutResponse(edrBatchOut, rand.Next(10, 99999), setAcount.Number);
+                    msg = XmlBuilderCamt054.GenerateOutResponse(edrBatchOut, rand.Next(10, 99999), settlementAccount.Number);
 
-                    var ilfAcount = backs.FirstOrDefault(a => a.AcType == Constants.ILF && a.Currency == edrBatchOut.Currency);
+                    var ilfAccount = accounts.FirstOrDefault(a => a.AcType == Constants.ILF && a.Currency == edrBatchOut.Currency);
 
-                    if (ilfAcount != null && edrBatchOut.ReceiverAccount == ilfAcount.Number)
+                    if (ilfAccount != null && edrBatchOut.ReceiverAccount == ilfAccount.Number)
                     {
-                        ilfCreditConf = XmlBuilderCamt054.GenerateIlfCrConf(edrBatchOut, rand.Next(10, 99999), ilfAcount.Number);
+                        ilfCreditConf = XmlBuilderCamt054.GenerateIlfCrConf(edrBatchOut, rand.Next(10, 99999), ilfAccount.Number);
                     }
                 }
                 else if (ddlOutStatus.SelectedValue == TransactionGroupStatus3Code.PART.ToString())
@@ -256,7 +256,7 @@ namespace RtgsWeb.Outward
         {
             try
             {
-                var item = _outRepo.GetOutwardItemsByStatusAndDate((int)TransactionStatus.Settled, DateTime.Now, DateTime.Now, (int)0)
+                var item = _outRepo.GetOutwardItemsByStatusAndDate((int)TransactionStatus.Settled, DateTime.Now, DateTime.Now, 0)
                     .FirstOrDefault(a => a.EdrOutReturn == null);
 
                 if (item == null)
