@@ -64,7 +64,7 @@ namespace RtgsWeb.Outward
                     }
                     else
                     {
-                        if (((GridViewRow)button.Parent.Parent).Cells[2].Text.Equals(default(TransactionTypeRtgs).ToString()))
+                        if (((GridViewRow)button.Parent.Parent).Cells[2].Text.Equals(TransactionTypeRtgs.CUSTOMER.ToString()))
                         {
                             Response.Redirect(string.Format("/Outward/EditItem{0}.aspx?id={1}&action=new", Settings.GetOwnBankCode(), id));
 
