@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/SiteMaster.Master" AutoEventWireup="true" CodeBehind="IlfStatus.cs" Inherits="RtgsWeb.Inward.IlfStatus" %>
+<%@ Page Language="C#" MasterPageFile="~/SiteMaster.Master" AutoEventWireup="true" CodeBehind="IlfStatus.aspx.cs" Inherits="RtgsWeb.Inward.IlfStatus" %>
 <asp:Content ID="Content2" ContentPlaceHolderID="MainContent" runat="server">
     <h2>ILF status (today)</h2>
     <fieldset id="fsSummary" runat="server">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" MasterPageFile="~/SiteMaster.Master" AutoEventWireup="true" CodeBehind="ItemStatus055.cs" Inherits="RtgsWeb.Inward.ItemStatus055" %>
+<%@ Page Language="C#" MasterPageFile="~/SiteMaster.Master" AutoEventWireup="true" CodeBehind="ItemStatus055.aspx.cs" Inherits="RtgsWeb.Inward.ItemStatus055" %>
 <asp:Content ID="Content2" ContentPlaceHolderID="MainContent" runat="server">
     <h2>Inward status (today)</h2>
     <fieldset id="fsSummary" runat="server">
