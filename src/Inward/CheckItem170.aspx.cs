@@ -84,8 +84,8 @@ namespace RtgsWeb.Inward
         {
             gridviewTxList.DataBindShortcut(
 
-                _txrepo.InwardItemsRetByTypeStatusBranch(0, (ItemType)PageSize, EdrInStatusForChecker)
-                .Union(_txrepo.InwardItemsRetByTypeStatusBranch(0, (ItemType)PageSize, EdrInStatusForChecker2))
+                _txrepo.InwardItemsRetByTypeStatusBranch(0, ItemType.ExchIn, EdrInStatusForChecker)
+                .Union(_txrepo.InwardItemsRetByTypeStatusBranch(0, ItemType.ExchIn, EdrInStatusForChecker2))
                 .OrderBy(a => a.Status)
                 );
         }

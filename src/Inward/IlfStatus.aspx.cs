@@ -95,9 +95,9 @@ namespace RtgsWeb.Inward
             // shares the inward repository's DB context.
             var bList = outRepo.GetOutwardBatchItemsByTypeAndDate((int) DalOperationType.ILF, DateTime.Now.Date,
                 DateTime.MaxValue, branchId);
-            // Status 10 is treated as completed here and in LoadIlfReturn; both places must agree.
-            var eCount = bList.Count(a => a.Status == 10);
-            var nCount = bList.Count(a => a.Status != 10);// all other status
+            // Only OutItemStatus.Completed counts as completed, here and in LoadIlfReturn; both places must agree.
+            var eCount = bList.Count(a => a.Status == (int)OutItemStatus.Completed);
+            var nCount = bList.Count(a => a.Status != (int)OutItemStatus.Completed);// all other status
             LinkCompleted.Text = string.Format("Completed ({0})", eCount);
             LinkNotCompleted.Text = string.Format("Not Completed ({0})", nCount);
             
@@ -136,9 +136,9 @@ namespace RtgsWeb.Inward
             // A button that is neither return link leaves the grid unbound while the label still
             // changes.
             if (lb.ID == LinkCompleted.ID)
-                gridviewItems.DataBindShortcut(bList.Where(a => a.Status == 10));
+                gridviewItems.DataBindShortcut(bList.Where(a => a.Status == (int)OutItemStatus.Completed));
             else if (lb.ID == LinkNotCompleted.ID)
-                gridviewItems.DataBindShortcut(bList.Where(a => a.Status != 10));
+                gridviewItems.DataBindShortcut(bList.Where(a => a.Status != (int)OutItemStatus.Completed));
 
             LabelItems.Text = "ILF Return";
         }
