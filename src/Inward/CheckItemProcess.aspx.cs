@@ -121,12 +121,12 @@ namespace RtgsWeb.Inward
                     returnValue.Add(new Core.DAL.Entities.NameValue { Name = "CBS Error", Value = edrReturn.MessageCbs });
                 }
 
-                var return_reasons = (List<ReturnReason>)Application[Settings.RETURN_REASONS];
+                var returnReasons = (List<ReturnReason>)Application[Settings.RETURN_REASONS];
                 var reasonCodes = new List<ReturnReason>()
                 {
                     new ReturnReason(){Name="Select a reason", Code="000"}
                 };
-                reasonCodes.AddRange(return_reasons);
+                reasonCodes.AddRange(returnReasons);
                 comboRejectReasons.DataSource = reasonCodes;
                 comboRejectReasons.DataBind();
                 comboRejectReasons.SelectedValue = edrReturn.ReturnCode;
@@ -163,9 +163,8 @@ namespace RtgsWeb.Inward
                             return;
                         }
 
-                        BranchRepo br;
-                        br = new BranchRepo() { DB = _inTrxRepo.DB };
-                        Branch GetDefaultBranch = br.GetDefaultBranch(Settings.GetOwnBankCode());
+                        BranchRepo br = new BranchRepo() { DB = _inTrxRepo.DB };
+                        Branch defaultBranch = br.GetDefaultBranch(Settings.GetOwnBankCode());
                         var bank = br.GetAllBanks().FirstOrDefault(a => a.BankCode == initem.OtherRtNo.Substring(0, 3));
                         if (bank == null)
                             throw new Exception("Other Bank not found: " + initem.OtherRtNo.Substring(0, 3));
@@ -175,19 +174,19 @@ namespace RtgsWeb.Inward
                         if (branch == null)
                             throw new Exception("Other Branch not found: " + initem.OtherRtNo);
 
-                        bool PositionExceeded = false;
-                        string ret = Utilities.T24.ProcessInward(initem, _inTrxRepo, accRepo, GetDefaultBranch, bank.ShortName, branch.BranchName, out PositionExceeded);
+                        bool positionExceeded = false;
+                        string ret = Utilities.T24.ProcessInward(initem, _inTrxRepo, accRepo, defaultBranch, bank.ShortName, branch.BranchName, out positionExceeded);
 
-                        if (PositionExceeded)
+                        if (positionExceeded)
                         {
-                            var fromB = br.GetBranchByRoutingNumber(initem.OtherRtNo);
+                            var senderBranch = br.GetBranchByRoutingNumber(initem.OtherRtNo);
                             //Mail
                             var acc = Utilities.T24.GetAccount(initem.ReceiverAccount);
                             MailDistributor.SendMailToSpecific(new MailingModel()
                             {
                                 TransactionId = initem.TransactionId,
-                                BankName = fromB != null ? fromB.Bank.BankName : "",
-                                BranchName = fromB != null ? fromB.BranchName : "",
+                                BankName = senderBranch != null ? senderBranch.Bank.BankName : "",
+                                BranchName = senderBranch != null ? senderBranch.BranchName : "",
                                 TransactionReceiverName = initem.ReceiverName,
                                 TransactionAccountNumber = initem.ReceiverAccount,
                                 TransactionReference = initem.CbsTxId,

@@ -85,21 +85,21 @@ namespace RtgsWeb.Inward
         {
             
 
-            var batchbyType = batchRepo.GetInwardBatchItemsByTypeAndDate(DateTime.Now, DateTime.MaxValue, (int)ItemType.ILF,
+            var ilfItems = batchRepo.GetInwardBatchItemsByTypeAndDate(DateTime.Now, DateTime.MaxValue, (int)ItemType.ILF,
                 branchId);
 
-            linkIlfIn.Text = string.Format("ILF Debit ({0})", batchbyType.Count());
+            linkIlfIn.Text = string.Format("ILF Debit ({0})", ilfItems.Count());
 
 
             // The returns are outward items, so they come from the outward repository, which
             // shares the inward repository's DB context.
-            var bList = outRepo.GetOutwardBatchItemsByTypeAndDate((int) DalOperationType.ILF, DateTime.Now.Date,
+            var ilfReturns = outRepo.GetOutwardBatchItemsByTypeAndDate((int) DalOperationType.ILF, DateTime.Now.Date,
                 DateTime.MaxValue, branchId);
             // Only OutItemStatus.Completed counts as completed, here and in LoadIlfReturn; both places must agree.
-            var eCount = bList.Count(a => a.Status == (int)OutItemStatus.Completed);
-            var nCount = bList.Count(a => a.Status != (int)OutItemStatus.Completed);// all other status
-            LinkCompleted.Text = string.Format("Completed ({0})", eCount);
-            LinkNotCompleted.Text = string.Format("Not Completed ({0})", nCount);
+            var completedCount = ilfReturns.Count(a => a.Status == (int)OutItemStatus.Completed);
+            var notCompletedCount = ilfReturns.Count(a => a.Status != (int)OutItemStatus.Completed);// all other status
+            LinkCompleted.Text = string.Format("Completed ({0})", completedCount);
+            LinkNotCompleted.Text = string.Format("Not Completed ({0})", notCompletedCount);
             
         }
 
@@ -130,15 +130,15 @@ namespace RtgsWeb.Inward
             if (reset)
                 gridviewItems.PageIndex = 0;
 
-            var bList = outRepo.GetOutwardBatchItemsByTypeAndDate((int)DalOperationType.ILF, DateTime.Now.Date,
+            var ilfReturns = outRepo.GetOutwardBatchItemsByTypeAndDate((int)DalOperationType.ILF, DateTime.Now.Date,
                 DateTime.MaxValue, IsAdmin() ? 0L : BranchId);
 
             // A button that is neither return link leaves the grid unbound while the label still
             // changes.
             if (lb.ID == LinkCompleted.ID)
-                gridviewItems.DataBindShortcut(bList.Where(a => a.Status == (int)OutItemStatus.Completed));
+                gridviewItems.DataBindShortcut(ilfReturns.Where(a => a.Status == (int)OutItemStatus.Completed));
             else if (lb.ID == LinkNotCompleted.ID)
-                gridviewItems.DataBindShortcut(bList.Where(a => a.Status != (int)OutItemStatus.Completed));
+                gridviewItems.DataBindShortcut(ilfReturns.Where(a => a.Status != (int)OutItemStatus.Completed));
 
             LabelItems.Text = "ILF Return";
         }

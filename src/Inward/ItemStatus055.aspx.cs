@@ -83,15 +83,15 @@ namespace RtgsWeb.Inward
 
             // Counts are grouped by type; only Inward and Dd have links, so other types are
             // ignored.
-            var batchbyType = batchRepo.GetInwardItemSummary(DateTime.Now, DateTime.MaxValue, branchId);
+            var typeCounts = batchRepo.GetInwardItemSummary(DateTime.Now, DateTime.MaxValue, branchId);
 
 
-            var cntMessage = batchRepo.GetInwardMessageCount(DateTime.Now, DateTime.MaxValue, branchId);
+            var messageCount = batchRepo.GetInwardMessageCount(DateTime.Now, DateTime.MaxValue, branchId);
 
-            foreach (var t in batchbyType)
+            foreach (var typeCount in typeCounts)
             {
                 LinkButton lb = null;
-                var itemType = (ItemType)t.type;
+                var itemType = (ItemType)typeCount.type;
                 switch (itemType)
                 {
                     case ItemType.Inward:
@@ -103,25 +103,25 @@ namespace RtgsWeb.Inward
                 }
                 if (lb != null)
                 {
-                    lb.Text = string.Format("{0} ({1})", itemType, t.count);
+                    lb.Text = string.Format("{0} ({1})", itemType, typeCount.count);
                 }
             }
             // Appended after the loop so the message count shows even when no Inward group was
             // returned and the link kept its markup text.
-            linkInward.Text += string.Format(" [ Message:{0} ]", cntMessage);
+            linkInward.Text += string.Format(" [ Message:{0} ]", messageCount);
 
-            var dishCountMinePending = batchRepo.InwardItemsByDateTypeStatusBranch(DateTime.Now, branchId, ItemType.Inward,
+            var dishonorPendingCount = batchRepo.InwardItemsByDateTypeStatusBranch(DateTime.Now, branchId, ItemType.Inward,
                 InItemStatus.DishonorPending).Count();
 
-            linkDishonored.Text = string.Format("Dishonored ({0})", dishCountMinePending);
+            linkDishonored.Text = string.Format("Dishonored ({0})", dishonorPendingCount);
 
-            var fin = batchRepo.GetEdrBatchInReturnByDate(DateTime.Now.Date, branchId);
+            var returns = batchRepo.GetEdrBatchInReturnByDate(DateTime.Now.Date, branchId);
             const int type = (int) ItemType.Return;
             const int status = (int) InItemStatus.EoDCompleted;
             // Completed means a Return item at EoDCompleted; every other entry, including
             // non-Return types, counts as not completed.
-            var countCompleted = fin.Count(a => a.ItemType == type && a.Status == status);
-            var countNotCompleted = fin.Count() - countCompleted;
+            var countCompleted = returns.Count(a => a.ItemType == type && a.Status == status);
+            var countNotCompleted = returns.Count() - countCompleted;
             LinkCompleted.Text = string.Format("Completed ({0})", countCompleted);
             LinkNotCompleted.Text = string.Format("Not Completed ({0})", countNotCompleted);
             
@@ -178,7 +178,7 @@ namespace RtgsWeb.Inward
             var bdtInward =
                 inward.Where(a => a.LocalInstrument == txType && a.Currency == "BDT");
             if (bdtInward.Count() < 1) return;
-            var cbsCollection = bdtInward.ToList().Select(bdtetry => new { bdtetry.Amount, bdtetry.ReceiverAccount }).Select(data => new Core.DAL.Entities.CbsEntityQuaneTec
+            var cbsCollection = bdtInward.ToList().Select(item => new { item.Amount, item.ReceiverAccount }).Select(data => new Core.DAL.Entities.CbsEntityQuaneTec
             {
                 Acc = data.ReceiverAccount,
                 Type = "02",
@@ -206,16 +206,16 @@ namespace RtgsWeb.Inward
             if (reset)
                 gridviewItems.PageIndex = 0;
 
-            var fin = batchRepo.GetEdrBatchInReturnByDate(DateTime.Now, branchId);
+            var returns = batchRepo.GetEdrBatchInReturnByDate(DateTime.Now, branchId);
             LabelItems.Text = "Reverse Items";
             if (completed)
             {
-                gridviewItems.DataBindShortcut(fin.Where(a=>a.Status == completedStatus));
+                gridviewItems.DataBindShortcut(returns.Where(a=>a.Status == completedStatus));
             }
             else//non-complete
             {
                 // Not-completed items are sorted by status so items at the same stage are grouped.
-                gridviewItems.DataBindShortcut(fin.Where(a=> a.Status != completedStatus).OrderBy(a=>a.Status));
+                gridviewItems.DataBindShortcut(returns.Where(a=> a.Status != completedStatus).OrderBy(a=>a.Status));
             }
         }
 

@@ -101,23 +101,23 @@ namespace RtgsWeb.Inward
         protected void GenerateLinksInward(long branchId)
         {
             var summary = batchRepo.GetInwardItemStatusSummary(DateTime.Now, DateTime.MaxValue, branchId);
-            var message_count = batchRepo.GetInwardMessageCount(DateTime.Now, DateTime.MaxValue, branchId);
+            var messageCount = batchRepo.GetInwardMessageCount(DateTime.Now, DateTime.MaxValue, branchId);
 
-            foreach (var _ in summary)
+            foreach (var statusCount in summary)
             {
-                var stat = (InItemStatus)_.status;
-                var _lb = new LinkButton
+                var stat = (InItemStatus)statusCount.status;
+                var linkButton = new LinkButton
                 {
-                    Text = "" + stat + " (" + _.count + ")",
+                    Text = "" + stat + " (" + statusCount.count + ")",
                     CssClass = "linkButton",
                     ID = LbInwardIdPrefix + (int)stat,
                     ClientIDMode = ClientIDMode.Static
                 };
-                _lb.Click += LinkButtonClicked;
-                panelInwardLinks.Controls.Add(_lb);
+                linkButton.Click += LinkButtonClicked;
+                panelInwardLinks.Controls.Add(linkButton);
             }
 
-            panelInwardLinks.Controls.Add(new Label { Text = string.Format("Message:{0}", message_count) });
+            panelInwardLinks.Controls.Add(new Label { Text = string.Format("Message:{0}", messageCount) });
         }
 
 

@@ -190,10 +190,10 @@ namespace RtgsWeb.Inward
                     var chk = row.Cells[0].FindControl("chkRow") as CheckBox;
                     if (chk != null && chk.Checked)
                     {
-                        var id = (HiddenField)row.Cells[0].FindControl(hiddenId);
+                        var hiddenField = (HiddenField)row.Cells[0].FindControl(hiddenId);
                         // Convert.ToInt64 turns a null value into 0, so a row without the hidden
                         // field yields id 0.
-                        idList.Add(Convert.ToInt64(id == null ? null : id.Value));
+                        idList.Add(Convert.ToInt64(hiddenField == null ? null : hiddenField.Value));
                     }
                 }
             }

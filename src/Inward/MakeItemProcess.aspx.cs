@@ -3,7 +3,7 @@ using System.Web.UI.WebControls;
 using Core.DAL.Entities;
 using Core.DAL.Repo;
 using Core.Utilities;
-using global::RtgsWeb.Utilities;
+using RtgsWeb.Utilities;
 using Core.DAL.EFTModel;
 using System.Collections.Generic;
 
@@ -34,9 +34,9 @@ namespace RtgsWeb.Inward
         protected MakeItemProcess()
         {
             BypassChecking = true;
-            _branchRepo = Core.DAL.Repo.RepositoryBase.GetNew<BranchRepo>(_inTrxRepo.DB);
-            _appRepo = Core.DAL.Repo.RepositoryBase.GetNew<ApplicationRepository>(_inTrxRepo.DB);
-            _logRepo = Core.DAL.Repo.RepositoryBase.GetNew<LogRepository>(_inTrxRepo.DB);
+            _branchRepo = RepositoryBase.GetNew<BranchRepo>(_inTrxRepo.DB);
+            _appRepo = RepositoryBase.GetNew<ApplicationRepository>(_inTrxRepo.DB);
+            _logRepo = RepositoryBase.GetNew<LogRepository>(_inTrxRepo.DB);
         }
 
         protected void Page_Load(object sender, EventArgs e)
@@ -47,15 +47,15 @@ namespace RtgsWeb.Inward
 
             if (!IsPostBack)
             {
-                var rrs = (List<ReturnReason>)Application[Settings.RETURN_REASONS];
+                var returnReasons = (List<ReturnReason>)Application[Settings.RETURN_REASONS];
                 var reasonList = new List<ReturnReason> {new ReturnReason() {Name = "Select a reason", Code = "000"}};
-                reasonList.AddRange(rrs);
+                reasonList.AddRange(returnReasons);
                 
                 comboRejectReasons.DataSource = reasonList;
                 comboRejectReasons.DataBind();
 
-                var edrid = Convert.ToInt64(Page.Request.QueryString[Settings.EDR_ID]);
-                FillEdrInfo(edrid);
+                var edrInId = Convert.ToInt64(Page.Request.QueryString[Settings.EDR_ID]);
+                FillEdrInfo(edrInId);
             }
         }
 
@@ -89,9 +89,9 @@ namespace RtgsWeb.Inward
                 originator.Add(new NameValue {Name = "Sender Account", Value = batchItem.SenderAccount ?? ""});
                 originator.Add(new NameValue {Name = "Sender Name", Value = batchItem.SenderName ?? ""});
 
-                var rrs = (List<ReturnReason>)Application[Settings.RETURN_REASONS];
+                var returnReasons = (List<ReturnReason>)Application[Settings.RETURN_REASONS];
                 var reasonList = new List<ReturnReason> { new ReturnReason() { Name = "Select a reason", Code = "000" } };
-                reasonList.AddRange(rrs);
+                reasonList.AddRange(returnReasons);
 
                 comboRejectReasons.DataSource = reasonList;
                 comboRejectReasons.DataBind();
@@ -109,7 +109,7 @@ namespace RtgsWeb.Inward
             try
             {
                 var button = (Button) sender;
-                var chequeId = Convert.ToInt64(cheque_id.Value);
+                var edrInId = Convert.ToInt64(cheque_id.Value);
                 if (button.ID == "Return")
                 {
                     if (comboRejectReasons.SelectedValue == "000")
@@ -118,7 +118,7 @@ namespace RtgsWeb.Inward
                         return;
                     }
 
-                    _inTrxRepo.AddUpdateEdrInReturn(chequeId, EdrInStatusByMaker,
+                    _inTrxRepo.AddUpdateEdrInReturn(edrInId, EdrInStatusByMaker,
                         comboRejectReasons.SelectedValue, comboRejectReasons.SelectedItem.Text, UserName, "", 1);
 
                     if (_inTrxRepo.IsError)
@@ -128,7 +128,7 @@ namespace RtgsWeb.Inward
                         ShowMessage(true, "Item marked as return.");
                         try
                         {
-                            _logRepo.AddLog(string.Format("Dishonored: ID:{0}, {1}", chequeId, comboRejectReasons.SelectedItem.Text),
+                            _logRepo.AddLog(string.Format("Dishonored: ID:{0}, {1}", edrInId, comboRejectReasons.SelectedItem.Text),
                                             ActionType.ReturnEdrIn, UserName);
                         }
                         catch

@@ -75,9 +75,9 @@ namespace RtgsWeb.Inward
                 var edrIn = inTxRepo.GetEdrBatchInById(edrId);
                 LoadEdrInfo(edrIn);
             }
-            catch (Exception eeee)
+            catch (Exception ex)
             {
-                ShowMessage(true,"Error : "+HttpUtility.HtmlEncode(edrIdTxt)+" : " + HttpUtility.HtmlEncode(eeee.FullMessage()));
+                ShowMessage(true,"Error : "+HttpUtility.HtmlEncode(edrIdTxt)+" : " + HttpUtility.HtmlEncode(ex.FullMessage()));
             }
         }
 
@@ -157,15 +157,15 @@ namespace RtgsWeb.Inward
                 LoadBatchInfo(TextItemIdFind.Text);
                 ShowMessage(true,"Success : "+ ((Button)sender).ID);
             }
-            catch (Exception eeee)
+            catch (Exception ex)
             {
-                ShowMessage(true,"Exception: "+((Button)sender).ID+ " : " + eeee.Message);
+                ShowMessage(true,"Exception: "+((Button)sender).ID+ " : " + ex.Message);
             }
         }
 
-        private DateTime GetDateTime(TextBox _TextBox)
+        private DateTime GetDateTime(TextBox textBox)
         {
-            return new DateTime().getDateFromString(_TextBox.TrimmedText());
+            return new DateTime().getDateFromString(textBox.TrimmedText());
         }
 
     }
