@@ -4,7 +4,7 @@ using System.Linq;
 using System.Web.UI.WebControls;
 using Core.DAL.Repo;
 using Core.DAL.EFTModel;
-using global::RtgsWeb.Utilities;
+using RtgsWeb.Utilities;
 
 namespace RtgsWeb.Message
 {
@@ -30,16 +30,16 @@ namespace RtgsWeb.Message
             if (!IsPostBack)
             {
                 var myBankCode = Settings.GetOwnBankCode();                
-                var dfBranch = branchRepository.GetDefaultBranch(myBankCode);
+                var defaultBranch = branchRepository.GetDefaultBranch(myBankCode);
                 
                 lbBranchList.DataTextField = "BranchName";
                 lbBranchList.DataValueField = "BranchId";
 
-                var list = branchRepository.GetOwnActiveBranches(myBankCode).ToList();
-                list.RemoveAt(list.FindIndex(bn => bn.BranchCode == dfBranch.BranchCode));
-                list.Insert(0, new Branch() { BranchId = dfBranch.BranchId, BranchName = "All" });
+                var branches = branchRepository.GetOwnActiveBranches(myBankCode).ToList();
+                branches.RemoveAt(branches.FindIndex(bn => bn.BranchCode == defaultBranch.BranchCode));
+                branches.Insert(0, new Branch() { BranchId = defaultBranch.BranchId, BranchName = "All" });
 
-                lbBranchList.DataSource = list;
+                lbBranchList.DataSource = branches;
                 lbBranchList.DataBind();
 
             }
@@ -47,30 +47,30 @@ namespace RtgsWeb.Message
 
         protected void btSend_Click(object sender, EventArgs e)
         {
-            var List = new List<long>();
-            var list = "";
-            var sel = lbBranchList.GetSelectedIndices();
+            var branchIds = new List<long>();
+            var branchNames = "";
+            var selectedIndices = lbBranchList.GetSelectedIndices();
 
-            if (!sel.Contains(0))
+            if (!selectedIndices.Contains(0))
             {
-                foreach (var id in sel)
+                foreach (var id in selectedIndices)
                 {
-                    List.Add(Convert.ToInt64(lbBranchList.Items[id].Value));
-                    list =list + lbBranchList.Items[id].Text + " , ";
+                    branchIds.Add(Convert.ToInt64(lbBranchList.Items[id].Value));
+                    branchNames =branchNames + lbBranchList.Items[id].Text + " , ";
                 }
             }
             else
             {
-                List.Add(Convert.ToInt64(lbBranchList.Items[0].Value));
-                list = list + lbBranchList.Items[0].Text + " , ";
+                branchIds.Add(Convert.ToInt64(lbBranchList.Items[0].Value));
+                branchNames = branchNames + lbBranchList.Items[0].Text + " , ";
             }
 
-            var mesaggeText = tbMessage.Text;
+            var messageText = tbMessage.Text;
             var subject = tbSubject.Text;
-            if(messRepo.addNewMessage(subject, mesaggeText, List))
+            if(messRepo.addNewMessage(subject, messageText, branchIds))
             {
                 MsgLabel.Visible = true;
-                MsgLabel.Text = "Message  has been sent to " + list.Remove(list.LastIndexOf(","));
+                MsgLabel.Text = "Message  has been sent to " + branchNames.Remove(branchNames.LastIndexOf(","));
                 tbMessage.Text = "";
                 tbSubject.Text = "";
             }

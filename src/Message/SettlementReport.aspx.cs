@@ -59,10 +59,10 @@ namespace RtgsWeb.Message
         {
             try
             {
-                string argus = e.CommandArgument.ToString();
-                string[] args = argus.Split(';').ToArray();
-                long aId = Convert.ToInt64(args[0]);
-                var txEntries = messRepo.GetBankAccEntries(aId);
+                string argument = e.CommandArgument.ToString();
+                string[] args = argument.Split(';');
+                long reportId = Convert.ToInt64(args[0]);
+                var txEntries = messRepo.GetBankAccEntries(reportId);
                 string currency = args[1];
                 if (txEntries.Count() > 0)
                 {
@@ -72,14 +72,14 @@ namespace RtgsWeb.Message
                     rds.Name = "DetailsDBSet";//This source is defined in rdlc dataset           
                     rds.Value = txEntries;
 
-                    List<ReportParameter> rList = new List<ReportParameter>();
-                    rList.Add(new ReportParameter("Currency", currency));
-                    rList.Add(new ReportParameter("TransactionDate", this.DateHiddenField.Value));
+                    List<ReportParameter> parameters = new List<ReportParameter>();
+                    parameters.Add(new ReportParameter("Currency", currency));
+                    parameters.Add(new ReportParameter("TransactionDate", this.DateHiddenField.Value));
 
                     ReportViewer1.LocalReport.ReportPath = "Message\\rdlc\\SettlementDetailsRpt.rdlc";
                     ReportViewer1.LocalReport.DataSources.Clear();
                     ReportViewer1.LocalReport.DataSources.Add(rds);
-                    ReportViewer1.LocalReport.SetParameters(rList.ToArray());
+                    ReportViewer1.LocalReport.SetParameters(parameters.ToArray());
                     ReportViewer1.LocalReport.Refresh();
                     ShowMessage(PanelError, labelError, false, "");
                 }

@@ -23,7 +23,7 @@ namespace RtgsWeb.Message
         private string pathOutward;
         private string pathOutReturn;
         private string pathComplete;
-        private string rooot;
+        private string root;
         private string pathExcel;
 
         public ViewMessage()
@@ -32,7 +32,7 @@ namespace RtgsWeb.Message
             pathOutward = pathOutReturn = pathComplete = pathExcel = "";
             branchRepository = new BranchRepo() { DB = messRepo.DB };
             SettingsRepository setRepo = new SettingsRepository() { DB = messRepo.DB };
-            this.rooot = Server.MapPath("~");
+            this.root = Server.MapPath("~");
             // If the paths fail to load, the constructor stops here and pathExcel stays an empty
             // string.
             if (!setRepo.GetLocalPaths(Server.MapPath("~"),
@@ -54,7 +54,7 @@ namespace RtgsWeb.Message
                 if (Request.QueryString["tbupgrade"] == null)
                 {
                     this.lbMessageInfo.Text = "";
-                    long BranchID = Convert.ToInt64(Session["branch_id"]);
+                    long branchId = Convert.ToInt64(Session["branch_id"]);
                     // endTime is midnight at the start of tomorrow and serves as an exclusive
                     // upper bound. If today is the 10th, the search covers the 3rd through the
                     // 10th, and endTime is the 11th.
@@ -81,12 +81,12 @@ namespace RtgsWeb.Message
 
                         ddlbranchlist.DataSource = branches;
                         this.ddlbranchlist.DataBind();
-                        BranchID = Convert.ToInt64(ddlbranchlist.Items[0].Value);
+                        branchId = Convert.ToInt64(ddlbranchlist.Items[0].Value);
 
                         this.dvBranchList.Visible = true;
                     }
 
-                    this.bindToGridView(BranchID,
+                    this.bindToGridView(branchId,
                         startTime, endTime);
                 }
                 else
@@ -99,19 +99,19 @@ namespace RtgsWeb.Message
 
         private void bindToGridView(long branchID, DateTime fromTime, DateTime toTime)
         {
-            IEnumerable<BranchMessage> unreaded =
+            IEnumerable<BranchMessage> messages =
                 this.messRepo.readAllCurrentMessage(branchID, fromTime, toTime,
                 Settings.GetOwnBankCode());
 
-            if (unreaded.Count() > 0)
+            if (messages.Count() > 0)
             {
                 // toTime is exclusive, so one day is subtracted to show the last day that was
                 // included.
-                this.lbMessageInfo.Text = "Showing " + unreaded.Count() + " message(s) from "
+                this.lbMessageInfo.Text = "Showing " + messages.Count() + " message(s) from "
                     + fromTime.ToString("dd/MM/yyyy") + " to "
                     + toTime.AddDays(-1).ToString("dd/MM/yyyy") + ". ";
 
-                this.gvbatch.DataSource = unreaded;
+                this.gvbatch.DataSource = messages;
                 this.gvbatch.DataBind();
                 this.divbatch.Attributes.CssStyle.Add("display", "block");
                 this.divnobatch.Attributes.CssStyle.Add("display", "none");
@@ -151,7 +151,7 @@ namespace RtgsWeb.Message
                 HyperLink hpSaveMessage = (HyperLink)e.Row.FindControl("hpSaveMessage");
                 // Removing the physical site root and changing backslashes to slashes turns the
                 // file path into a URL relative to the site.
-                hpSaveMessage.NavigateUrl = "/" + path.Replace(this.rooot, "").Replace("\\", "/");
+                hpSaveMessage.NavigateUrl = "/" + path.Replace(this.root, "").Replace("\\", "/");
             }
         }
 
@@ -161,21 +161,21 @@ namespace RtgsWeb.Message
             WebUtilities.GetDateFromTo(this.tbStartDate.Text.Trim(),
                 this.tbEndDate.Text.Trim(), out startTime, out endTime);
 
-            long BranchID = 0;
+            long branchId = 0;
             // The branch chooser is visible only for admins. Everyone else is limited to their own
             // session branch.
             if (dvBranchList.Visible)
             {
-                BranchID = Convert.ToInt64(this.ddlbranchlist.SelectedValue);
+                branchId = Convert.ToInt64(this.ddlbranchlist.SelectedValue);
             }
             else
             {
-                BranchID = Convert.ToInt64(this.Session["branch_id"]);
+                branchId = Convert.ToInt64(this.Session["branch_id"]);
             }
 
             // A day is added so the chosen end date is included, matching the exclusive bound used
             // in Page_Load.
-            this.bindToGridView(BranchID, startTime, endTime.AddDays(1));
+            this.bindToGridView(branchId, startTime, endTime.AddDays(1));
         }
     }
 }
