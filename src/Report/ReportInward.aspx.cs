@@ -240,14 +240,14 @@ namespace RtgsWeb.Report
                     int txType = 0;
 
                     //inward
-                    var zz = inTxRepo.GetInwardBatchItemsByTypeStatusAndDate(fromDate, toDate, Convert.ToInt32(ddlStatus.SelectedValue), 10, Convert.ToInt32(ddlBranch.SelectedValue));
+                    var items = inTxRepo.GetInwardBatchItemsByTypeStatusAndDate(fromDate, toDate, Convert.ToInt32(ddlStatus.SelectedValue), (int)ItemType.Inward, Convert.ToInt32(ddlBranch.SelectedValue));
                     // LocalInstrument 0 selects customer items here and 1 selects bank items in
                     // the next branch; both reports share the same query and differ only by this
                     // value and the layout file.
-                    zz = zz.Where(a => a.LocalInstrument == txType && a.Currency == ddlCurrency.SelectedValue);
+                    items = items.Where(a => a.LocalInstrument == txType && a.Currency == ddlCurrency.SelectedValue);
                     rptParams.Add(new ReportParameter("ReportName", "Inward Items - Customer (" + ddlCurrency.SelectedValue + ")"));
                     rptParams.Add(new ReportParameter("ownbankname", ownBankName));
-                    reportDataSource.Value = zz;
+                    reportDataSource.Value = items;
                 }
                 catch (Exception ex)
                 {
@@ -265,11 +265,11 @@ namespace RtgsWeb.Report
                     int txType = 1;
 
                     //inward
-                    var zz = inTxRepo.GetInwardBatchItemsByTypeStatusAndDate(fromDate, toDate, Convert.ToInt32(ddlStatus.SelectedValue), 10, Convert.ToInt32(ddlBranch.SelectedValue));
-                    zz = zz.Where(a => a.LocalInstrument == txType && a.Currency == ddlCurrency.SelectedValue);
+                    var items = inTxRepo.GetInwardBatchItemsByTypeStatusAndDate(fromDate, toDate, Convert.ToInt32(ddlStatus.SelectedValue), (int)ItemType.Inward, Convert.ToInt32(ddlBranch.SelectedValue));
+                    items = items.Where(a => a.LocalInstrument == txType && a.Currency == ddlCurrency.SelectedValue);
                     rptParams.Add(new ReportParameter("ReportName", "Inward Items - Bank (" + ddlCurrency.SelectedValue + ")"));
                     rptParams.Add(new ReportParameter("ownbankname", ownBankName));
-                    reportDataSource.Value = zz;
+                    reportDataSource.Value = items;
                 }
                 catch (Exception ex)
                 {
@@ -284,15 +284,15 @@ namespace RtgsWeb.Report
                 reportDataSource.Name = "EDRBatch";
                 try
                 {
-                    int status = 10;
+                    int status = (int)InItemStatus.Completed;
                     //inward
-                    var yy = inTxRepo.GetEdrBatchInReturnByDate(fromDate, toDate, Convert.ToInt32(ddlBranch.SelectedValue));
-                    // Status 10 counts as completed; the not-completed report takes every other
+                    var returns = inTxRepo.GetEdrBatchInReturnByDate(fromDate, toDate, Convert.ToInt32(ddlBranch.SelectedValue));
+                    // Only Completed counts as completed; the not-completed report takes every other
                     // status with the same query.
-                    yy = yy.Where(a => a.Status == status && a.Currency == ddlCurrency.SelectedValue);
+                    returns = returns.Where(a => a.Status == status && a.Currency == ddlCurrency.SelectedValue);
                     rptParams.Add(new ReportParameter("ReportName", "Outward Reverse - Customer - Completed (" + ddlCurrency.SelectedValue + ")"));
                     rptParams.Add(new ReportParameter("ownbankname", ownBankName));
-                    reportDataSource.Value = yy;
+                    reportDataSource.Value = returns;
                 }
                 catch (Exception ex)
                 {
@@ -307,13 +307,13 @@ namespace RtgsWeb.Report
                 reportDataSource.Name = "EDRBatch";
                 try
                 {
-                    int status = 10;
+                    int status = (int)InItemStatus.Completed;
                     //inward
-                    var yy = inTxRepo.GetEdrBatchInReturnByDate(fromDate, toDate, Convert.ToInt32(ddlBranch.SelectedValue));
-                    yy = yy.Where(a => a.Status != status && a.Currency == ddlCurrency.SelectedValue);
+                    var returns = inTxRepo.GetEdrBatchInReturnByDate(fromDate, toDate, Convert.ToInt32(ddlBranch.SelectedValue));
+                    returns = returns.Where(a => a.Status != status && a.Currency == ddlCurrency.SelectedValue);
                     rptParams.Add(new ReportParameter("ReportName", "Outward Reverse - Customer - Not Completed (" + ddlCurrency.SelectedValue + ")"));
                     rptParams.Add(new ReportParameter("ownbankname", ownBankName));
-                    reportDataSource.Value = yy;
+                    reportDataSource.Value = returns;
                 }
                 catch (Exception ex)
                 {

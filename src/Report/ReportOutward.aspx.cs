@@ -163,12 +163,12 @@ namespace RtgsWeb.Report
         }
         private void loadDateDDL()
         {
-            List<ListItem> lis = new List<ListItem>();
-            lis.Add(new ListItem("Today", "1"));
-            lis.Add(new ListItem("Yesterday", "2"));
-            lis.Add(new ListItem("This Month", "3"));
-            lis.Add(new ListItem("Custom", "4"));
-            ddlDate.DataSource = lis;
+            List<ListItem> items = new List<ListItem>();
+            items.Add(new ListItem("Today", "1"));
+            items.Add(new ListItem("Yesterday", "2"));
+            items.Add(new ListItem("This Month", "3"));
+            items.Add(new ListItem("Custom", "4"));
+            ddlDate.DataSource = items;
             ddlDate.DataBind();
         }
         private void loadBranchList()
@@ -252,7 +252,7 @@ namespace RtgsWeb.Report
                     ShowMessage(ex.Message);
                     return;
                 }
-                ReportViewer1.LocalReport.ReportPath = string.Format(rdlcPath + "OutwardItemsCustomerBranch.rdlc");
+                ReportViewer1.LocalReport.ReportPath = rdlcPath + "OutwardItemsCustomerBranch.rdlc";
             }
             else if (reportIndex == (int)ReportList.Outward_Items_Bank)
             {
@@ -276,7 +276,7 @@ namespace RtgsWeb.Report
                     ShowMessage(ex.Message);
                     return;
                 }
-                ReportViewer1.LocalReport.ReportPath = string.Format(rdlcPath + "OutwardItemsFinInstBranch.rdlc");
+                ReportViewer1.LocalReport.ReportPath = rdlcPath + "OutwardItemsFinInstBranch.rdlc";
             }
 
 
