@@ -54,9 +54,9 @@ namespace RtgsWeb.Api
         {
             try
             {
-                var openOutward = settingsRepo.GetSettingsValue(DALSettings.StopOutward);
+                var stopOutward = settingsRepo.GetSettingsValue(DALSettings.StopOutward);
 
-                if (openOutward.Equals("yES", StringComparison.OrdinalIgnoreCase))
+                if (stopOutward.Equals("yES", StringComparison.OrdinalIgnoreCase))
                 {
                     throw new Exception("Outward Operation is stopped now.");
                 }
@@ -102,8 +102,8 @@ namespace RtgsWeb.Api
             {
                 Amount = input.Amount,
                 Currency = input.Currency,
-                ItemType = 0,
-                Status = 4,
+                ItemType = (int)ItemType.Outward,
+                Status = (int)OutItemStatus.ReadyToSend,
                 CategoryPurpose = input.Prtry,
                 ServiceLevel = "0011",
                 LocalInstrument = 0,

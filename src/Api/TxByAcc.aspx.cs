@@ -53,10 +53,8 @@ namespace RtgsWeb.Api
 
         private List<TxData> SearchTransaction (TxByAccReqData input)
         {
-            List<TxData> txs = null;
-
-            txs = outRepo.GetOutwardItemsByAccAndDate(
-                    0,
+            List<TxData> txs = outRepo.GetOutwardItemsByAccAndDate(
+                    (int)ItemType.Outward,
                     input.DateFrom,
                     input.DateTo,
                     input.Account).Select(a=>
@@ -72,7 +70,7 @@ namespace RtgsWeb.Api
               }).ToList();
 
             txs.AddRange (outRepo.GetOutwardItemsByAccAndDate(
-                    1,
+                    (int)ItemType.Return,
                     input.DateFrom,
                     input.DateTo,
                     input.Account).Select(a =>
@@ -88,7 +86,7 @@ namespace RtgsWeb.Api
                    }).ToList());
 
             txs.AddRange (inRepo.GetInwardItemsByAccAndDate(
-                    10,
+                    (int)ItemType.Inward,
                     input.DateFrom,
                     input.DateTo,
                     input.Account).Select(a =>
@@ -104,7 +102,7 @@ namespace RtgsWeb.Api
                }).ToList ());
 
             txs.AddRange(inRepo.GetInwardItemsByAccAndDate(
-                    11,
+                    (int)ItemType.Dd,
                     input.DateFrom,
                     input.DateTo,
                     input.Account).Select(a =>
