@@ -157,7 +157,7 @@ namespace RtgsWeb.Inward
                     {
                         var initem = _inTrxRepo.GetEdrIns().FirstOrDefault(a=> a.EdrInId == edrId);
 
-                        if (initem.Status != (long)InItemStatus.BridgedEdrReception)
+                        if (initem.Status != (int)InItemStatus.BridgedEdrReception)
                         {
                             ShowMessage(true, "Not Bridge Error Status" );
                             return;
