@@ -254,7 +254,7 @@ namespace RtgsWeb.Builder
                     // The category purpose is compared as the numeric value of the transaction
                     // code, zero-padded to three digits, so a code whose value is 5 matches the
                     // string "005" and not "5".
-                    if (edr.CategoryPurpose == ((Core.Utilities.TransactionCodeRtgs)Core.Utilities.TransactionCodeRtgs.FCI_CREDIT).ToString("D").PadLeft(3, '0'))
+                    if (edr.CategoryPurpose == Core.Utilities.TransactionCodeRtgs.FCI_CREDIT.ToString("D").PadLeft(3, '0'))
                     {
                         // Splitting on single spaces means two adjacent spaces produce an empty
                         // part, which counts toward the five and changes the grouping below.
@@ -287,7 +287,7 @@ namespace RtgsWeb.Builder
                 {
                     // For the commission-debit code the instruction is not placed here. The block
                     // below moves it into the remittance lines.
-                    if (edr.CategoryPurpose != ((Core.Utilities.TransactionCodeRtgs)Core.Utilities.TransactionCodeRtgs.FTI_COMMISION_DEBIT).ToString("D").PadLeft(3, '0'))
+                    if (edr.CategoryPurpose != Core.Utilities.TransactionCodeRtgs.FTI_COMMISION_DEBIT.ToString("D").PadLeft(3, '0'))
                     {
                         mandate.InstrForNxtAgt = new InstructionForNextAgent1[]
                         { 
@@ -300,7 +300,7 @@ namespace RtgsWeb.Builder
                 }
                 // This runs after the remittance and instruction blocks and overrides both, so for
                 // this code the order of the three blocks decides the final content.
-                if (edr.CategoryPurpose == ((Core.Utilities.TransactionCodeRtgs)Core.Utilities.TransactionCodeRtgs.FTI_COMMISION_DEBIT).ToString("D").PadLeft(3, '0'))
+                if (edr.CategoryPurpose == Core.Utilities.TransactionCodeRtgs.FTI_COMMISION_DEBIT.ToString("D").PadLeft(3, '0'))
                 {
                     // For this category no instruction for the next agent is sent. Its text is
                     // carried as the first remittance line instead, followed by the remittance
@@ -379,7 +379,7 @@ namespace RtgsWeb.Builder
             if (edrList == null || edrList.Count < 1)
                 throw new Exception("List Empty");
 
-            var firstUpdateModel = edrList.First();
+            var firstEdr = edrList.First();
 
             // The total is summed across all items regardless of currency, but it is labelled with
             // the first item's currency. A mixed-currency list would therefore get one total under
@@ -400,8 +400,8 @@ namespace RtgsWeb.Builder
 
             var appHeader = new BusinessApplicationHeaderV01()
             {
-                BizMsgIdr = firstUpdateModel.TransactionId,
-                BizSvc = ((Core.Utilities.BizSvcEnum)BizSvcEnum.GENERAL).ToString(),
+                BizMsgIdr = firstEdr.TransactionId,
+                BizSvc = BizSvcEnum.GENERAL.ToString(),
                 CreDt = DateTime.Now,
                 Fr = new Party9Choice()
                 {
@@ -423,7 +423,7 @@ namespace RtgsWeb.Builder
                         }
                     }
                 },
-                MsgDefIdr = ((Core.Utilities.MessageDefinition)firstUpdateModel.LocalInstrument).ToString().Replace('_', '.')
+                MsgDefIdr = ((Core.Utilities.MessageDefinition)firstEdr.LocalInstrument).ToString().Replace('_', '.')
             };
 
             #endregion
@@ -435,21 +435,21 @@ namespace RtgsWeb.Builder
             // The index starts at -1 and is incremented first, so the first item reads
             // priorityList[0].
             int i = -1;
-            foreach (var ele in edrList)
+            foreach (var edr in edrList)
             {
                 i++;
                 // One non-customer item aborts the whole batch after earlier items have already
                 // been built, and nothing is returned.
-                if (ele.LocalInstrument != (int)Core.Utilities.LocalInstrumentEnum.CUST_TYPE)
+                if (edr.LocalInstrument != (int)Core.Utilities.LocalInstrumentEnum.CUST_TYPE)
                     throw new Exception("Invalid Type. Should be Customer Type (pacs.008)");
 
 
                 #region Bank And Account Validation
 
-                var ourSettAcc = HttpContext.Current.Application.GetOwnAccFromApp(SettAccType.RTGS, ele.Currency);
+                var ourSettAcc = HttpContext.Current.Application.GetOwnAccFromApp(SettAccType.RTGS, edr.Currency);
                 // This uses the same three-character routing prefix lookup as the single-payment
                 // path, so each item's routing number needs at least three characters.
-                var otherSettAcc = HttpContext.Current.Application.GetOtherAccFromApp(ele.Currency, ele.OtherRoutingNo.Substring(0, 3));
+                var otherSettAcc = HttpContext.Current.Application.GetOtherAccFromApp(edr.Currency, edr.OtherRoutingNo.Substring(0, 3));
 
 
                 #endregion
@@ -458,9 +458,9 @@ namespace RtgsWeb.Builder
                 {
                     PmtId = new PaymentIdentification3()
                     {
-                        InstrId = ele.InstEndToEndId,
-                        EndToEndId = ele.InstEndToEndId,
-                        TxId = ele.TransactionId
+                        InstrId = edr.InstEndToEndId,
+                        EndToEndId = edr.InstEndToEndId,
+                        TxId = edr.TransactionId
                     },
                     PmtTpInf = new PaymentTypeInformation21()
                     {
@@ -473,12 +473,12 @@ namespace RtgsWeb.Builder
                         },
                         LclInstrm = new LocalInstrument2Choice()
                         {
-                            Item = ((Core.Utilities.LocalInstrumentEnum)ele.LocalInstrument).ToString(),
+                            Item = ((Core.Utilities.LocalInstrumentEnum)edr.LocalInstrument).ToString(),
                             ItemElementName = ItemChoiceType6.Prtry
                         },
                         CtgyPurp = new CategoryPurpose1Choice()
                         {
-                            Item = ele.CategoryPurpose,
+                            Item = edr.CategoryPurpose,
                             ItemElementName = ItemChoiceType7.Prtry,
                         }
                     },
@@ -487,23 +487,23 @@ namespace RtgsWeb.Builder
                     {
                         FinInstnId = new FinancialInstitutionIdentification8()
                         {
-                            BICFI = ele.OtherBankSwiftCode
+                            BICFI = edr.OtherBankSwiftCode
                         }
                     },
                     CdtrAgt = new BranchAndFinancialInstitutionIdentification5()
                     {
                         FinInstnId = new FinancialInstitutionIdentification8()
                         {
-                            BICFI = ele.OtherBankSwiftCode
+                            BICFI = edr.OtherBankSwiftCode
                         },
                         BrnchId = new BranchData2()
                         {
-                            Id = ele.OtherRoutingNo
+                            Id = edr.OtherRoutingNo
                         }
                     },
                     Cdtr = new PartyIdentification43()
                     {
-                        Nm = ele.ReceiverName
+                        Nm = edr.ReceiverName
                     },
                     CdtrAcct = new CashAccount24()
                     {
@@ -511,7 +511,7 @@ namespace RtgsWeb.Builder
                         {
                             Item = new GenericAccountIdentification1()
                             {
-                                Id = ele.ReceiverAccount
+                                Id = edr.ReceiverAccount
                             }
                         }
                     },
@@ -541,7 +541,7 @@ namespace RtgsWeb.Builder
                         },
                         BrnchId = new BranchData2()
                         {
-                            Id = ele.RoutingNumber
+                            Id = edr.RoutingNumber
                         }
                     },
                     DbtrAgtAcct = new CashAccount24()
@@ -556,7 +556,7 @@ namespace RtgsWeb.Builder
                     },
                     Dbtr = new PartyIdentification43()
                     {
-                        Nm = ele.SenderName
+                        Nm = edr.SenderName
                     },
                     DbtrAcct = new CashAccount24()
                     {
@@ -564,15 +564,15 @@ namespace RtgsWeb.Builder
                         {
                             Item = new GenericAccountIdentification1()
                             {
-                                Id = ele.SenderAccount
+                                Id = edr.SenderAccount
                             }
                         }
                     },
 
                     IntrBkSttlmAmt = new ActiveCurrencyAndAmount()
                     {
-                        Ccy = ele.Currency,
-                        Value = ele.Amount
+                        Ccy = edr.Currency,
+                        Value = edr.Amount
                     },
                     ChrgBr = (ChargeBearerType1Code)Enum.Parse(typeof(ChargeBearerType1Code), Settings.XmlChargeBearer, true)
                 };
@@ -583,7 +583,7 @@ namespace RtgsWeb.Builder
 
             var grp = new GroupHeader49()
             {
-                MsgId = firstUpdateModel.TransactionId,
+                MsgId = firstEdr.TransactionId,
                 CreDtTm = DateTime.Now,
                 NbOfTxs = edrList.Count + "",
                 SttlmInf = new SettlementInstruction1()
@@ -594,7 +594,7 @@ namespace RtgsWeb.Builder
                 IntrBkSttlmDt = DateTime.Now,
                 TtlIntrBkSttlmAmt = new ActiveCurrencyAndAmount()
                 {
-                    Ccy = firstUpdateModel.Currency,
+                    Ccy = firstEdr.Currency,
                     Value = ttlAmt
                 },
             };
@@ -663,7 +663,7 @@ namespace RtgsWeb.Builder
                         }
                     },
                 },
-                MsgDefIdr = ((Core.Utilities.MessageDefinition)Core.Utilities.MessageDefinition.pacs_008_001).ToString().Replace('_', '.')
+                MsgDefIdr = Core.Utilities.MessageDefinition.pacs_008_001.ToString().Replace('_', '.')
             };
 
 
@@ -686,7 +686,7 @@ namespace RtgsWeb.Builder
                     },
                     LclInstrm = new LocalInstrument2Choice()
                     {
-                        Item = ((Core.Utilities.LocalInstrumentEnum)Core.Utilities.LocalInstrumentEnum.CUST_TYPE).ToString(),
+                        Item = Core.Utilities.LocalInstrumentEnum.CUST_TYPE.ToString(),
                         ItemElementName = ItemChoiceType6.Prtry
                     },
                     CtgyPurp = new CategoryPurpose1Choice()
