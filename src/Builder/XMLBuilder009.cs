@@ -23,7 +23,7 @@ namespace RtgsWeb.Builder
         {
             // Only RTGS_FICT records are accepted, because the header's message definition is
             // taken from this value.
-            if (edr.LocalInstrument != (decimal)Core.Utilities.MessageDefinition.pacs_009_001_04_RTGS_FICT)
+            if (edr.LocalInstrument != (int)Core.Utilities.MessageDefinition.pacs_009_001_04_RTGS_FICT)
             {
                 throw new Exception("Invalid Type. Should be RTGS_FICT");
             }
@@ -32,8 +32,8 @@ namespace RtgsWeb.Builder
             // state, because their BICs fill the header and the agents. The list is read from
             // HttpContext.Current and not from the application argument, so this needs a live
             // request.
-            var otherBankDetail = WebUtilities.GetBankDetailFromAppBankList(System.Web.HttpContext.Current.Application, Settings.BangladeshBank);
-            if (otherBankDetail == null)
+            var bbDetail = WebUtilities.GetBankDetailFromAppBankList(System.Web.HttpContext.Current.Application, Settings.BangladeshBank);
+            if (bbDetail == null)
             {
                 throw new Exception("Bangladesh Bank Info Not Found");
             }
@@ -47,14 +47,12 @@ namespace RtgsWeb.Builder
             head.BizMsgIdr = edr.TransactionId;
             head.BizSvc = Constants.BizSvc;
             head.CreDt = edr.CreationDate;
-            var finInstTo = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
-            var branchIdTo = new Core.i20022.head00100101.BranchAndFinancialInstitutionIdentification5() { FinInstnId = finInstTo };
-            // Fr holds this bank and To holds the central bank, even though the variable names say
-            // the opposite.
-            head.Fr = new Party9Choice() { Item = branchIdTo };
-            var finInstFrom = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = otherBankDetail.SwiftCode.subStringOurs(8) };
+            var finInstFrom = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
             var branchIdFrom = new Core.i20022.head00100101.BranchAndFinancialInstitutionIdentification5() { FinInstnId = finInstFrom };
-            head.To = new Party9Choice() { Item = branchIdFrom };
+            head.Fr = new Party9Choice() { Item = branchIdFrom };
+            var finInstTo = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = bbDetail.SwiftCode.subStringOurs(8) };
+            var branchIdTo = new Core.i20022.head00100101.BranchAndFinancialInstitutionIdentification5() { FinInstnId = finInstTo };
+            head.To = new Party9Choice() { Item = branchIdTo };
             // The enum name becomes the dotted message identifier by turning underscores into
             // dots.
             head.MsgDefIdr = ((Core.Utilities.MessageDefinition)edr.LocalInstrument).ToString().Replace('_', '.');
@@ -144,8 +142,8 @@ namespace RtgsWeb.Builder
         public static String GenerateXmlInward(String otherBankCode,
             String randId, String ownAccNo, String otherAccNo, Decimal amount, String ownRt, String otherRt, HttpApplicationState application)
         {
-            var otherBankDetail = WebUtilities.GetBankDetailFromAppBankList(System.Web.HttpContext.Current.Application, Settings.BangladeshBank);
-            if (otherBankDetail == null)
+            var bbDetail = WebUtilities.GetBankDetailFromAppBankList(System.Web.HttpContext.Current.Application, Settings.BangladeshBank);
+            if (bbDetail == null)
             {
                 throw new Exception("Bangladesh Bank Info Not Found");
             }
@@ -158,15 +156,15 @@ namespace RtgsWeb.Builder
 
             // The other bank must be in the application bank list because its SWIFT code starts
             // the transaction id and fills the instructing agent and the debtor.
-            var otherBankDetail1 = WebUtilities.GetBankDetailFromAppBankList(System.Web.HttpContext.Current.Application, otherBankCode);
-            if (otherBankDetail1 == null)
+            var otherBankDetail = WebUtilities.GetBankDetailFromAppBankList(System.Web.HttpContext.Current.Application, otherBankCode);
+            if (otherBankDetail == null)
             {
                 throw new Exception("Other Bank Info Not Found:" + otherBankCode);
             }
             // The transaction id is the first four letters of the other bank's SWIFT code, today's
             // date, the literal "10" and randId, for example "ABCD" + "20240131" + "10" +
             // "123456". Substring throws if the SWIFT code is shorter than four characters.
-            String transId = otherBankDetail1.SwiftCode.Substring(0, 4) + DateTime.Now.ToString("yyyyMMdd") + "10" + randId;
+            String transId = otherBankDetail.SwiftCode.Substring(0, 4) + DateTime.Now.ToString("yyyyMMdd") + "10" + randId;
 
             BusinessApplicationHeaderV01 head = new BusinessApplicationHeaderV01();
             head.BizMsgIdr = transId;
@@ -175,13 +173,13 @@ namespace RtgsWeb.Builder
             // In this inward message the header runs from the central bank to this bank, the
             // reverse of the outgoing and return messages. The central bank BIC is shortened with
             // subStringOurs(8) only in this direction.
-            var finInstTo = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = otherBankDetail.SwiftCode.subStringOurs(8) };
-            var branchIdTo = new Core.i20022.head00100101.BranchAndFinancialInstitutionIdentification5() { FinInstnId = finInstTo };
-            head.Fr = new Party9Choice() { Item = branchIdTo };
-            var finInstFrom = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
+            var finInstFrom = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = bbDetail.SwiftCode.subStringOurs(8) };
             var branchIdFrom = new Core.i20022.head00100101.BranchAndFinancialInstitutionIdentification5() { FinInstnId = finInstFrom };
-            head.To = new Party9Choice() { Item = branchIdFrom };
-            head.MsgDefIdr = ((Core.Utilities.MessageDefinition)MessageDefinition.pacs_009_001_04_RTGS_FICT).ToString().Replace('_', '.');
+            head.Fr = new Party9Choice() { Item = branchIdFrom };
+            var finInstTo = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
+            var branchIdTo = new Core.i20022.head00100101.BranchAndFinancialInstitutionIdentification5() { FinInstnId = finInstTo };
+            head.To = new Party9Choice() { Item = branchIdTo };
+            head.MsgDefIdr = MessageDefinition.pacs_009_001_04_RTGS_FICT.ToString().Replace('_', '.');
 
             var doc = new Document();
             var cdt = new CreditTransferTransaction8();
@@ -216,12 +214,12 @@ namespace RtgsWeb.Builder
 
             cdt.InstgAgt = new BranchAndFinancialInstitutionIdentification5()
             {
-                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = otherBankDetail1.SwiftCode }
+                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = otherBankDetail.SwiftCode }
             };
 
             cdt.Dbtr = new BranchAndFinancialInstitutionIdentification5()
             {
-                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = otherBankDetail1.SwiftCode },
+                FinInstnId = new FinancialInstitutionIdentification8() { BICFI = otherBankDetail.SwiftCode },
                 BrnchId = new BranchData2 { Id = otherRt }
             };
             cdt.DbtrAcct = new CashAccount24()
@@ -267,13 +265,13 @@ namespace RtgsWeb.Builder
             var edr = edrRet.EdrIn1;
             var rtPrim = edrRet.EdrIn;
 
-            if (edr.LocalInstrument != (decimal)Core.Utilities.MessageDefinition.pacs_009_001_04_RTGS_FICT)
+            if (edr.LocalInstrument != (int)Core.Utilities.MessageDefinition.pacs_009_001_04_RTGS_FICT)
             {
                 throw new Exception("Invalid Type. Should be RTGS_FICT");
             }
 
-            var otherBankDetail = WebUtilities.GetBankDetailFromAppBankList(System.Web.HttpContext.Current.Application, Settings.BangladeshBank);
-            if (otherBankDetail == null)
+            var bbDetail = WebUtilities.GetBankDetailFromAppBankList(System.Web.HttpContext.Current.Application, Settings.BangladeshBank);
+            if (bbDetail == null)
             {
                 throw new Exception("Bangladesh Bank Info Not Found");
             }
@@ -288,12 +286,12 @@ namespace RtgsWeb.Builder
             // The return business service is used here in place of the normal one.
             head.BizSvc = Constants.BizSvcRet;
             head.CreDt = edr.CreationDate;
-            var finInstTo = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
-            var branchIdTo = new Core.i20022.head00100101.BranchAndFinancialInstitutionIdentification5() { FinInstnId = finInstTo };
-            head.Fr = new Party9Choice() { Item = branchIdTo };
-            var finInstFrom = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = otherBankDetail.SwiftCode.subStringOurs(8) };
+            var finInstFrom = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
             var branchIdFrom = new Core.i20022.head00100101.BranchAndFinancialInstitutionIdentification5() { FinInstnId = finInstFrom };
-            head.To = new Party9Choice() { Item = branchIdFrom };
+            head.Fr = new Party9Choice() { Item = branchIdFrom };
+            var finInstTo = new Core.i20022.head00100101.FinancialInstitutionIdentification8() { BICFI = bbDetail.SwiftCode.subStringOurs(8) };
+            var branchIdTo = new Core.i20022.head00100101.BranchAndFinancialInstitutionIdentification5() { FinInstnId = finInstTo };
+            head.To = new Party9Choice() { Item = branchIdTo };
             head.MsgDefIdr = ((Core.Utilities.MessageDefinition)edr.LocalInstrument).ToString().Replace('_', '.');
 
             var doc = new Document();
@@ -335,12 +333,12 @@ namespace RtgsWeb.Builder
             };
 
             // The creditor branch is the other bank's routing number on the received record.
-            var creditorRoutingNAcc = edr.OtherRtNo;
+            var creditorRoutingNo = edr.OtherRtNo;
 
             cdt.Cdtr = new BranchAndFinancialInstitutionIdentification5()
             {
                 FinInstnId = new FinancialInstitutionIdentification8() { BICFI = edr.Bank.SwiftCode },
-                BrnchId = new BranchData2 { Id = creditorRoutingNAcc }
+                BrnchId = new BranchData2 { Id = creditorRoutingNo }
             };
             cdt.CdtrAcct = new CashAccount24()
             {
