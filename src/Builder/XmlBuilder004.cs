@@ -312,31 +312,27 @@ namespace RtgsWeb.Builder
          // reused as BizMsgIdr and RtrId.
          var instructionId = otherBankDetail.SwiftCode.Substring(0, 4) + DateTime.Now.ToString("yyyyMMdd") + "10" + sequenceNo;
 
-         // The names are swapped relative to GenerateXmlOutRet: "bankFiId" holds the central bank
-         // BIC and "bbFiId" holds this bank's BIC. The From and To of this header follow that
-         // swap.
-         var bankFiId = new HeadFinancialInstitutionIdentification8 { BICFI = bbDetail.SwiftCode.subStringOurs(8) };
-         var bankFiiiFrom = new HeadBranchAndFinancialInstitutionIdentification5 { FinInstnId = bankFiId };
+         // The header runs from the central bank to this bank, the reverse of GenerateXmlOutRet.
+         var bbFiId = new HeadFinancialInstitutionIdentification8 { BICFI = bbDetail.SwiftCode.subStringOurs(8) };
+         var bbFiiiFrom = new HeadBranchAndFinancialInstitutionIdentification5 { FinInstnId = bbFiId };
 
-         var bbFiId = new HeadFinancialInstitutionIdentification8 { BICFI = bankCoreDetail.SwiftCode };
-         var bbFiiiTo = new HeadBranchAndFinancialInstitutionIdentification5 { FinInstnId = bbFiId };
+         var bankFiId = new HeadFinancialInstitutionIdentification8 { BICFI = bankCoreDetail.SwiftCode };
+         var bankFiiiTo = new HeadBranchAndFinancialInstitutionIdentification5 { FinInstnId = bankFiId };
 
          var head = new BusinessApplicationHeaderV01
          {
             BizSvc = Constants.BizSvc,
-            Fr = new Party9Choice { Item = bankFiiiFrom },
-            To = new Party9Choice { Item = bbFiiiTo },
+            Fr = new Party9Choice { Item = bbFiiiFrom },
+            To = new Party9Choice { Item = bankFiiiTo },
             BizMsgIdr = instructionId,
             CreDt = DateTime.Now,
             MsgDefIdr = "pacs.004.001.04"
          };
 
-         // Here "paymentReturn" is the Document and "doc" is the PaymentReturnV04, the reverse of
-         // the names used in GenerateXmlOutRet.
-         var paymentReturn = new Document();
-         var doc = new PaymentReturnV04();
-         paymentReturn.PmtRtr = doc;
-         doc.GrpHdr = new GroupHeader54
+         var doc = new Document();
+         var paymentReturn = new PaymentReturnV04();
+         doc.PmtRtr = paymentReturn;
+         paymentReturn.GrpHdr = new GroupHeader54
          {
             MsgId = DateTime.Now.ToString("yyyyMMdd") + sequenceNo,
             CreDtTm = DateTime.Now,
@@ -344,7 +340,7 @@ namespace RtgsWeb.Builder
             SttlmInf = new SettlementInstruction1 { SttlmMtd = SettlementMethod1Code.CLRG }
          };
 
-         doc.OrgnlGrpInf = new OriginalGroupHeader2
+         paymentReturn.OrgnlGrpInf = new OriginalGroupHeader2
          {
             OrgnlMsgId = parent.TransactionId,
             OrgnlCreDtTm = parent.CreationDate,
@@ -363,7 +359,7 @@ namespace RtgsWeb.Builder
             }
          };
 
-         doc.TxInf = new PaymentTransaction44[]
+         paymentReturn.TxInf = new PaymentTransaction44[]
          {
             new PaymentTransaction44
             {
@@ -467,7 +463,7 @@ namespace RtgsWeb.Builder
             }
          };
 
-         var msgBuilder = new FullMessageBuilder(paymentReturn, head, false);
+         var msgBuilder = new FullMessageBuilder(doc, head, false);
          var signedDoc = msgBuilder.BuildFullMessage(signed: Settings.SignMessage
             ? WebUtilities.GetOwnCertificate(application)
             : null);
