@@ -27,24 +27,11 @@ namespace RtgsWeb.Builder
             
             string bizMsgIdr = ownBank.RoutingNo.Substring(0, 3) + DateTime.Now.ToString ("ddMMyy") + nextSeq.PadLeft (7, '0');
 
-            // Fr
-            FinancialInstitutionIdentification8 frAgt =
-                   new FinancialInstitutionIdentification8
-                   {
-                       BICFI = bgbk.SwiftCode.subStringOurs(8)
-                   };
-
-            BranchAndFinancialInstitutionIdentification5 fr =
-                   new BranchAndFinancialInstitutionIdentification5
-                   {
-                       FinInstnId = frAgt
-                   };
-
             // To
             FinancialInstitutionIdentification8 toAgt =
                    new FinancialInstitutionIdentification8
                    {
-                       BICFI = ownBank.SwiftCode
+                       BICFI = bgbk.SwiftCode.subStringOurs(8)
                    };
 
             BranchAndFinancialInstitutionIdentification5 to =
@@ -53,16 +40,29 @@ namespace RtgsWeb.Builder
                        FinInstnId = toAgt
                    };
 
+            // Fr
+            FinancialInstitutionIdentification8 frAgt =
+                   new FinancialInstitutionIdentification8
+                   {
+                       BICFI = ownBank.SwiftCode
+                   };
+
+            BranchAndFinancialInstitutionIdentification5 fr =
+                   new BranchAndFinancialInstitutionIdentification5
+                   {
+                       FinInstnId = frAgt
+                   };
+
             BusinessApplicationHeaderV01 appHdr =
                   new BusinessApplicationHeaderV01
                   {
                       Fr = new Party9Choice
                       {
-                          Item = to
+                          Item = fr
                       },
                       To = new Party9Choice
                       {
-                          Item = fr
+                          Item = to
                       },
                       BizMsgIdr = bizMsgIdr,
                       BizSvc = Constants.BizSvc,

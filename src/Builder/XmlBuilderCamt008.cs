@@ -27,30 +27,30 @@ namespace RtgsWeb.Builder
 
             string bizMsgIdr = ownBank.RoutingNo.Substring(0, 3) + DateTime.Now.ToString("ddMMyy") + nextSeq.PadLeft(7, '0');
 
-            // Fr
-            FinancialInstitutionIdentification8 frAgt =
+            // To
+            FinancialInstitutionIdentification8 toAgt =
                    new FinancialInstitutionIdentification8
                    {
                        BICFI = bgbk.SwiftCode.subStringOurs(8)
                    };
 
-            BranchAndFinancialInstitutionIdentification5 fr =
+            BranchAndFinancialInstitutionIdentification5 to =
                 new BranchAndFinancialInstitutionIdentification5
                 {
-                    FinInstnId = frAgt
+                    FinInstnId = toAgt
                 };
 
-            // To
-            FinancialInstitutionIdentification8 toAgt =
+            // Fr
+            FinancialInstitutionIdentification8 frAgt =
                    new FinancialInstitutionIdentification8
                    {
                        BICFI = ownBank.SwiftCode
                    };
 
-            BranchAndFinancialInstitutionIdentification5 to =
+            BranchAndFinancialInstitutionIdentification5 fr =
                    new BranchAndFinancialInstitutionIdentification5
                    {
-                       FinInstnId = toAgt
+                       FinInstnId = frAgt
                    };
 
             BusinessApplicationHeaderV01 appHdr =
@@ -58,11 +58,11 @@ namespace RtgsWeb.Builder
                   {
                       Fr = new Party9Choice
                       {
-                          Item = to
+                          Item = fr
                       },
                       To = new Party9Choice
                       {
-                          Item = fr
+                          Item = to
                       },
                       BizMsgIdr = bizMsgIdr,
                       BizSvc = Constants.BizSvc,
