@@ -17,12 +17,12 @@ namespace RtgsWeb.Builder
     public class XmlBuilderCamt025
     {
         /// <summary>
-        /// The item must be an OUT item with status 2, otherwise it throws before any lookup is
+        /// The item must be an OUT item with status Sent, otherwise it throws before any lookup is
         /// made.
         /// </summary>
         public static String GenerateXmlForOut(EdrBatchOut item, int otherRandom)
         {
-            if (item.ItemType != (int)ItemType.OUT || item.Status != 2)
+            if (item.ItemType != (int)ItemType.OUT || item.Status != (int)TransactionStatus.Sent)
             {
                 throw new Exception("Item type or status invalid");
             }
