@@ -21,7 +21,7 @@ namespace RtgsWeb.Builder
         /// The group and transaction statuses are passed in separately and set as given. There is
         /// no check on the item's type or status here.
         /// </summary>
-        public static String GenerateXml(EdrBatchOut item, int otherRandom, TransactionGroupStatus3Code status, TransactionIndividualStatus3Code statusTx)
+        public static String GenerateXml(EdrBatchOut item, int randomNo, TransactionGroupStatus3Code status, TransactionIndividualStatus3Code statusTx)
         {
             BankDetail bbDetail = WebUtilities.GetBankDetailFromAppBankList(HttpContext.Current.Application, Settings.BangladeshBank);
             if (bbDetail == null)
@@ -34,17 +34,17 @@ namespace RtgsWeb.Builder
                 throw new Exception("Own Bank Info Not Found");
             }
 
-            FinancialInstitutionIdentification8 ident = new FinancialInstitutionIdentification8() { BICFI = bbDetail.SwiftCode.subStringOurs(8) };
-            BranchAndFinancialInstitutionIdentification5 fi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ident };
-            FinancialInstitutionIdentification8 ident2 = new FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
-            BranchAndFinancialInstitutionIdentification5 fi2 = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ident2 };
+            FinancialInstitutionIdentification8 bbIdent = new FinancialInstitutionIdentification8() { BICFI = bbDetail.SwiftCode.subStringOurs(8) };
+            BranchAndFinancialInstitutionIdentification5 bbFi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = bbIdent };
+            FinancialInstitutionIdentification8 ownIdent = new FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
+            BranchAndFinancialInstitutionIdentification5 ownFi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ownIdent };
             // The header identifier and GrpHdr.MsgId are built from the same expression, so they
             // are always equal. For example, 7 gives code + "1002000007".
             BusinessApplicationHeaderV01 header = new BusinessApplicationHeaderV01
             {
-                Fr = new Party9Choice { Item = fi },
-                To = new Party9Choice { Item = fi2 },
-                BizMsgIdr = bbDetail.SwiftCode + "1002" + otherRandom.ToString().PadLeft(6, '0'),
+                Fr = new Party9Choice { Item = bbFi },
+                To = new Party9Choice { Item = ownFi },
+                BizMsgIdr = bbDetail.SwiftCode + "1002" + randomNo.ToString().PadLeft(6, '0'),
                 BizSvc = Constants.BizSvc,
                 CreDt = DateTime.Now,
                 MsgDefIdr = "pacs.002.001.05"
@@ -54,7 +54,7 @@ namespace RtgsWeb.Builder
             {
                 GrpHdr = new GroupHeader53()
                 {
-                    MsgId = bbDetail.SwiftCode + "1002" + otherRandom.ToString().PadLeft(6, '0'),
+                    MsgId = bbDetail.SwiftCode + "1002" + randomNo.ToString().PadLeft(6, '0'),
                     CreDtTm = DateTime.Now,
                 },
                 OrgnlGrpInfAndSts = new OriginalGroupHeader1()

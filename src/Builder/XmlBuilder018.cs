@@ -29,14 +29,14 @@ namespace RtgsWeb.Builder
             }
             // The settlement system's code goes through subStringOurs(8), while this bank's code
             // passed in by the caller is used as given.
-            FinancialInstitutionIdentification8 ident = new FinancialInstitutionIdentification8() { BICFI = bb.SwiftCode.subStringOurs(8) };
-            BranchAndFinancialInstitutionIdentification5 fi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ident };
-            FinancialInstitutionIdentification8 ident2 = new FinancialInstitutionIdentification8() { BICFI = ownSwiftCode };
-            BranchAndFinancialInstitutionIdentification5 fi2 = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ident2 };
+            FinancialInstitutionIdentification8 bbIdent = new FinancialInstitutionIdentification8() { BICFI = bb.SwiftCode.subStringOurs(8) };
+            BranchAndFinancialInstitutionIdentification5 bbFi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = bbIdent };
+            FinancialInstitutionIdentification8 ownIdent = new FinancialInstitutionIdentification8() { BICFI = ownSwiftCode };
+            BranchAndFinancialInstitutionIdentification5 ownFi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ownIdent };
             BusinessApplicationHeaderV01 header = new BusinessApplicationHeaderV01
             {
-                Fr = new Party9Choice { Item = fi2},
-                To = new Party9Choice { Item = fi },
+                Fr = new Party9Choice { Item = ownFi},
+                To = new Party9Choice { Item = bbFi },
                 BizMsgIdr = msgId,
                 BizSvc = Constants.BizSvc,
                 CreDt = DateTime.Now,

@@ -20,7 +20,7 @@ namespace RtgsWeb.Builder
         /// The item must be an OUT item with status Sent, otherwise it throws before any lookup is
         /// made.
         /// </summary>
-        public static String GenerateXmlForOut(EdrBatchOut item, int otherRandom)
+        public static String GenerateXmlForOut(EdrBatchOut item, int randomNo)
         {
             if (item.ItemType != (int)ItemType.OUT || item.Status != (int)TransactionStatus.Sent)
             {
@@ -38,18 +38,18 @@ namespace RtgsWeb.Builder
                 throw new Exception("Own Bank Info Not Found");
             }
 
-            FinancialInstitutionIdentification8 ident = new FinancialInstitutionIdentification8() { BICFI = bbDetail.SwiftCode.subStringOurs(8) };
-            BranchAndFinancialInstitutionIdentification5 fi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ident };
-            FinancialInstitutionIdentification8 ident2 = new FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
-            BranchAndFinancialInstitutionIdentification5 fi2 = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ident2 };
+            FinancialInstitutionIdentification8 bbIdent = new FinancialInstitutionIdentification8() { BICFI = bbDetail.SwiftCode.subStringOurs(8) };
+            BranchAndFinancialInstitutionIdentification5 bbFi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = bbIdent };
+            FinancialInstitutionIdentification8 ownIdent = new FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
+            BranchAndFinancialInstitutionIdentification5 ownFi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ownIdent };
             // The identifier is the settlement-system code, then "1025", then the random number
             // left-padded to six digits. For example, 42 gives code + "1025000042". Numbers over
             // six digits are not cut, so the identifier grows longer.
             BusinessApplicationHeaderV01 header = new BusinessApplicationHeaderV01
             {
-                Fr = new Party9Choice { Item = fi },
-                To = new Party9Choice { Item = fi2 },
-                BizMsgIdr = bbDetail.SwiftCode + "1025" + otherRandom.ToString().PadLeft(6,'0'),
+                Fr = new Party9Choice { Item = bbFi },
+                To = new Party9Choice { Item = ownFi },
+                BizMsgIdr = bbDetail.SwiftCode + "1025" + randomNo.ToString().PadLeft(6,'0'),
                 BizSvc = Constants.BizSvc,
                 CreDt = DateTime.Now,
                 MsgDefIdr = "camt.025.001.03"
@@ -61,7 +61,7 @@ namespace RtgsWeb.Builder
                 {
                     MsgHdr = new CAMT025MessageHeader2CMA()
                     {
-                        MsgId = bbDetail.SwiftCode + "1099" + otherRandom.ToString().PadLeft(6, '0'),
+                        MsgId = bbDetail.SwiftCode + "1099" + randomNo.ToString().PadLeft(6, '0'),
                     },
                     RctDtls = new Receipt1[]{
                         new Receipt1()

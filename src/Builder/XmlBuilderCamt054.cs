@@ -28,7 +28,7 @@ namespace RtgsWeb.Builder
         /// and "number" is reported as the account id. The header BizMsgIdr and the group header
         /// MsgId are built from the same expression, so the two always match.
         /// </summary>
-        public static string GenerateOutResponse(Core.DAL.EFTModel.EdrBatchOut item, int otherRandom, string number
+        public static string GenerateOutResponse(Core.DAL.EFTModel.EdrBatchOut item, int randomNo, string number
             )
         {
             
@@ -74,8 +74,8 @@ namespace RtgsWeb.Builder
             };
 
 
-            // BizMsgIdr is the Bangladesh Bank code, then "1002", then otherRandom zero-padded to
-            // six characters. For example, otherRandom 42 becomes "000042". PadLeft never
+            // BizMsgIdr is the Bangladesh Bank code, then "1002", then randomNo zero-padded to
+            // six characters. For example, randomNo 42 becomes "000042". PadLeft never
             // truncates, so values over 999999 make the id longer. A negative value keeps its
             // minus sign inside the padded text, so -42 gives "000-42".
             BusinessApplicationHeaderV01 businessApplicationHeaderV01 = new BusinessApplicationHeaderV01
@@ -91,7 +91,7 @@ namespace RtgsWeb.Builder
 
                     Item = toBranchType
                 },
-                BizMsgIdr = bdbBank.SwiftCode + "1002" + otherRandom.ToString().PadLeft(6, '0'),
+                BizMsgIdr = bdbBank.SwiftCode + "1002" + randomNo.ToString().PadLeft(6, '0'),
                 BizSvc = Constants.BizSvc,
                 CreDt = DateTime.Now,
                 MsgDefIdr = "camt.054.001.04"
@@ -107,8 +107,8 @@ namespace RtgsWeb.Builder
             // amount and the transaction amount both come from item, so they always agree.
             document.BkToCstmrDbtCdtNtfctn = new BankToCustomerDebitCreditNotificationV04
             {
-                GrpHdr = new GroupHeader58 { MsgId = bdbBank.SwiftCode + "1002" + otherRandom.ToString().PadLeft(6, '0'), CreDtTm = DateTime.Now},
-                Ntfctn = new AccountNotification7[] {new Core.i20022.camt05400104.AccountNotification7 {Id =  "1002" + otherRandom.ToString().PadLeft(6, '0'),
+                GrpHdr = new GroupHeader58 { MsgId = bdbBank.SwiftCode + "1002" + randomNo.ToString().PadLeft(6, '0'), CreDtTm = DateTime.Now},
+                Ntfctn = new AccountNotification7[] {new Core.i20022.camt05400104.AccountNotification7 {Id =  "1002" + randomNo.ToString().PadLeft(6, '0'),
                 CreDtTm = DateTime.Now,
                 Acct = new CashAccount25
                 {
@@ -116,7 +116,7 @@ namespace RtgsWeb.Builder
                         Item = new GenericAccountIdentification1 {Id = number }
                     }
                 },
-                Ntry = new ReportEntry4[]{ new Core.i20022.camt05400104.ReportEntry4 {NtryRef = "1002" + otherRandom.ToString().PadLeft(6, '0'),
+                Ntry = new ReportEntry4[]{ new Core.i20022.camt05400104.ReportEntry4 {NtryRef = "1002" + randomNo.ToString().PadLeft(6, '0'),
                 Amt = new Core.i20022.camt05400104.ActiveOrHistoricCurrencyAndAmount
                 {
                     Ccy = item.Currency, Value = item.Amount
@@ -195,7 +195,7 @@ namespace RtgsWeb.Builder
         /// creditor, and the entry carries a value date taken from item.SettlementDate.
         /// </summary>
         public static string GenerateIlfCrConf(
-            Core.DAL.EFTModel.EdrBatchOut item, int otherRandom, string number
+            Core.DAL.EFTModel.EdrBatchOut item, int randomNo, string number
             )
         {
 
@@ -235,7 +235,7 @@ namespace RtgsWeb.Builder
 
 
             // Same id scheme as GenerateOutResponse: the Bangladesh Bank code, "1002", then
-            // otherRandom padded to six characters. The same otherRandom used in both methods
+            // randomNo padded to six characters. The same randomNo used in both methods
             // yields the same message id.
             BusinessApplicationHeaderV01 businessApplicationHeaderV01 = new BusinessApplicationHeaderV01
             {
@@ -250,7 +250,7 @@ namespace RtgsWeb.Builder
 
                     Item = toBranchType
                 },
-                BizMsgIdr = bdbBank.SwiftCode + "1002" + otherRandom.ToString().PadLeft(6, '0'),
+                BizMsgIdr = bdbBank.SwiftCode + "1002" + randomNo.ToString().PadLeft(6, '0'),
                 BizSvc = Constants.BizSvc,
                 CreDt = DateTime.Now,
                 MsgDefIdr = "camt.054.001.04"
@@ -262,8 +262,8 @@ namespace RtgsWeb.Builder
             Document document = new Document();
             document.BkToCstmrDbtCdtNtfctn = new BankToCustomerDebitCreditNotificationV04
             {
-                GrpHdr = new GroupHeader58 { MsgId = bdbBank.SwiftCode + "1002" + otherRandom.ToString().PadLeft(6, '0'), CreDtTm = DateTime.Now},
-                Ntfctn = new AccountNotification7[] {new Core.i20022.camt05400104.AccountNotification7 {Id =  "1002" + otherRandom.ToString().PadLeft(6, '0'),
+                GrpHdr = new GroupHeader58 { MsgId = bdbBank.SwiftCode + "1002" + randomNo.ToString().PadLeft(6, '0'), CreDtTm = DateTime.Now},
+                Ntfctn = new AccountNotification7[] {new Core.i20022.camt05400104.AccountNotification7 {Id =  "1002" + randomNo.ToString().PadLeft(6, '0'),
                 CreDtTm = DateTime.Now,
                 Acct = new CashAccount25
                 {
@@ -278,7 +278,7 @@ namespace RtgsWeb.Builder
                     ValDt = new DateAndDateTimeChoice{
                         Item=item.SettlementDate, ItemElementName = ItemChoiceType8.Dt
                     },
-                    NtryRef = "1002" + otherRandom.ToString().PadLeft(6, '0'),
+                    NtryRef = "1002" + randomNo.ToString().PadLeft(6, '0'),
                 Amt = new Core.i20022.camt05400104.ActiveOrHistoricCurrencyAndAmount
                 {
                     Ccy = item.Currency, Value = item.Amount

@@ -38,10 +38,10 @@ namespace RtgsWeb.Builder
                 throw new Exception("Other Bank Info Not Found");
             }
 
-            FinancialInstitutionIdentification8 ident = new FinancialInstitutionIdentification8() { BICFI = bbDetail.SwiftCode.subStringOurs(8) };
-            BranchAndFinancialInstitutionIdentification5 fi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ident };
-            FinancialInstitutionIdentification8 ident2 = new FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
-            BranchAndFinancialInstitutionIdentification5 fi2 = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ident2 };
+            FinancialInstitutionIdentification8 bbIdent = new FinancialInstitutionIdentification8() { BICFI = bbDetail.SwiftCode.subStringOurs(8) };
+            BranchAndFinancialInstitutionIdentification5 bbFi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = bbIdent };
+            FinancialInstitutionIdentification8 ownIdent = new FinancialInstitutionIdentification8() { BICFI = ownBankDetail.SwiftCode };
+            BranchAndFinancialInstitutionIdentification5 ownFi = new BranchAndFinancialInstitutionIdentification5() { FinInstnId = ownIdent };
 
             // The settlement system is always one party and this bank the other. The incoming flag
             // only chooses who is From and who is To.
@@ -50,8 +50,8 @@ namespace RtgsWeb.Builder
             {
                 header = new BusinessApplicationHeaderV01
                 {
-                    Fr = new Party9Choice { Item = fi },
-                    To = new Party9Choice { Item = fi2 },
+                    Fr = new Party9Choice { Item = bbFi },
+                    To = new Party9Choice { Item = ownFi },
                     BizMsgIdr = txid,
                     BizSvc = Constants.BizSvc,
                     CreDt = DateTime.Now,
@@ -62,8 +62,8 @@ namespace RtgsWeb.Builder
             {
                 header = new BusinessApplicationHeaderV01
                 {
-                    Fr = new Party9Choice { Item = fi2 },
-                    To = new Party9Choice { Item = fi },
+                    Fr = new Party9Choice { Item = ownFi },
+                    To = new Party9Choice { Item = bbFi },
                     BizMsgIdr = txid,
                     BizSvc = Constants.BizSvc,
                     CreDt = DateTime.Now,
