@@ -25,10 +25,10 @@ namespace RtgsWeb.Builder
         /// <summary>
         /// Reply to an outgoing payment: one booked DBIT entry whose amount, currency and
         /// references all come from the batch row. The other bank appears as creditor by its BIC,
-        /// and "number" is reported as the account id. The header BizMsgIdr and the group header
+        /// and "accountNo" is reported as the account id. The header BizMsgIdr and the group header
         /// MsgId are built from the same expression, so the two always match.
         /// </summary>
-        public static string GenerateOutResponse(Core.DAL.EFTModel.EdrBatchOut item, int randomNo, string number
+        public static string GenerateOutResponse(Core.DAL.EFTModel.EdrBatchOut item, int randomNo, string accountNo
             )
         {
             
@@ -78,7 +78,7 @@ namespace RtgsWeb.Builder
             // six characters. For example, randomNo 42 becomes "000042". PadLeft never
             // truncates, so values over 999999 make the id longer. A negative value keeps its
             // minus sign inside the padded text, so -42 gives "000-42".
-            BusinessApplicationHeaderV01 businessApplicationHeaderV01 = new BusinessApplicationHeaderV01
+            BusinessApplicationHeaderV01 header = new BusinessApplicationHeaderV01
             {
 
                 Fr = new Party9Choice
@@ -113,7 +113,7 @@ namespace RtgsWeb.Builder
                 Acct = new CashAccount25
                 {
                     Id = new AccountIdentification4Choice {
-                        Item = new GenericAccountIdentification1 {Id = number }
+                        Item = new GenericAccountIdentification1 {Id = accountNo }
                     }
                 },
                 Ntry = new ReportEntry4[]{ new Core.i20022.camt05400104.ReportEntry4 {NtryRef = "1002" + randomNo.ToString().PadLeft(6, '0'),
@@ -174,15 +174,13 @@ namespace RtgsWeb.Builder
                
             // The serialized header-plus-document text is returned as is; nothing here stores or
             // sends it.
-            Core.i20022.camt05400104.FullMessageBuilder builder = new Core.i20022.camt05400104.FullMessageBuilder(document, businessApplicationHeaderV01, false);
+            Core.i20022.camt05400104.FullMessageBuilder builder = new Core.i20022.camt05400104.FullMessageBuilder(document, header, false);
               
             
 
 
 
-            string s = builder.BuildFullMessage();
-
-            return s;
+            return builder.BuildFullMessage();
         }
 
 
@@ -195,7 +193,7 @@ namespace RtgsWeb.Builder
         /// creditor, and the entry carries a value date taken from item.SettlementDate.
         /// </summary>
         public static string GenerateIlfCrConf(
-            Core.DAL.EFTModel.EdrBatchOut item, int randomNo, string number
+            Core.DAL.EFTModel.EdrBatchOut item, int randomNo, string accountNo
             )
         {
 
@@ -237,7 +235,7 @@ namespace RtgsWeb.Builder
             // Same id scheme as GenerateOutResponse: the Bangladesh Bank code, "1002", then
             // randomNo padded to six characters. The same randomNo used in both methods
             // yields the same message id.
-            BusinessApplicationHeaderV01 businessApplicationHeaderV01 = new BusinessApplicationHeaderV01
+            BusinessApplicationHeaderV01 header = new BusinessApplicationHeaderV01
             {
 
                 Fr = new Party9Choice
@@ -268,7 +266,7 @@ namespace RtgsWeb.Builder
                 Acct = new CashAccount25
                 {
                     Id = new AccountIdentification4Choice {
-                        Item = new GenericAccountIdentification1 {Id = number }
+                        Item = new GenericAccountIdentification1 {Id = accountNo }
                     }
                 },
                 Ntry = new ReportEntry4[]{ new Core.i20022.camt05400104.ReportEntry4
@@ -334,15 +332,13 @@ namespace RtgsWeb.Builder
 
 
                
-            Core.i20022.camt05400104.FullMessageBuilder builder = new Core.i20022.camt05400104.FullMessageBuilder(document, businessApplicationHeaderV01, false);
+            Core.i20022.camt05400104.FullMessageBuilder builder = new Core.i20022.camt05400104.FullMessageBuilder(document, header, false);
               
             
 
 
 
-            string s = builder.BuildFullMessage();
-
-            return s;
+            return builder.BuildFullMessage();
         }
 
 
@@ -407,18 +403,18 @@ namespace RtgsWeb.Builder
             // shorter than four characters. The result is the first four characters, then today's
             // date as yyyyMMdd, then "10", then the id. For example, a code starting "ABCD" with
             // mainRandomId "123" gives "ABCD" + eight date digits + "10123".
-            var newOtherCd = otherBank.SwiftCode.Substring(0, 4);
-            // dataOtherId1 is used only as TxId, built from mainRandomId. The message ids below
+            var swiftPrefix = otherBank.SwiftCode.Substring(0, 4);
+            // txId is used only as TxId, built from mainRandomId. The message ids below
             // use randomForCrConf instead.
-            string dataOtherId1 = newOtherCd + DateTime.Now.ToString("yyyyMMdd") + "10" + mainRandomId;
+            string txId = swiftPrefix + DateTime.Now.ToString("yyyyMMdd") + "10" + mainRandomId;
             
-            newOtherCd = otherBank.SwiftCode.Substring(0, 4);
-            string modifiedSwift = newOtherCd + DateTime.Now.ToString("yyyyMMdd") + "10" + randomForCrConf;
+            swiftPrefix = otherBank.SwiftCode.Substring(0, 4);
+            string msgId = swiftPrefix + DateTime.Now.ToString("yyyyMMdd") + "10" + randomForCrConf;
 
 
-            // BizMsgIdr and MsgId both equal modifiedSwift, so they always match within one
+            // BizMsgIdr and MsgId both equal msgId, so they always match within one
             // message.
-            BusinessApplicationHeaderV01 businessApplicationHeaderV01 = new BusinessApplicationHeaderV01
+            BusinessApplicationHeaderV01 header = new BusinessApplicationHeaderV01
             {
                 Fr = new Party9Choice
                 {
@@ -428,7 +424,7 @@ namespace RtgsWeb.Builder
                 {
                     Item = toBranchType
                 },
-                BizMsgIdr = modifiedSwift,
+                BizMsgIdr = msgId,
                 BizSvc = Constants.BizSvc,
                 CreDt = DateTime.Now,
                 MsgDefIdr = "camt.054.001.04"
@@ -440,7 +436,7 @@ namespace RtgsWeb.Builder
             Document document = new Document();
             document.BkToCstmrDbtCdtNtfctn = new BankToCustomerDebitCreditNotificationV04
             {
-                GrpHdr = new GroupHeader58 { MsgId = modifiedSwift, CreDtTm = DateTime.Now },
+                GrpHdr = new GroupHeader58 { MsgId = msgId, CreDtTm = DateTime.Now },
                 Ntfctn = new AccountNotification7[]
                 {
                     new Core.i20022.camt05400104.AccountNotification7
@@ -488,7 +484,7 @@ namespace RtgsWeb.Builder
                                             {
                                                 InstrId = date.ToString("yyyyMMdd") + mainRandomId,
                                                 EndToEndId=  date.ToString("yyyyMMdd") + mainRandomId,
-                                                TxId = dataOtherId1
+                                                TxId = txId
                                             },
                                             Amt = new Core.i20022.camt05400104.ActiveOrHistoricCurrencyAndAmount
                                             {
@@ -534,16 +530,14 @@ namespace RtgsWeb.Builder
 
 
 
-            Core.i20022.camt05400104.FullMessageBuilder builder = new Core.i20022.camt05400104.FullMessageBuilder(document, businessApplicationHeaderV01, false);
+            Core.i20022.camt05400104.FullMessageBuilder builder = new Core.i20022.camt05400104.FullMessageBuilder(document, header, false);
 
 
 
 
 
 
-            string s = builder.BuildFullMessage();
-
-            return s;
+            return builder.BuildFullMessage();
 
         }
       
@@ -552,7 +546,7 @@ namespace RtgsWeb.Builder
 
         /// <summary>
         /// Confirmation of an incoming debit. It has no other-bank parameter, so the Bangladesh
-        /// Bank code supplies both the id prefix and the debtor BIC. One id, dataOtherId1, serves
+        /// Bank code supplies both the id prefix and the debtor BIC. One id, txId, serves
         /// as BizMsgIdr, MsgId and TxId.
         /// </summary>
         public static string GenerateInDebitConf(
@@ -597,10 +591,10 @@ namespace RtgsWeb.Builder
             // Throws ArgumentOutOfRangeException if the Bangladesh Bank SWIFT code is shorter than
             // four characters. For example, mainRandomId "77" gives the first four characters,
             // then eight date digits, then "1077".
-            var newOtherCd = bdbBank.SwiftCode.Substring(0, 4);
-            string dataOtherId1 = newOtherCd + DateTime.Now.ToString("yyyyMMdd") + "10" + mainRandomId;
+            var swiftPrefix = bdbBank.SwiftCode.Substring(0, 4);
+            string txId = swiftPrefix + DateTime.Now.ToString("yyyyMMdd") + "10" + mainRandomId;
 
-            BusinessApplicationHeaderV01 businessApplicationHeaderV01 = new BusinessApplicationHeaderV01
+            BusinessApplicationHeaderV01 header = new BusinessApplicationHeaderV01
             {
                 Fr = new Party9Choice
                 {
@@ -610,7 +604,7 @@ namespace RtgsWeb.Builder
                 {
                     Item = toBranchType
                 },
-                BizMsgIdr = dataOtherId1,
+                BizMsgIdr = txId,
                 BizSvc = Constants.BizSvc,
                 CreDt = DateTime.Now,
                 MsgDefIdr = "camt.054.001.04"
@@ -622,7 +616,7 @@ namespace RtgsWeb.Builder
             Document document = new Document();
             document.BkToCstmrDbtCdtNtfctn = new BankToCustomerDebitCreditNotificationV04
             {
-                GrpHdr = new GroupHeader58 { MsgId = dataOtherId1, CreDtTm = DateTime.Now },
+                GrpHdr = new GroupHeader58 { MsgId = txId, CreDtTm = DateTime.Now },
                 Ntfctn = new AccountNotification7[]
                 {
                     new Core.i20022.camt05400104.AccountNotification7
@@ -641,7 +635,7 @@ namespace RtgsWeb.Builder
                         Ntry = new ReportEntry4[]{ new Core.i20022.camt05400104.ReportEntry4
                         {
                             // DateTime.Now is read again here, so this date can differ from the
-                            // one in dataOtherId1 if the day changes between the reads.
+                            // one in txId if the day changes between the reads.
                             NtryRef =DateTime.Now.ToString("yyyyMMdd") + mainRandomId,
                             Amt = new Core.i20022.camt05400104.ActiveOrHistoricCurrencyAndAmount
                             {
@@ -670,7 +664,7 @@ namespace RtgsWeb.Builder
                                             {
                                                 InstrId = date.ToString("yyyyMMdd") + mainRandomId,
                                                 EndToEndId=  date.ToString("yyyyMMdd") + mainRandomId,
-                                                TxId = dataOtherId1
+                                                TxId = txId
                                             },
                                             Amt = new Core.i20022.camt05400104.ActiveOrHistoricCurrencyAndAmount
                                             {
@@ -716,16 +710,14 @@ namespace RtgsWeb.Builder
 
 
 
-            Core.i20022.camt05400104.FullMessageBuilder builder = new Core.i20022.camt05400104.FullMessageBuilder(document, businessApplicationHeaderV01, false);
+            Core.i20022.camt05400104.FullMessageBuilder builder = new Core.i20022.camt05400104.FullMessageBuilder(document, header, false);
 
 
 
 
 
 
-            string s = builder.BuildFullMessage();
-
-            return s;
+            return builder.BuildFullMessage();
         }
         #endregion
         /// <summary>
