@@ -254,7 +254,7 @@ namespace RtgsWeb.Builder
          // message is left unsigned. IsError has to be checked after the build, because a failure
          // is reported there rather than thrown.
          var msgBuilder = new FullMessageBuilder(doc, head, false);
-         var signedDoc = msgBuilder.BuildFullMessage(signed: Settings.SignMessage
+         var signedDoc = msgBuilder.BuildFullMessage(certificate: Settings.SignMessage
             ? WebUtilities.GetOwnCertificate(application)
             : null);
 
@@ -464,7 +464,7 @@ namespace RtgsWeb.Builder
          };
 
          var msgBuilder = new FullMessageBuilder(doc, head, false);
-         var signedDoc = msgBuilder.BuildFullMessage(signed: Settings.SignMessage
+         var signedDoc = msgBuilder.BuildFullMessage(certificate: Settings.SignMessage
             ? WebUtilities.GetOwnCertificate(application)
             : null);
 

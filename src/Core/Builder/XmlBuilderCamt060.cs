@@ -22,7 +22,7 @@ namespace Core.Builder
         /// Returns the full message, signed when a certificate is given. It throws if the builder
         /// reports an error.
         /// </summary>
-        public static string GenerateXml(string msgId, string currency, string accountNo, BankDetail bbBank, BankDetail ownBank, X509Certificate2 signed)
+        public static string GenerateXml(string msgId, string currency, string accountNo, BankDetail bbBank, BankDetail ownBank, X509Certificate2 certificate)
         {
             var header = new BusinessApplicationHeaderV01
             {
@@ -57,7 +57,7 @@ namespace Core.Builder
             };
 
             var builder = new FullMessageBuilder(document, header, false);
-            var xml = builder.BuildFullMessage(signed);
+            var xml = builder.BuildFullMessage(certificate);
             if (builder.IsError)
                 throw new Exception(builder.Message);
             return xml;

@@ -48,7 +48,7 @@ namespace Core.i20022
         /// "pacs.008.001.04"), joins them and signs the result when a certificate is given. Returns
         /// null and sets IsError/Message when anything fails.
         /// </summary>
-        protected string Build(object document, string messageId, X509Certificate2 signed)
+        protected string Build(object document, string messageId, X509Certificate2 certificate)
         {
             IsError = false;
             Message = null;
@@ -66,8 +66,8 @@ namespace Core.i20022
                 if (Indent)
                     xml = Reindent(xml);
 
-                if (signed != null)
-                    Sign(xml, signed);
+                if (certificate != null)
+                    Sign(xml, certificate);
 
                 return xml.OuterXml;
             }

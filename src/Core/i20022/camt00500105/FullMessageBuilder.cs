@@ -23,7 +23,7 @@ namespace Core.i20022.camt00500105
         /// The request type goes into the message header; the search names the transaction id, the
         /// settlement date and this bank as the sending member.
         /// </summary>
-        public string BuildFullMessage(GetTxReqType reqType, string bizMsgIdr, string ownBic, string txId, DateTime settDate, X509Certificate2 signed)
+        public string BuildFullMessage(GetTxReqType reqType, string bizMsgIdr, string ownBic, string txId, DateTime settDate, X509Certificate2 certificate)
         {
             var document = new Document
             {
@@ -62,7 +62,7 @@ namespace Core.i20022.camt00500105
                     }
                 }
             };
-            return Build(document, "camt.005.001.05", signed);
+            return Build(document, "camt.005.001.05", certificate);
         }
     }
 }

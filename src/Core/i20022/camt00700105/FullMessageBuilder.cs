@@ -18,7 +18,7 @@ namespace Core.i20022.camt00700105
         /// The transaction is named by its id, settlement date, this bank as instructing agent and
         /// the settlement system as instructed agent; the new priority is sent as a proprietary code.
         /// </summary>
-        public string BuildFullMessage(string bizMsgIdr, string ownBic, string bbBic, string txId, DateTime settDate, string priority, X509Certificate2 signed)
+        public string BuildFullMessage(string bizMsgIdr, string ownBic, string bbBic, string txId, DateTime settDate, string priority, X509Certificate2 certificate)
         {
             var document = new Document
             {
@@ -50,7 +50,7 @@ namespace Core.i20022.camt00700105
                     }
                 }
             };
-            return Build(document, "camt.007.001.05", signed);
+            return Build(document, "camt.007.001.05", certificate);
         }
     }
 }

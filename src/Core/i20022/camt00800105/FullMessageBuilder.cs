@@ -18,7 +18,7 @@ namespace Core.i20022.camt00800105
         /// The transaction is named by its id, settlement date, this bank as instructing agent and
         /// the settlement system as instructed agent.
         /// </summary>
-        public string BuildFullMessage(string bizMsgIdr, string ownBic, string bbBic, string txId, DateTime settDate, X509Certificate2 signed)
+        public string BuildFullMessage(string bizMsgIdr, string ownBic, string bbBic, string txId, DateTime settDate, X509Certificate2 certificate)
         {
             var document = new Document
             {
@@ -43,7 +43,7 @@ namespace Core.i20022.camt00800105
                     }
                 }
             };
-            return Build(document, "camt.008.001.05", signed);
+            return Build(document, "camt.008.001.05", certificate);
         }
     }
 }

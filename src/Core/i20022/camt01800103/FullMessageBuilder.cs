@@ -17,7 +17,7 @@ namespace Core.i20022.camt01800103
         /// <summary>
         /// Asks the settlement system (named by its code) for the business day of the given time.
         /// </summary>
-        public string BuildFullMessage(string msgId, string bbBic, DateTime now, X509Certificate2 signed)
+        public string BuildFullMessage(string msgId, string bbBic, DateTime now, X509Certificate2 certificate)
         {
             var document = new Document
             {
@@ -43,7 +43,7 @@ namespace Core.i20022.camt01800103
                     }
                 }
             };
-            return Build(document, "camt.018.001.03", signed);
+            return Build(document, "camt.018.001.03", certificate);
         }
     }
 }

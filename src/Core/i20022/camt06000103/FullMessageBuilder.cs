@@ -13,9 +13,9 @@ namespace Core.i20022.camt06000103
             this.document = document;
         }
 
-        public string BuildFullMessage(X509Certificate2 signed)
+        public string BuildFullMessage(X509Certificate2 certificate)
         {
-            return Build(document, "camt.060.001.03", signed);
+            return Build(document, "camt.060.001.03", certificate);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Core.i20022.camt99800102
         {
         }
 
-        public string BuildFullMessage(string msgId, string bic, string message, X509Certificate2 signed)
+        public string BuildFullMessage(string msgId, string bic, string message, X509Certificate2 certificate)
         {
             var document = new Document
             {
@@ -27,7 +27,7 @@ namespace Core.i20022.camt99800102
                     }
                 }
             };
-            return Build(document, "camt.998.001.02", signed);
+            return Build(document, "camt.998.001.02", certificate);
         }
     }
 }

@@ -16,9 +16,9 @@ namespace Core.i20022.pacs00800104
         /// <summary>
         /// Signed with the certificate when one is given.
         /// </summary>
-        public string BuildFullMessage(X509Certificate2 signed)
+        public string BuildFullMessage(X509Certificate2 certificate)
         {
-            return Build(document, "pacs.008.001.04", signed);
+            return Build(document, "pacs.008.001.04", certificate);
         }
     }
 }
