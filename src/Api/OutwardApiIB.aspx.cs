@@ -34,13 +34,13 @@ namespace RtgsWeb.Api
 
         private bool CheckAndRestrictTimeBasedAccess ()
         {
-            int hour1 = Convert.ToInt32 (((string) Application[Settings.StartTime]).Split (new[] {'.'})[0]);
-            int minute1 = Convert.ToInt32 (((string) Application[Settings.StartTime]).Split (new[] {'.'})[1]);
-            int hour2 = Convert.ToInt32 (((string) Application[Settings.EndTime]).Split (new[] {'.'})[0]);
-            int minute2 = Convert.ToInt32 (((string) Application[Settings.EndTime]).Split (new[] {'.'})[1]);
+            int startHour = Convert.ToInt32 (((string) Application[Settings.StartTime]).Split (new[] {'.'})[0]);
+            int startMinute = Convert.ToInt32 (((string) Application[Settings.StartTime]).Split (new[] {'.'})[1]);
+            int endHour = Convert.ToInt32 (((string) Application[Settings.EndTime]).Split (new[] {'.'})[0]);
+            int endMinute = Convert.ToInt32 (((string) Application[Settings.EndTime]).Split (new[] {'.'})[1]);
 
-            TimeSpan startTime = new TimeSpan (hour1, minute1, 0);
-            TimeSpan endTime = new TimeSpan (hour2, minute2, 0);
+            TimeSpan startTime = new TimeSpan (startHour, startMinute, 0);
+            TimeSpan endTime = new TimeSpan (endHour, endMinute, 0);
 
             TimeSpan now = DateTime.Now.TimeOfDay;
             if (now < startTime || now > endTime)
@@ -98,7 +98,7 @@ namespace RtgsWeb.Api
 
         private EdrOut InsertTx (OutwardRequestData input)
         {
-            EdrOut edrNw = new EdrOut
+            EdrOut edrOut = new EdrOut
             {
                 Amount = input.Amount,
                 Currency = input.Currency,
@@ -106,7 +106,7 @@ namespace RtgsWeb.Api
                 Status = (int)OutItemStatus.ReadyToSend,
                 CategoryPurpose = input.Prtry,
                 ServiceLevel = "0011",
-                LocalInstrument = 0,
+                LocalInstrument = (int)LocalInstrumentEnum.CUSTOMER,
                 CreationDate = DateTime.Now,
                 SettlementDate = DateTime.Now,
                 OtherBranch = input.ReceivingBranchRt,
@@ -123,7 +123,7 @@ namespace RtgsWeb.Api
                 InstructionForNextAgent = input.InstructionForNextAgent
             };
 
-            EdrOut newTx = outRepo.CreateEdrOutward(edrNw, input.BankCode);
+            EdrOut newTx = outRepo.CreateEdrOutward(edrOut, input.BankCode);
             if (newTx == null)
                 throw new Exception(outRepo.Message);
 
@@ -306,9 +306,9 @@ namespace RtgsWeb.Api
                     !reName.IsMatch (input.ReceiverName))
                 throw new Exception ("Empty or Invalid: Receiver Name");
 
-            Regex rePpse = new Regex (Settings.RegexForPurpose);
+            Regex rePurpose = new Regex (Settings.RegexForPurpose);
             if (string.IsNullOrWhiteSpace (input.Purpose) ||
-                    !rePpse.IsMatch (input.Purpose))
+                    !rePurpose.IsMatch (input.Purpose))
                 throw new Exception ("Empty or Invalid: Purpose");
 
             var idCheck = outRepo.GetEdrOutByInternetBankingId(input.AltitudeRequestId);
