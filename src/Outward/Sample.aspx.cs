@@ -72,12 +72,12 @@ namespace RtgsWeb.Outward
             if (settlementAccount == null)
                 throw new Exception("Settlement A/C not found");
 
-            int rand1 = rand.Next(OtherBanks.Count());
-            if (OtherBanks[rand1] == Settings.GetOwnBankCode())
-                rand1 = 0;
+            int bankIndex = rand.Next(OtherBanks.Count());
+            if (OtherBanks[bankIndex] == Settings.GetOwnBankCode())
+                bankIndex = 0;
 
-            var bank = OtherBanks[rand1];
-            var bankRt = OtherBanksRt[rand1];
+            var bank = OtherBanks[bankIndex];
+            var bankRt = OtherBanksRt[bankIndex];
 
             var orginatorIn = rand.Next(1000, 99999).ToString().PadLeft(7, '0');
             var tuConf = rand.Next(1000, 99999).ToString().PadLeft(7, '0');
@@ -88,11 +88,11 @@ namespace RtgsWeb.Outward
             for (int i = 0; i < 1; i++)
             {
                 string cr = XmlBuilderCamt054.GenerateInCreditConf(bank, orginatorIn, amount, settlementAccount.Number, DateTime.Now, tuConf);
-                string inwl = XMLBuilder008.GenerateXmlInward(bank, orginatorIn, amount, receiverIn, DateTime.Now, "055272683", bankRt, Application);
+                string inwardXml = XMLBuilder008.GenerateXmlInward(bank, orginatorIn, amount, receiverIn, DateTime.Now, "055272683", bankRt, Application);
                 string inCount = DateTime.Now.ToString("DyyyyMMdd-THHmmss_") + rand.Next(1000, 9990) + i;
 
                 File.WriteAllText(Path.Combine(_pathInwardSample, "RTGS_InCrConf_" + inCount + ".xml"), cr);
-                File.WriteAllText(Path.Combine(_pathInwardSample, "RTGS_Inward_" + inCount + ".xml"), inwl);
+                File.WriteAllText(Path.Combine(_pathInwardSample, "RTGS_Inward_" + inCount + ".xml"), inwardXml);
             }
 
             ShowMessage(true, "Sample Inward message generated");
@@ -106,12 +106,12 @@ namespace RtgsWeb.Outward
             if (settlementAccount == null)
                 throw new Exception("Settlement A/C not found");
 
-            int rand1 = rand.Next(OtherBanks.Count());
-            if (OtherBanks[rand1] == Settings.GetOwnBankCode())
-                rand1 = 0;
+            int bankIndex = rand.Next(OtherBanks.Count());
+            if (OtherBanks[bankIndex] == Settings.GetOwnBankCode())
+                bankIndex = 0;
 
-            var bank = OtherBanks[rand1];
-            var bankRt = OtherBanksRt[rand1];
+            var bank = OtherBanks[bankIndex];
+            var bankRt = OtherBanksRt[bankIndex];
 
             var orginatorIn = rand.Next(1000, 99999).ToString().PadLeft(8, '0');
             var tuConf = rand.Next(1000, 99999).ToString().PadLeft(8, '0');
@@ -122,11 +122,11 @@ namespace RtgsWeb.Outward
             for (int i = 0; i < 1; i++)
             {
                 string cr = XmlBuilderCamt054.GenerateInCreditConf(bank, orginatorIn, amount, settlementAccount.Number, DateTime.Now, tuConf);
-                string inwb = XMLBuilder009.GenerateXmlInward(bank, orginatorIn, settlementAccount.Number, receiverIn, amount, "055272683", bankRt, Application);
+                string inwardBankXml = XMLBuilder009.GenerateXmlInward(bank, orginatorIn, settlementAccount.Number, receiverIn, amount, "055272683", bankRt, Application);
                 string inCount = DateTime.Now.ToString("DyyyyMMdd-THHmmss_") + rand.Next(1000, 9990) + i;
 
                 File.WriteAllText(Path.Combine(_pathInwardSample, "RTGS_InBankCrConf_" + inCount + ".xml"), cr);
-                File.WriteAllText(Path.Combine(_pathInwardSample, "RTGS_InwardBank_" + inCount + ".xml"), inwb);
+                File.WriteAllText(Path.Combine(_pathInwardSample, "RTGS_InwardBank_" + inCount + ".xml"), inwardBankXml);
             }
 
             ShowMessage(true, "Sample Inward message (Bank) generated");
