@@ -57,9 +57,9 @@ namespace RtgsWeb.Inward
                 var retEdr = retTx.EdrIn;
                 string xml;
 
-                if (retEdr.LocalInstrument == 0)
+                if (retEdr.LocalInstrument == (int)LocalInstrumentEnum.CUSTOMER)
                     xml = XmlBuilder004.GenerateXmlOutRet(retTx, Application);
-                else if (retEdr.LocalInstrument == 1)
+                else if (retEdr.LocalInstrument == (int)LocalInstrumentEnum.RTGS_FICT)
                     xml = XMLBuilder009.GenerateXmlReturn(retTx, Application);
                 else
                     throw new Exception("Invalid Transaction Type");
