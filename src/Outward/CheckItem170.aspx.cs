@@ -238,7 +238,7 @@ namespace RtgsWeb.Outward
                         (a.Currency == eur && a.Amount <= eurLimit) || 
                         (a.Currency == jpy && a.Amount <= jpyLimit) ||
                         (a.Currency == gbp && a.Amount <= gbpLimit))
-                        &&(a.LocalInstrument == 0)
+                        &&(a.LocalInstrument == (int)LocalInstrumentEnum.CUSTOMER)
 
                         );
 
@@ -281,7 +281,7 @@ namespace RtgsWeb.Outward
                         (a.Currency == eur && a.Amount <= eurLimit) ||
                         (a.Currency == jpy && a.Amount <= jpyLimit) ||
                         (a.Currency == gbp && a.Amount <= gbpLimit))
-                        && (a.LocalInstrument == 0))
+                        && (a.LocalInstrument == (int)LocalInstrumentEnum.CUSTOMER))
                 .Select(a => a.EdrOutId));
 
             // Using a HashSet keeps each lookup constant time, however many items are pending.

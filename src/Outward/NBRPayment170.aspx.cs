@@ -377,7 +377,7 @@ namespace RtgsWeb.Outward
                         Status = (int)OutItemStatus.Unauthorized,
                         CategoryPurpose = TransactionCodeRtgs.NBRPay170.ToString("D").PadLeft(3, '0'),
                         ServiceLevel = ddlPriority.SelectedValue,
-                        LocalInstrument = 0,
+                        LocalInstrument = (int)LocalInstrumentEnum.CUSTOMER,
                         CreationDate = DateTime.Now,
                         SettlementDate = dateSett,
                         OtherBranch = brRtNew,

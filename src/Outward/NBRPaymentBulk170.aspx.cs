@@ -404,7 +404,7 @@ namespace RtgsWeb.Outward
                     Status = (int)OutItemStatus.Created,
                     CategoryPurpose = TransactionCodeRtgs.NBR_PAYMENT.ToString("D").PadLeft(3, '0'),
                     ServiceLevel = ddlPriority.SelectedValue,
-                    LocalInstrument = 0,
+                    LocalInstrument = (int)LocalInstrumentEnum.CUSTOMER,
                     CreationDate = DateTime.Now,
                     SettlementDate = settlementDate,
                     MakerName = this.UserName,

@@ -451,7 +451,7 @@ namespace RtgsWeb.Outward
                   
                     CategoryPurpose = ((int)TransactionCodeRtgs.CUSTOMER_CURR_TRANSFER_INSIDE_NEPAL).ToString("D").PadLeft(3, '0'),
                     ServiceLevel = ddlPriority.SelectedValue,
-                    LocalInstrument = 0,
+                    LocalInstrument = (int)LocalInstrumentEnum.CUSTOMER,
                     CreationDate = DateTime.Now,
                     SettlementDate = settlementDate,
                     MakerName = UserName,
